@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Balance
+{
+    /// <summary>
+    /// Marker type with no fields of its own.
+    /// </summary>
+    public class DialogCard : BalanceObject<DialogCard>
+    {
+    }
+}

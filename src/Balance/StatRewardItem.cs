@@ -1,0 +1,10 @@
+namespace Balance
+{
+    /// <summary>
+    /// Item that carries stat rewards.
+    /// </summary>
+    public class StatRewardItem : Item
+    {
+        public Stat[] statRewards;
+    }
+}
