@@ -37,7 +37,7 @@ public static class CSVParser
             }
         }
         // Input that ends in '\n' adds no empty last line.
-        if(i - 1 > k)
+        if(i > k)
         {
             lines.Add(data.Substring(k, i - k));
         }

@@ -2,6 +2,7 @@ using System.Collections;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
+using Balance;
 
 /// <summary>
 /// Speech bubble that stays hidden for a deferred delay, fades in, lives for lifeTime, then fades

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Text;
+using Balance;
 
 /// <summary>
 /// Dialog bubble with hero name and icon, which can show a co-op player's nickname and connection

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Balance;
 
 /// <summary>
 /// Bar of party character icons ordered by hotkey.

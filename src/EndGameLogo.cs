@@ -7,6 +7,7 @@ using HighlightingSystem;
 using LogModuleConfigs;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Balance;
 
 public class EndGameLogo : BaseBehavior
 {

@@ -11,6 +11,7 @@ using UniLinq;
 using MenuLib;
 using DG.Tweening;
 using SoltavioGames.ExtensionMethods;
+using Balance;
 
 public class GamePanel : SceneObj<GamePanel>
 { 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UniLinq;
 using DG.Tweening;
 using UnityEngine;
+using Balance;
 
 public class NPC : Character
 {

@@ -5,6 +5,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+using Balance;
 
 public class RecipeUI : PropsInterfaceUI
 {

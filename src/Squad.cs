@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using Balance;
 
 /// <summary>
 /// Holds every character entity of the session, including disconnected ones and anomalies; the

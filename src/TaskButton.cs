@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using Balance;
 
 #if UNITY_EDITOR
 	using UnityEditor;

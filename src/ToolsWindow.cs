@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UniLinq;
 using UnityEngine;
 using UnityEngine.UI;
+using Balance;
 
 public class ToolsWindow : ControlModal
 {

@@ -1,0 +1,19 @@
+// Stand-in for the engine's RaycastHit: where a cast met a collider.
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+
+        public Vector3 normal { get; set; }
+
+        public float distance { get; set; }
+
+        public Collider collider { get; internal set; }
+
+        public Transform transform
+        {
+            get { return collider == null ? null : collider.transform; }
+        }
+    }
+}

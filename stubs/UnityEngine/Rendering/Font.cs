@@ -1,0 +1,7 @@
+// Stand-in for the engine's Font asset.
+namespace UnityEngine
+{
+    public class Font : Object
+    {
+    }
+}
