@@ -1,4 +1,3 @@
-using ArcticBase.BalancePlane;
 using DungeonArchitect;
 using System;
 using System.Collections;

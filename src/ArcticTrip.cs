@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Achievement;
+using static Achievement;
 using FullInspector;
 using UnityEngine;
 using UnityEngine.EventSystems;

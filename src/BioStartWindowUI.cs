@@ -1,5 +1,4 @@
 using System.Linq;
-using LevelProcessing.VisitorImpl.Scripts.SceneSpawn;
 using UnityEngine;
 using UnityEngine.UI;
 using Image = UnityEngine.UI.Image;

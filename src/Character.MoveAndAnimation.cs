@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Balance;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UniLinq;
 
 public abstract partial class Character : MonoBehaviour, ITaskLocatorHolder

@@ -1,5 +1,4 @@
 using Balance;
-using Coffee.UIEffects;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

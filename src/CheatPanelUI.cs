@@ -1,5 +1,4 @@
 using Balance;
-using SceneControllers;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using WG.GameplayData;
 
 public class ContinueNetworkSessions : MonoBehaviour {
 	[SerializeField]

@@ -2,8 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using WG.GameplayData;
-using WG.System;
 
 public class FriendStatus {
 	public const string ONLINE = "Coop_PlayerStatus_Online";

@@ -8,9 +8,7 @@ using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityRandom = UnityEngine.Random;
 using UniLinq;
-using MenuLib;
 using DG.Tweening;
-using SoltavioGames.ExtensionMethods;
 using Balance;
 
 public class GamePanel : SceneObj<GamePanel>

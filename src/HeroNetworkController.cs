@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Balance;
 using HighlightingSystem;
-using UIExtention;
 using UnityEngine.SceneManagement;
 
 public class HeroNetworkController : Photon.PunBehaviour, IPunObservable

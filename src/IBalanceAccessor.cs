@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Balance;
 using UnityEngine;
-using UnityEngine.Networking;
 
 public interface IBalanceAccessor
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Linq;
 using FullInspector;
 using Balance;
-using UniRx;
 using Task = Balance.Task;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using FullInspector;
-using GameServices.Player;
 using UnityEngine;
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using UniLinq;
 using Balance;
 using UnityEngine;
-using WAS.Commons.Gameplay.Domain.Tasks;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UniRx;
-using com.ootii.Messages;
 
 /// <summary>
 /// Hides obj while this trigger overlaps any WallTile and shows it again once the last one has

@@ -1,4 +1,3 @@
-using B.WG;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.Chat;
 using System;
@@ -48,7 +47,7 @@ public class PhotonChat : Photon.PunBehaviour, IChatClientListener {
 	}
 
 	public void OnConnected() {
-		LogModule<LogModuleConfigs.Global>.i("Player ID = {0} connected to Chat version {1}", chatClient.UserId, Editor.versionCoopChat);
+		LogModule<LogModuleConfigs.Global>.i("Player ID = {0} connected to Chat version {1}", chatClient.UserId, B.WG.Editor.versionCoopChat);
 		// Subscribes only after the connection completes. PhotonNetwork.room must be non-null at
 		// that point.
 		ConnectToRoomChat();
@@ -105,7 +104,7 @@ public class PhotonChat : Photon.PunBehaviour, IChatClientListener {
 		// Each call replaces chatClient with a new client.
 		chatClient = new ChatClient(this, ExitGames.Client.Photon.ConnectionProtocol.Udp);
 		chatClient.UseBackgroundWorkerForSending = true;
-		chatClient.Connect(PhotonNetwork.PhotonServerSettings.ChatAppID, Editor.versionCoopChat, new AuthenticationValues(chatID));
+		chatClient.Connect(PhotonNetwork.PhotonServerSettings.ChatAppID, B.WG.Editor.versionCoopChat, new AuthenticationValues(chatID));
 		LogModule<LogModuleConfigs.Global>.i("Request to connect to chat with id: {0}", chatID);
 	}
 

@@ -1,6 +1,5 @@
 using Balance;
 using FullSerializer;
-using PG;
 using Photon;
 using Steamworks;
 using System;

@@ -1,5 +1,4 @@
 using System.Linq;
-using GameServices.Player;
 using UnityEngine;
 
 public class PlayMusic : IStoryEventAction

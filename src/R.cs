@@ -1,4 +1,3 @@
-using Tortatec.Singletons;
 
 /// <summary>
 /// Shortcut access to scene singletons; while Enabled is false both properties return null.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UniLinq;
-using Rewired.UI.ControlMapper;
 using UnityEngine;
 using UnityEngine.UI;
 

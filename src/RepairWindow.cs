@@ -1,11 +1,8 @@
 using Balance;
-using ModestTree;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UniLinq;
-using Rewired.UI.ControlMapper;
-using refactoring.action;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using DungeonArchitect;
-using UniExtensions;
 
 /// <summary>
 /// Drives ambient light and frost on this object's materials from its room's light and temperature.

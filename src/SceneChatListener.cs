@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using WG.Coop.Scripts.LobbyController;
-using WG.GameplayData;
 
 /// <summary>
 /// Base for chat views. It subscribes to PhotonChat in Awake and unsubscribes in OnDestroy, so

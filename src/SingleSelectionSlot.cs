@@ -1,14 +1,9 @@
-using MovementEffects;
-using Assets.Scripts.UI;
 using Balance;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using Ext;
-using Ext.NGUI;
-using UnityEngine.Serialization;
 
 public class SingleSelectionSlot : SelectionSlotRegime 
 {

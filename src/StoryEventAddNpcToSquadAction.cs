@@ -1,4 +1,3 @@
-using GameServices.Player;
 using Balance;
 using System.Linq;
 using UnityEngine;

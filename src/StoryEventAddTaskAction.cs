@@ -1,6 +1,4 @@
 using Balance;
-using GameModel;
-using GameServices.Player;
 using System.Linq;
 using UnityEngine;
 

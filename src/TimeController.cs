@@ -2,20 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Balance;
-using GameServices.Player;
 using UnityEngine;
-using GameServices.Settings;
-using I2.Loc;
-using Logger;
-using Logger.Utils;
 using UnityEngine.UI;
-using GameModel;
-using GameModel.Decorations;
-using GameModel.Objects.Static;
-using MonoPorts;
-using GameModel.Battle;
-using GameServices;
-using GameServices.Economy;
 
 /// <summary>
 /// Drives the in-game clock and ticks every scheduled IUpdatable on a fixed repeat rate. Stop and

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UniLinq;
-using Rewired.UI.ControlMapper;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Balance;
 using UnityEngine;
-using WAS.Commons.Gameplay.Domain.Inventory;
 using Object = UnityEngine.Object;
 
 public class ToolWeapon : EquipmentTool

@@ -1,4 +1,3 @@
-using Fabric;
 using UnityEngine;
 using System.Runtime.CompilerServices;
 using Balance.TutorialActions;

@@ -1,6 +1,5 @@
 using Balance;
 using FullInspector;
-using SceneControllers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

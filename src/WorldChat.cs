@@ -2,7 +2,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using WG.System;
 
 public class WorldChat : SceneChatListener, IPointerEnterHandler, IPointerExitHandler {
 	public InputField inputline;

@@ -1,7 +1,4 @@
 using System;
-using API;
-using DialogKeys;
-using SceneControllers;
 using UnityEngine;
 using UnityEngine.UI;
 

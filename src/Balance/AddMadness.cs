@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Log;
-using UniRx;
 using UnityEngine;
 
 namespace Balance

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using FullInspector;
-using Tags;
-using UniRx;
 using UnityEngine;
 
 namespace Balance

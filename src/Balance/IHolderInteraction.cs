@@ -1,4 +1,3 @@
-using LivingTasks;
 using System;
 using System.Collections.Generic;
 using System.Linq;

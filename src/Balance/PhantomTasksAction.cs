@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Collections;
-using FullCollections;
 using System.Collections.Generic;
 using FullInspector;
 using UnityEngine;

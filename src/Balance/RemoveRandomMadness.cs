@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Effect;
-using Log;
 
 namespace Balance
 {

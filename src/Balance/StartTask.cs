@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using FullInspector;
-using Log;
 using UnityEngine;
 
 namespace Balance

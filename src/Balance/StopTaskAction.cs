@@ -1,7 +1,5 @@
 using System;
 using FullInspector;
-using Global;
-using Log;
 using System.Collections.Generic;
 
 namespace Balance

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System.Text;
-using Zenject;
 using FullInspector;
 
 namespace Balance

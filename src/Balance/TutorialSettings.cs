@@ -1,6 +1,5 @@
 using System;
 using FullInspector;
-using BalanceData;
 using UnityEngine;
 
 namespace Balance

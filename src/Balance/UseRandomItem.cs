@@ -1,4 +1,3 @@
-using FullCollections;
 using UniLinq;
 using System.Collections.Generic;
 using FullInspector;

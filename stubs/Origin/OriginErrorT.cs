@@ -8,11 +8,3 @@ namespace Origin.Framework
         ORIGIN_ERROR_CORE_NOTLOADED = -2
     }
 }
-
-namespace Origin.Internal
-{
-}
-
-namespace OriginSDK
-{
-}

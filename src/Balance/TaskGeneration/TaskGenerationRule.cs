@@ -1,7 +1,5 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine.Serialization;
-using Zenject;
 using UnityEngine;
 using System;
 

@@ -1,0 +1,14 @@
+// Stand-in for FullInspector's BaseSerializer: turns one member value into a string and back; Unity object
+// references go into (and come from) the owner's object reference list.
+using System;
+using System.Collections.Generic;
+
+namespace FullInspector
+{
+    public abstract class BaseSerializer
+    {
+        public abstract string Serialize(Type storageType, object value, List<UnityEngine.Object> objectReferences);
+
+        public abstract object Deserialize(Type storageType, string serializedState, List<UnityEngine.Object> objectReferences);
+    }
+}
