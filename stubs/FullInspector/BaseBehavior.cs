@@ -1,5 +1,4 @@
-// Stand-in for FullInspector's BaseBehavior<TSerializer>: a MonoBehaviour whose members are kept as serialized
-// state (keys, values, object references) and restored from it in Awake.
+// Stand-in for FullInspector's BaseBehavior<TSerializer>: a MonoBehaviour whose members are kept as serialized state, restored in Awake.
 using System.Collections.Generic;
 using FullInspector.Internal;
 using UnityEngine;

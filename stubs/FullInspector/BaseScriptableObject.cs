@@ -1,5 +1,4 @@
-// Stand-in for FullInspector's BaseScriptableObject<TSerializer>: a ScriptableObject whose members are kept as serialized
-// state (keys, values, object references) and restored from it in OnEnable.
+// Stand-in for FullInspector's BaseScriptableObject<TSerializer>: a ScriptableObject whose members are kept as serialized state, restored in OnEnable.
 using System.Collections.Generic;
 using FullInspector.Internal;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for FullInspector's BaseSerializer: turns one member value into a string and back; Unity object
-// references go into (and come from) the owner's object reference list.
+// Stand-in for FullInspector's BaseSerializer: turns one member value into a string and back, Unity objects going to a reference list.
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
-// Stand-in for FullInspector's FullSerializerSerializer: member values as FullSerializer JSON, Unity objects as
-// indexes into the owner's object reference list.
+// Stand-in for FullInspector's FullSerializerSerializer: member values as FullSerializer JSON, Unity objects as reference-list indexes.
 using System;
 using System.Collections.Generic;
 using FullSerializer;

@@ -1,5 +1,4 @@
-// Stand-in for FullInspector's fiISerializedObjectUtility: saves and restores the members of an ISerializedObject
-// (public or [SerializeField] fields and auto-properties, not [NotSerialized]/[NonSerialized]) through its serializer.
+// Stand-in for FullInspector's fiISerializedObjectUtility: saves/restores an ISerializedObject's members through its serializer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +47,7 @@ namespace FullInspector.Internal
             var keys = obj.SerializedStateKeys ?? new List<string>();
             var values = obj.SerializedStateValues ?? new List<string>();
             var references = obj.SerializedObjectReferences ?? new List<UnityEngine.Object>();
-            var all = Members(obj.GetType(), baseType);
+            var all = keys.Count > 0 ? Members(obj.GetType(), baseType) : null;
             for (int i = 0; i < keys.Count && i < values.Count; i++)
             {
                 var member = all.FirstOrDefault(m => m.Name == keys[i]);

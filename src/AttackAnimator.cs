@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AttackAnimator : MonoBehaviour
+{
+    public Animator Animator
+    {
+        get { return GetComponent<Animator>(); }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Balance
+{
+    /// <summary>
+    /// Settings of saving the game.
+    /// </summary>
+    [Serializable]
+    public class SaveSettings
+    {
+    }
+}

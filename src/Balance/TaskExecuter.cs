@@ -1,0 +1,9 @@
+namespace Balance
+{
+    public enum TaskExecuter
+    {
+        Any,
+        Hero,
+        Anomaly
+    }
+}

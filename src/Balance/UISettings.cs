@@ -1,0 +1,9 @@
+namespace Balance
+{
+    /// <summary>
+    /// The interface's balance asset, published by GameBalanceSingletones.
+    /// </summary>
+    public class UISettings : SingletonBalanceObject<UISettings>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// A hero's equipment slot.
+/// </summary>
+public enum ItemSlot
+{
+    LeftHand,
+    RightHand
+}

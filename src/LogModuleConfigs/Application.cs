@@ -1,0 +1,6 @@
+namespace LogModuleConfigs
+{
+    public class Application : global::LogModuleConfig<Application>
+    {
+    }
+}

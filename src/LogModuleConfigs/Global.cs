@@ -1,0 +1,6 @@
+namespace LogModuleConfigs
+{
+    public class Global : global::LogModuleConfig<Global>
+    {
+    }
+}

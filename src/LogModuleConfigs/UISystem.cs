@@ -1,0 +1,6 @@
+namespace LogModuleConfigs
+{
+    public class UISystem : global::LogModuleConfig<UISystem>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace StartWindows
+{
+    public enum StartWindowLocation
+    {
+        Unknown,
+        MainMenu,
+        Map,
+        Battle,
+        Crusade,
+    }
+}

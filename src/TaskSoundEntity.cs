@@ -1,0 +1,6 @@
+/// <summary>
+/// The sound a character plays while doing its current task.
+/// </summary>
+public class TaskSoundEntity
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The scene object of a generated base.
+/// </summary>
+public class World : MonoBehaviour
+{
+}
