@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Passes the Android back button to the newest registered handler that takes it; when none does,
-/// the application quits.
+/// Passes the Android back button to the newest registered handler that takes it, skipping
+/// components that are not active; when none does, the application quits.
 /// </summary>
 public class AndroidBackButtonManager : MonoBehaviour
 {
@@ -27,6 +27,11 @@ public class AndroidBackButtonManager : MonoBehaviour
         }
         for (int i = handlers.Count - 1; i >= 0; i--)
         {
+            Behaviour behaviour = handlers[i] as Behaviour;
+            if (behaviour != null && !behaviour.isActiveAndEnabled)
+            {
+                continue;
+            }
             if (handlers[i].OnBackButton())
             {
                 return;

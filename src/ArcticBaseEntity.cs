@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UniLinq;
 using UnityEngine;
-using UnityRandom = UnityEngine.Random;
 
 public class ArcticBaseEntity : DungeonArchitect.IDungeonModel, IUpdatable
 {

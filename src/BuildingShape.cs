@@ -14,9 +14,16 @@ public class BuildingShape
     public List<RoomShape> rooms = new List<RoomShape>();
     public List<DoorShape> roomConections = new List<DoorShape>();
     public List<WindowShape> windows = new List<WindowShape>();
+    /// <summary>
+    /// The ring of street around the building, the shape of its street room.
+    /// </summary>
+    public RoomShape street;
     public BuildingTag tag;
     public Texture2D texture;
     public ZoneShape zone;
+
+    [NonSerialized]
+    public BuildingEntity entity;
 
     [NonSerialized]
     public GameObject walls;
@@ -42,6 +49,10 @@ public class BuildingShape
         foreach (var room in this.rooms)
         {
             room.ApplyOffset(offset);
+        }
+        if (this.street != null)
+        {
+            this.street.ApplyOffset(offset);
         }
         foreach (var door in this.roomConections)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Balance;
 
 public class CharacterMoveController : SceneObj<CharacterMoveController>
 {

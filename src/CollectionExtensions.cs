@@ -124,6 +124,14 @@ public static class CollectionExtensions
         return dictionary.TryGetValue(key, out value) ? value : defaultValue;
     }
 
+    /// <summary>
+    /// True when source holds every element of items.
+    /// </summary>
+    public static bool ContainsRange<T>(this IEnumerable<T> source, IEnumerable<T> items)
+    {
+        return !items.Except(source).Any();
+    }
+
     public static bool IsIntersect<T>(this IEnumerable<T> first, IEnumerable<T> second)
     {
         return first.Intersect(second).Any();

@@ -4,11 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Base of modal windows. Open modals are stacked: the newest is CurrentModalControl, its canvas
-/// is sorted above the ones before it, and it takes the back button. Close and the back button go
-/// through DoClose, which subclasses may change; the base DoClose destroys the window. A subclass
-/// that gives BackgroundDarkParent gets a dark background there that closes the window when
-/// clicked.
+/// Base of modal windows. Shown (enabled) modals are stacked: the latest shown is
+/// CurrentModalControl and its canvas is sorted above the ones before it; modals take the back
+/// button while shown. Close and the back button go through DoClose, which subclasses may change;
+/// the base DoClose destroys the window. A subclass that gives BackgroundDarkParent gets a dark
+/// background there, shown with the window, that runs OnBackButton(parent) when clicked.
 /// </summary>
 public class ControlModal : MonoBehaviour, IBackButtonHandler
 {
@@ -43,8 +43,6 @@ public class ControlModal : MonoBehaviour, IBackButtonHandler
 
     protected virtual void Awake()
     {
-        openModals.Add(this);
-        SetCurrentUISortingLayer(GetComponent<Canvas>(), this);
         AndroidBackButtonManager.AddHandler(this);
         Transform backParent = BackgroundDarkParent;
         if (backParent != null)
@@ -53,9 +51,27 @@ public class ControlModal : MonoBehaviour, IBackButtonHandler
         }
     }
 
-    protected virtual void OnDestroy()
+    protected virtual void OnEnable()
+    {
+        openModals.Add(this);
+        SetCurrentUISortingLayer(GetComponent<Canvas>(), this);
+        if (this.darkBack != null)
+        {
+            this.darkBack.SetActive(true);
+        }
+    }
+
+    protected virtual void OnDisable()
     {
         openModals.Remove(this);
+        if (this.darkBack != null)
+        {
+            this.darkBack.SetActive(false);
+        }
+    }
+
+    protected virtual void OnDestroy()
+    {
         AndroidBackButtonManager.RemoveHandler(this);
         if (this.darkBack != null)
         {

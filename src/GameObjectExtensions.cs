@@ -60,6 +60,15 @@ public static class GameObjectExtensions
         }
     }
 
+    /// <summary>
+    /// Fades every UI graphic and renderer of the object and its children to alpha over duration
+    /// seconds (see GameObjectFader).
+    /// </summary>
+    public static void DOFade(this GameObject gameObject, float alpha, float duration)
+    {
+        GameObjectFader.Fade(gameObject, alpha, duration);
+    }
+
     public static bool Is<T>(this Component component)
     {
         return component is T;

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
-using UnityRandom = UnityEngine.Random;
 using UniLinq;
 using DG.Tweening;
 using Balance;

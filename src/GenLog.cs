@@ -5,10 +5,23 @@
 public static class GenLog
 {
     static bool failed;
+    static bool done;
 
     public static void Init()
     {
         failed = false;
+        done = false;
+    }
+
+    public static void Done()
+    {
+        done = true;
+        Event("Generation finished");
+    }
+
+    public static bool IsDone()
+    {
+        return done;
     }
 
     public static void Event(string message, params object[] args)

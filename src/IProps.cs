@@ -2,6 +2,7 @@ using FullInspector;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Balance;
 
 /// <summary>
 /// Base for interactive props: bounds, interaction points, task locator and named visual states.

@@ -12,7 +12,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UE = UnityEngine;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Logger = LogModule<LogModuleConfigs.Global>;
 
 public class PhotonConnection : PunBehaviour
 {

@@ -26,13 +26,13 @@ public static class PhotonUtils
         });
     }
 
-    public static T GetProperty<T> (this Room room, string name)
+    public static T GetProperty<T> (this Room room, string name, T defaultValue = default (T))
     {
         ExitGames.Client.Photon.Hashtable properties = room.CustomProperties;
 
-        // Same rule as for players: a missing key gives default(T).
+        // A missing key gives defaultValue, default(T) when none is given.
         if (!properties.ContainsKey (name))
-            return default (T);
+            return defaultValue;
 
         return (T)properties [name];
     }

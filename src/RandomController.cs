@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Random draws of the world by purpose (RandomTag): each tag has its own stream from the world
@@ -36,6 +37,24 @@ public class RandomController
         return success;
     }
 
+    /// <summary>
+    /// One of the variants, drawn by their Probability weights.
+    /// </summary>
+    public T GetRandomCoin<T>(RandomTag tag, T[] variants) where T : IProbability
+    {
+        var total = variants.Sum(v => v.Probability);
+        var roll = this.Stream(tag).NextDouble() * total;
+        foreach (var variant in variants)
+        {
+            roll -= variant.Probability;
+            if (roll < 0)
+            {
+                return variant;
+            }
+        }
+        return variants[variants.Length - 1];
+    }
+
     Random Stream(RandomTag tag)
     {
         Random stream;
@@ -47,7 +66,7 @@ public class RandomController
             {
                 hash = unchecked(hash * 31 + c);
             }
-            stream = new Random(unchecked(this.seed ^ hash));
+            stream = new StateRandom(unchecked(this.seed ^ hash), "RandomController." + tag.name);
             this.streams[tag.name] = stream;
         }
         return stream;

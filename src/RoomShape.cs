@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Random = System.Random;
 
 /// <summary>
 /// One room of a building on the grid: its border and tag, and the scene parents its floor, roof
@@ -16,6 +17,8 @@ public class RoomShape
     public int lightLayer;
 
     [NonSerialized]
+    public RoomEntity entity;
+    [NonSerialized]
     public GameObject floor;
     [NonSerialized]
     public GameObject roof;
@@ -31,6 +34,15 @@ public class RoomShape
     {
         this.border = border;
         this.tag = tag;
+    }
+
+    /// <summary>
+    /// A random world point in the room, at least margin world units from its walls.
+    /// </summary>
+    public Vector3 GetRandomPointIn(Random rand, float margin)
+    {
+        var offset = Vector2.one * (margin / B.ABC.GridCellSize);
+        return B.ABC.ToWorld(this.border.GetRandomPointIn(rand, offset));
     }
 
     public void ApplyOffset(Vector2Int offset)

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using Balance;
+using DungeonArchitect;
 using System.Linq;
 using UnityEngine;
 using Random = System.Random;
@@ -15,6 +18,91 @@ public class ShapeGenerator
     static readonly string[] RoomLayers = { "Room1", "Room2", "Room3", "Room4" };
     const string OutsideLayer = "Default";
     const int PlaceAttempts = 500;
+
+    readonly ArcticBaseEntity world;
+    readonly ArcticBaseConfig config;
+
+    public GameplayGenerator gameplayGenerator;
+
+    public ShapeGenerator(ArcticBaseEntity world, ArcticBaseConfig config)
+    {
+        this.world = world;
+        this.config = config;
+    }
+
+    /// <summary>
+    /// Lays out one zone per config of the list, in order, then builds the entities on the shapes
+    /// and hands each zone to the gameplay generator. A zone that can't hold its buildings fails
+    /// the generation through GenLog and ends it.
+    /// </summary>
+    public IEnumerator Generate(ZoneList zoneList, Random rand, PMRandom als)
+    {
+        this.world.ResetModel();
+        var layouts = zoneList.Zones.Select(LayoutOf).ToList();
+        if (!LayoutBase(this.world.shape, layouts, rand))
+        {
+            yield break;
+        }
+
+        for (int i = 0; i < zoneList.Zones.Count; i++)
+        {
+            var zoneConfig = zoneList.Zones[i];
+            var zoneShape = this.world.shape.zones[i];
+            zoneShape.config = zoneConfig;
+            zoneShape.Inspection = new GameObject("Zone " + zoneConfig.name);
+            zoneShape.Inspection.transform.SetParent(R.game.Dungeon.transform, false);
+            zoneShape.hiddenZoneInspection = new GameObject("Hidden zone " + zoneConfig.name);
+            zoneShape.hiddenZoneInspection.transform.SetParent(R.game.Dungeon.transform, false);
+
+            var zone = new ZoneEntity(zoneShape, new AnomalyScale(zoneConfig.AnomalyScale));
+            this.world.ZoneEntities.Add(zone);
+            for (int b = 0; b < zoneShape.buildings.Count; b++)
+            {
+                var buildingShape = zoneShape.buildings[b];
+                var building = new BuildingEntity { Name = string.Format("{0} {1}", zoneConfig.name, b), Shape = buildingShape };
+                buildingShape.entity = building;
+                foreach (var roomShape in buildingShape.rooms)
+                {
+                    roomShape.tag = zoneConfig.RoomTags.Length > 0 ? zoneConfig.RoomTags[rand.Next(zoneConfig.RoomTags.Length)] : null;
+                    building.Rooms.Add(new RoomEntity(roomShape));
+                }
+                var street = new GridShape(buildingShape.border);
+                street.Extrude(-1);
+                buildingShape.street = new RoomShape(street, null);
+                building.StreetRoom = new RoomEntity(buildingShape.street);
+                this.world.AddBuilding(building, zone);
+                building.StreetRoom.Building = building;
+            }
+
+            this.gameplayGenerator.Generate(zone, rand);
+            GenLog.Event("Zone {0} ({1}): {2} buildings, {3} rooms", i, zoneConfig.name, zone.Buildings.Count, zone.Rooms.Count);
+            LoadingScreen.UpdateProgress((i + 1f) / zoneList.Zones.Count);
+            yield return null;
+        }
+
+        this.gameplayGenerator.PlaceSquad(this.world.ZoneEntities[0]);
+        GenLog.Done();
+    }
+
+    static ZoneLayout LayoutOf(ArcticZoneConfig config)
+    {
+        return new ZoneLayout
+        {
+            width = config.Width,
+            height = config.Height,
+            buildingCount = config.BuildingCount,
+            minBuildingSide = config.MinBuildingSide,
+            maxBuildingSide = config.MaxBuildingSide,
+            buildingGap = config.BuildingGap,
+            minRoomSide = config.MinRoomSide,
+            maxRoomSide = config.MaxRoomSide,
+            extraDoorChance = config.ExtraDoorChance,
+            outsideDoorCount = config.OutsideDoorCount,
+            windowChance = config.WindowChance,
+            blockerWidth = config.BlockerWidth,
+            blockerHeight = config.BlockerHeight
+        };
+    }
 
     /// <summary>
     /// Lights in a room light its own room layer and everything that is in no room; lights outside

@@ -24,7 +24,7 @@ public abstract class SingletonComponent<T> : MonoBehaviour where T : SingletonC
     {
         if (Instance != this)
         {
-            Debug.LogWarningFormat("Second {0} on {1} destroyed", typeof(T).Name, gameObject.name);
+            LogModule<LogModuleConfigs.Global>.w("Second {0} on {1} destroyed", typeof(T).Name, gameObject.name);
             Destroy(this);
             return;
         }

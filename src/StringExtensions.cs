@@ -50,6 +50,11 @@ public static class StringExtensions
         return false;
     }
 
+    public static bool IsEmpty(this string text)
+    {
+        return string.IsNullOrEmpty(text);
+    }
+
     public static string ToBase64String(this byte[] bytes)
     {
         return Convert.ToBase64String(bytes);

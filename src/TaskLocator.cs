@@ -8,7 +8,6 @@ using Balance;
 using UnityEngine.UI;
 using Rand = UnityEngine.Random;
 using UniLinq;
-using Logger = LogModule<LogModuleConfigs.Global>;
 
 
 public class TaskLocator : MonoBehaviour 

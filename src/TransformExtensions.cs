@@ -90,4 +90,21 @@ public static class TransformExtensions
     {
         transform.localRotation = Quaternion.identity;
     }
+
+    /// <summary>
+    /// Isometric world coordinates (x and y on the ground, z the height) of the object. The engine
+    /// position is x = iso.x - iso.y, y = (iso.x + iso.y) / 2 + iso.z, z = iso.x + iso.y, so
+    /// screen depth follows the distance into the ground.
+    /// </summary>
+    public static Vector3 GetIsometricPosition(this Transform transform)
+    {
+        Vector3 position = transform.position;
+        return new Vector3((position.z + position.x) / 2f, (position.z - position.x) / 2f, position.y - position.z / 2f);
+    }
+
+    public static void SetIsometricPosition(this Transform transform, Vector3 isometric)
+    {
+        float depth = isometric.x + isometric.y;
+        transform.position = new Vector3(isometric.x - isometric.y, depth / 2f + isometric.z, depth);
+    }
 }

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public static class VectorExtensions
 {
+    public static Vector2 ToVector2(this Vector2Int v)
+    {
+        return new Vector2(v.x, v.y);
+    }
+
     /// <summary>
     /// Point of the ellipse around center with the given radii, at angle degrees from the x axis.
     /// </summary>

@@ -17,6 +17,9 @@ public class ZoneShape
     public Balance.ArcticZoneConfig config;
 
     [NonSerialized]
+    public ZoneEntity entity;
+
+    [NonSerialized]
     public GameObject Inspection;
     [NonSerialized]
     public GameObject hiddenZoneInspection;

@@ -28,6 +28,8 @@ namespace Balance
         [SerializeField]
         private List<ZoneList> finalZones = new List<ZoneList>();
 
+        public CharactersPreset characters;
+
         public TutorialConfig Tutorial;
 
         public TemperatureConfig Temperature;
@@ -110,6 +112,11 @@ namespace Balance
         public class TutorialConfig
         {
             public ZoneList Zones;
+
+            /// <summary>
+            /// The squad of the tutorial.
+            /// </summary>
+            public List<CharacterDescription> Heroes = new List<CharacterDescription>();
         }
 
         [Serializable]

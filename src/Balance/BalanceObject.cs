@@ -1,13 +1,14 @@
 using System;
-using UnityEngine;
+using FullInspector;
 
 namespace Balance
 {
     /// <summary>
-    /// Base of every balance asset. Saves and data files name an asset by AccessName and AccessType
-    /// and find it again through BalanceObjectsRuntimeCache.
+    /// Base of every balance asset, kept through FullInspector (so interface-typed and auto-property
+    /// members are data too). Saves and data files name an asset by AccessName and AccessType and find
+    /// it again through BalanceObjectsRuntimeCache.
     /// </summary>
-    public abstract class BalanceObject : ScriptableObject
+    public abstract class BalanceObject : BaseScriptableObject
     {
         public string AccessName
         {

@@ -5,8 +5,8 @@ using System.Linq;
 namespace Balance
 {
     /// <summary>
-    /// Draws objects from weighted entries, with repeats, until count amounts are taken. With
-    /// randomCount the total is itself random, from 1 to count.
+    /// Draws objects from weighted entries, each entry at most once, until count amounts are taken
+    /// or the entries run out. With randomCount the total is itself random, from 1 to count.
     /// </summary>
     public class ObjectGenerator<T>
     {
@@ -31,14 +31,16 @@ namespace Balance
         public List<T> GenerateItems()
         {
             var result = new List<T>();
-            if (this.probabilities.Count == 0 || this.count <= 0)
+            if (this.count <= 0)
             {
                 return result;
             }
+            var candidates = new List<ObjectProbability<T>>(this.probabilities);
             var remain = this.randomCount ? this.rand.Next(1, this.count + 1) : this.count;
-            while (remain > 0)
+            while (remain > 0 && candidates.Count > 0)
             {
-                var probability = Choose(this.probabilities, this.rand);
+                var probability = Choose(candidates, this.rand);
+                candidates.Remove(probability);
                 var amount = probability.Randomize(this.rand, remain);
                 if (amount <= 0)
                 {
@@ -53,7 +55,7 @@ namespace Balance
         /// <summary>
         /// One entry, drawn by weight; entries must have positive weights.
         /// </summary>
-        public static ObjectProbability<T> Choose(IList<ObjectProbability<T>> probabilities, Random rand)
+        internal static ObjectProbability<T> Choose(IList<ObjectProbability<T>> probabilities, Random rand)
         {
             var total = probabilities.Sum(p => p.GetProbability());
             var roll = rand.NextDouble() * total;

@@ -17,5 +17,10 @@ namespace Balance
         /// Health lost per second while a hero is at critical health.
         /// </summary>
         public float CriticalHealthConsumption;
+
+        /// <summary>
+        /// The madnesses heroes may fall into.
+        /// </summary>
+        public MadnessManagerConfig Madnesses;
     }
 }

@@ -102,6 +102,26 @@ namespace Balance
 
             public AssetRef<Button> HeroButton;
 
+            public AssetRef<DialogTooltip> DialogTooltip;
+
+            public AssetRef<DialogTooltip> DialogTooltipInterface;
+
+            public AssetRef<GlobalTextTooltip> GlobalTooltip;
+
+            public AssetRef<PropsLabel> PropsLabelPrefab;
+
+            public AssetRef<QTECoinWindow> QTECoinWindow;
+
+            public AssetRef<QTEDialogWindow> QTEDialogWindow;
+
+            public AssetRef<TutorialTooltip> TutorialTooltip;
+
+            public AssetRef<TaskLocator> taskLocator;
+
+            public AssetRef<TaskLocatorButton> taskLocatorButton;
+
+            public AssetRef<TaskLocatorButton> taskLocatorButtonAnimated;
+
             public AssetRef<GameObject> ZoneTransitionBlizzard;
         }
 
@@ -111,6 +131,20 @@ namespace Balance
             public AssetRef<GridLayoutGroup> IntercomButtons;
 
             public AssetRef<GameObject> RecipePrefab;
+
+            public AssetRef<ControlModal> InGameMenu;
+
+            public AssetRef<ControlModal> InventoryPrefab;
+
+            public AssetRef<ControlModal> ToolsWindowPrefab;
+
+            public AssetRef<ControlModal> ExchangePrefab;
+
+            public AssetRef<ControlModal> MapPrefab;
+
+            public AssetRef<ControlModal> BioWindowPrefab;
+
+            public AssetRef<QuestChoiseWindow> questChoiseWindow;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace Balance
 {
@@ -21,6 +20,18 @@ namespace Balance
         public RegimeConfig SinglePlayer;
 
         public RegimeConfig MultiPlayer;
+
+        /// <summary>
+        /// What a hero wears when no outerwear is put on.
+        /// </summary>
+        public Outerwear DefaultOuterwear;
+
+        public AssetRef<AnomalyLights> AnomalyLightsPrefab;
+
+        /// <summary>
+        /// Marker shown where a hero is sent.
+        /// </summary>
+        public AssetRef<HeroDestinationMarker> CharacterTarget;
 
         /// <summary>
         /// How far around a hero tasks are lit, in world units.

@@ -1,0 +1,5 @@
+using Balance;
+
+public class Accessory : EquipmentTool
+{
+}

@@ -1,0 +1,67 @@
+using System.Collections;
+using System.Linq;
+using Balance;
+using DungeonArchitect;
+using UnityEngine;
+
+/// <summary>
+/// The base's prefab component. BuildOrLoad takes the world from the save or makes a new one and
+/// has the builder on the same object generate it; syncCoroutine ends once the world is built and
+/// its props stand in the scene.
+/// </summary>
+[RequireComponent(typeof(ArcticBaseDungeonBuilder))]
+public class ArcticBaseDungeon : Dungeon
+{
+    /// <summary>
+    /// Set by every BuildOrLoad; the loading screen clears it once the game shows.
+    /// </summary>
+    public bool justStarted;
+    public bool wasLoaded;
+    public Coroutine syncCoroutine;
+
+    public void BuildOrLoad(GameSessionEnvironment gameEnv, GameSessionControllersAggregator.GameSessionSave save, ArcticBaseConfig config, bool isEasyMode)
+    {
+        config.SelectedZone = save.selectedZone;
+        this.wasLoaded = save.world != null;
+        this.justStarted = true;
+
+        var world = save.world ?? new ArcticBaseEntity(config, save.squad) { isEasyMode = isEasyMode };
+        gameEnv.world = world;
+        this.Config = config;
+        this.ActiveModel = world;
+
+        var builder = this.GetComponent<ArcticBaseDungeonBuilder>();
+        if (this.wasLoaded)
+        {
+            builder.SetEntityConfig(config, world);
+        }
+        else
+        {
+            builder.BuildDungeon(config, world);
+        }
+        this.syncCoroutine = this.StartCoroutine(this.Sync(builder, world));
+    }
+
+    /// <summary>
+    /// Waits for a new world to finish generating, then emits the markers and builds the scene
+    /// object of every prop under the dungeon, so they move with it when a zone is centred; then
+    /// syncs the world and starts its current zone, the first one for a new world.
+    /// </summary>
+    IEnumerator Sync(ArcticBaseDungeonBuilder builder, ArcticBaseEntity world)
+    {
+        if (!this.wasLoaded)
+        {
+            yield return new WaitUntil(GenLog.IsDone);
+        }
+
+        builder.EmitMarkers();
+        foreach (var socket in builder.PropSockets.Where(s => s.metadata is PropsEntity))
+        {
+            var go = ((PropsEntity)socket.metadata).CreateInstance();
+            go.transform.SetParent(socket.parent != null ? socket.parent.transform : this.transform, true);
+        }
+
+        world.SyncState();
+        world.SetCurrentZone(world.CurrentZone ?? world.ZoneEntities[0]);
+    }
+}
