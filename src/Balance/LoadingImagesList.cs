@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Balance
@@ -8,6 +7,6 @@ namespace Balance
     /// </summary>
     public class LoadingImagesList : BalanceObject<LoadingImagesList>
     {
-        public List<Sprite> images = new List<Sprite>();
+        public Sprite[] images = new Sprite[0];
     }
 }
