@@ -124,7 +124,7 @@ public class AnomalyEffectApplier : MonoBehaviour
 		if (R.game.IsMultiPlayer)
 		{
 			// remove all effect from hero when disconnect
-			List<CharacterEntity> disconectedHeroes = R.game.world.squad.FindCharacters(c => c.entityIsDisconected && heroesUnderAttackEffects.ContainsKey(c));
+			List<CharacterEntity> disconectedHeroes = R.game.world.squad.FindCharacters(c => c.entityIsDisconected && heroesUnderAttackEffects.ContainsKey(c)).ToList();
 			foreach (CharacterEntity heroEntity in disconectedHeroes)
 			{
 				RemoveAttackEffects(heroEntity);
@@ -132,7 +132,7 @@ public class AnomalyEffectApplier : MonoBehaviour
 			}
 
 
-			List<CharacterEntity> disconectedHeroesSlow = R.game.world.squad.FindCharacters(c => c.entityIsDisconected && heroesUnderEffects.Contains(c));
+			List<CharacterEntity> disconectedHeroesSlow = R.game.world.squad.FindCharacters(c => c.entityIsDisconected && heroesUnderEffects.Contains(c)).ToList();
 			foreach (CharacterEntity heroEntity in disconectedHeroesSlow)
 			{
 				OnHeroFar(heroEntity);

@@ -35,7 +35,7 @@ public class AnomalyLights : MonoBehaviour
 		emissionRate = mainParticles.emissionRate;
 		mainParticles.emissionRate = 0f;
 		changeValueRage = -1;
-		random = new StateRandom(R.Seed, "AnomalyLights");
+		random = new StateRandom((int)R.Seed, "AnomalyLights");
 	}
 
 

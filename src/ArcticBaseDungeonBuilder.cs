@@ -9,6 +9,7 @@ using Random = System.Random;
 using Range = UnityEngine.Random;
 using Randomm = System.Random;
 using Graph = System.Collections.Generic.Dictionary<DungeonArchitect.GridPos, System.Collections.Generic.List<DungeonArchitect.GridPos>>;
+using Balance;
 
 /// <summary>
 /// Emits Dungeon Architect markers for one outpost level: walls, doors, windows, floors, roofs,

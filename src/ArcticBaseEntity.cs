@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UniLinq;
 using UnityEngine;
+using Balance;
 
 public class ArcticBaseEntity : DungeonArchitect.IDungeonModel, IUpdatable
 {
@@ -73,7 +74,7 @@ public class ArcticBaseEntity : DungeonArchitect.IDungeonModel, IUpdatable
 
     void IUpdatable.UpdateTime(double time)
     {
-        CurrentZone.Anomaly.UpdateTime(time);
+        ((IUpdatable)CurrentZone.Anomaly).UpdateTime(time);
         var characters = new List<CharacterEntity>(squad.Characters);
         var Delete = new List<CharacterEntity>();
         foreach (var b in buildings)

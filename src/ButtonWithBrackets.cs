@@ -90,7 +90,7 @@ public class ButtonWithBrackets : MainMenuButton, IPointerExitHandler
 		rightBracket.SetActive(state);
 	}
 	
-	public override void Select(bool select)
+	public override void Select(bool select = true)
 	{
 		if (select)
 		{

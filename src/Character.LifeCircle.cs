@@ -41,7 +41,7 @@ public abstract partial class Character : MonoBehaviour, ITaskLocatorHolder
             Disappear(destroy);
     }
 
-    public void SetVisibleByFade(bool show, float time)
+    public void SetVisibleByFade(bool show, float time = 0)
     {
         if (gameObject.activeInHierarchy)
         {
@@ -260,7 +260,7 @@ public abstract partial class Character : MonoBehaviour, ITaskLocatorHolder
     /// <summary>
     /// Dead and disappearing characters are never moved.
     /// </summary>
-    public void TeleportTo(Vector3 pos, bool stop = true)
+    public void TeleportTo(Vector3 pos, bool stop = true, bool forceGround = false)
     {
         if (CurrentState == CharacterState.StateType.Dead ||
             CurrentState == CharacterState.StateType.Disappear)
@@ -273,12 +273,13 @@ public abstract partial class Character : MonoBehaviour, ITaskLocatorHolder
         }
 
         // The agent is disabled while the transform moves, so it doesn't snap back to its old
-        // navmesh position. Height is kept, and a carried character stays on its carrier.
+        // navmesh position. Height is kept unless forceGround, and a carried character stays on its carrier.
         var buffEnable = Agent.enabled;
         Agent.enabled = false;
         if (Carrier == null)
         {
-            pos.y = transform.position.y;
+            if (!forceGround)
+                pos.y = transform.position.y;
             transform.position = pos;
         }
         Agent.enabled = buffEnable;

@@ -183,6 +183,7 @@ public abstract partial class Character : MonoBehaviour, ITaskLocatorHolder
     public bool CanMove { get { return currentState != null && currentState.CanMove; } }
     public bool IsFallen { get { return currentState is CharacterDeadState || currentState is CharacterAnabiosisState || CurrentState == CharacterState.StateType.Carried || CurrentState == CharacterState.StateType.Disappear; } }
     public bool IsDead { get { return currentState is CharacterDeadState; } }
+    public bool IsHero { get { return this is Hero; } }
     public bool IsInAnabiosis { get { return CurrentState == CharacterState.StateType.Anabiosis || CurrentState == CharacterState.StateType.Carried; } }
     public bool ShouldTakeFlashlight
     {

@@ -192,7 +192,7 @@ public class CharacterIconInventory : MonoBehaviour, IDropHandler
             {
                 for (int i = 0; i < processes.Count(); i++)
                 {
-                    processes.RemoveAt(i);
+                    processes[i] = null;
                 }
             }
             

@@ -27,6 +27,11 @@ public static class CollectionExtensions
         return default(T);
     }
 
+    public static T[] FindAll<T>(this T[] array, Predicate<T> match)
+    {
+        return Array.FindAll(array, match);
+    }
+
     public static List<T> FindAll<T>(this IEnumerable<T> source, Predicate<T> match)
     {
         List<T> result = new List<T>();
@@ -102,7 +107,7 @@ public static class CollectionExtensions
         {
             return default(T);
         }
-        float roll = (float)random.NextDouble() * total;
+        float roll = (random != null ? (float)random.NextDouble() : UnityRandom.value) * total;
         foreach (KeyValuePair<T, float> pair in weighted)
         {
             if (pair.Value <= 0f)

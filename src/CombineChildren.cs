@@ -67,7 +67,7 @@ public class CombineChildren : MonoBehaviour
 	/// <param name="cast"></param>
 	/// <param name="receive"></param>
 	public static void Apply(CombineResult result, GameObject go, bool destroy, 
-		ShadowCastingMode cast, bool receive)
+		ShadowCastingMode cast, bool receive = true)
 	{
 		// Uses the same filter as Combine(go): active in hierarchy with an enabled renderer. Only
 		// meshes that went into the result are hidden or destroyed. The list includes go itself.

@@ -132,7 +132,7 @@ public class EndGameLogo : BaseBehavior
 		}
 		AwakeLogo = false;
 		Invoke("HideUiInterface", Splashes[0].FadeInTime);
-		SceneObj<GamePanel>.SceneInstance.MuteGameSounds(mute: true, 0f);
+		SceneObj<GamePanel>.SceneInstance.MuteGameSounds(isMute: true, 0f);
 		SingletonComponent<MusicManager>.Instance.Mute = true;
 		InputController inputController = UnityEngine.Object.FindObjectOfType<InputController>();
 		if ((bool)inputController)
@@ -221,7 +221,7 @@ public class EndGameLogo : BaseBehavior
 	private void Close()
 	{
 		B.gameSettings.cheats.softGodMode = false;
-		SceneObj<GamePanel>.SceneInstance.MuteGameSounds(mute: false, 1f);
+		SceneObj<GamePanel>.SceneInstance.MuteGameSounds(isMute: false, 1f);
 		UnityEngine.Object.Destroy(base.gameObject, 2f);
 		SceneManager.LoadScene("MainMenuScene");
 	}

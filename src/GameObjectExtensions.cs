@@ -2,9 +2,9 @@ using UnityEngine;
 
 public static class GameObjectExtensions
 {
-    public static void SetActive(this Component component, bool active)
+    public static void SetActive(this Component component, bool value)
     {
-        component.gameObject.SetActive(active);
+        component.gameObject.SetActive(value);
     }
 
     /// <summary>

@@ -702,7 +702,7 @@ public class GamePanel : SceneObj<GamePanel>
         ShowToolsWindow(!toolsWindow.gameObject.activeSelf, null, InputController.CurrentCharacter.Entity, true, false);
     }
 
-    public void ShowToolsWindow(bool show, ITaskHolder taskHolder, CharacterEntity character, bool withSound = true, bool avoidEvents = false)
+    public void ShowToolsWindow(bool show, ITaskHolder taskHolder = null, CharacterEntity character = null, bool withSound = true, bool avoidEvents = false)
     {
         // Ignores new requests while a toggle is running, and an open request while the tools
         // window is already current.
@@ -1653,9 +1653,9 @@ public class GamePanel : SceneObj<GamePanel>
         public void Destroy()
         {
             if (BlizzardInstance != null)
-                Destroy(BlizzardInstance);
+                UnityEngine.Object.Destroy(BlizzardInstance);
             if (WhtieScreen != null)
-                Destroy(WhtieScreen);
+                UnityEngine.Object.Destroy(WhtieScreen);
         }
     }
 

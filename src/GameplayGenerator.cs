@@ -34,6 +34,7 @@ public class GameplayGenerator
             {
                 var props = door.roomB == null ? zoneConfig.OutsideDoor : zoneConfig.InsideDoor;
                 var entity = new DoorEntity(props, door);
+                entity.Tasks.AddRange(props.tasks.Select(task => new TaskInstance(task, entity)));
                 Place(entity, door.gridPosition, door.anchor);
                 entity.room = door.roomA.entity;
                 entity.room.Props.Add(entity);
@@ -41,7 +42,7 @@ public class GameplayGenerator
 
             foreach (var window in building.Shape.windows)
             {
-                var entity = new PropsEntity(zoneConfig.Window);
+                var entity = CreateEntity(zoneConfig.Window);
                 Place(entity, window.position, window.anchor);
                 var inside = entity.Position - (Vector2)GridShape.GridAnchorToDirection(window.anchor) * 0.5f;
                 entity.room = building.Rooms.First(room => room.Shape.border.ContainsPoint(inside));
@@ -95,19 +96,36 @@ public class GameplayGenerator
     }
 
     /// <summary>
-    /// The entity class a props kind plays as.
+    /// The entity class a props kind plays as. A prop with states has the tasks of its current
+    /// state, any other the tasks of its kind.
     /// </summary>
     public static PropsEntity CreateEntity(CommonProps props)
     {
-        if (props is FuelProps)
-        {
-            return new FuelEntity((FuelProps)props);
-        }
-        if (props.states != null && props.states.Length > 0)
+        var fuel = props as FuelProps;
+        if (fuel == null && props.states != null && props.states.Length > 0)
         {
             return new StatePropEntity(props);
         }
-        return new PropsEntity(props);
+
+        PropsEntity entity;
+        if (fuel == null)
+        {
+            entity = new PropsEntity(props);
+        }
+        else if (fuel.Kind == FuelProps.FuelKind.Generator)
+        {
+            entity = new GeneratorEntity(fuel);
+        }
+        else if (fuel.Kind == FuelProps.FuelKind.Furnace)
+        {
+            entity = new FurnaceEntity(fuel);
+        }
+        else
+        {
+            entity = new FuelEntity(fuel);
+        }
+        entity.Tasks.AddRange(props.tasks.Select(task => new TaskInstance(task, entity)));
+        return entity;
     }
 
     /// <summary>

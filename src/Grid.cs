@@ -7,7 +7,8 @@ public enum GridAnchor
     Right = 1,
     Down = 2,
     Left = 3,
-    Up = 4
+    Up = 4,
+    Center = 5
 }
 
 public struct OutsideWall

@@ -1081,7 +1081,7 @@ public class Hero : Character
 
             holder.Locator.RebuildTasksAnyway(holder.Tasks);
             // sync false replays the click locally without sending it back to the network.
-            holder.Locator.ClickButton(taskInstance, this, sync: false);
+            holder.Locator.ClickButton(taskInstance, this, sendClick: false);
         }
     }
 

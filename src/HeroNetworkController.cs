@@ -1169,7 +1169,7 @@ public class HeroNetworkController : Photon.PunBehaviour, IPunObservable
         ScheduledActions.Add(new ScheduledAction { ActivationTime = invokeTime, Action = action });
     }
 
-    public void PauseAllRPC(bool pause)
+    public void PauseAllRPC(bool pause = true)
     {
         ClearSchedulingActions();
         AllowHandleRPC = !pause;

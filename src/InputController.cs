@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UniLinq;
+using Balance;
 
 public class InputController : SingletonComponent<InputController> {
     public static bool cursorOnGameLog = false, cursorOnGameChat = false;

@@ -50,7 +50,7 @@ public class ItemInstance
 	/// <summary>
 	///     Конструктор.
 	/// </summary>
-	public ItemInstance(Item item, int amount)
+	public ItemInstance(Item item, int amount = 1)
 	{
 		this.item = item;
 		this.amount = amount;

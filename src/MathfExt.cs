@@ -15,6 +15,11 @@ public static class MathfExt
         return value < 0.0 ? 0.0 : value;
     }
 
+    public static int ClampToZero(this int value)
+    {
+        return value < 0 ? 0 : value;
+    }
+
     public static double MoveTowards(double current, double target, double maxDelta)
     {
         if (System.Math.Abs(target - current) <= maxDelta)

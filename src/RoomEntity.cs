@@ -88,7 +88,7 @@ public class RoomEntity
     }
 
     /// <summary>
-    /// A room is lit while any of its fuel props works.
+    /// A room is lit while any of its generators works.
     /// </summary>
     public bool IsLightOn
     {
@@ -136,7 +136,7 @@ public class RoomEntity
             }
         }
 
-        var lightOn = this.Props.OfType<FuelEntity>().Any(fuel => fuel.IsWorking());
+        var lightOn = this.Props.OfType<GeneratorEntity>().Any(generator => generator.IsWorking());
         if (lightOn != this.isLightOn)
         {
             this.isLightOn = lightOn;

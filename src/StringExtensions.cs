@@ -50,6 +50,11 @@ public static class StringExtensions
         return false;
     }
 
+    public static string T(this string key)
+    {
+        return LC.T(key);
+    }
+
     public static bool IsEmpty(this string text)
     {
         return string.IsNullOrEmpty(text);

@@ -347,7 +347,7 @@ public class TaskLocator : MonoBehaviour
 		SetLightContour(lighting);
 	}
 
-	public void Init(ITaskHolder entity, List<TaskInstance> tasks, ObjectHighlight proxy, IProps ip) {
+	public void Init(ITaskHolder entity, List<TaskInstance> tasks, ObjectHighlight proxy, IProps ip = null) {
 		holder = entity;
 		iprops = ip;
 		lighting = new ZeroCounterTrigger(SetLightContour);

@@ -49,7 +49,7 @@ namespace Balance
 
                 if (this.dontShowCharacterTooltip && itemInstance.IsUseable && quickForSlots < 4)
                 {
-                    ItemsPoolComponent.PutInPouch(((Hero)context.Instance).ItemsPool, itemInstance, showCharacterPrompt: false);
+                    ItemsPoolComponent.PutInPouch(((Hero)context.Instance).ItemsPool, itemInstance, needPutInInventory: false);
                 }
                 else
                 {

@@ -659,7 +659,7 @@ namespace Balance
       // tolerance.
       get { return Mathf.Approximately(Instance.CurrentSpeed, Description.RunSpeed); }
     }
-    public void SetEffectsEnabled(bool state, bool shouldProcessAlready) {
+    public void SetEffectsEnabled(bool state, bool shouldProcessAlready = false) {
       audioEffect.Enable = state;
       cameraEffect.Enable = state;
       if (state)

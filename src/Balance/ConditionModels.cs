@@ -344,7 +344,7 @@ namespace Balance
 				if (equipment is ToolWeapon)
 				{
 					return character.Ammo.CurrentToolWeapon == equipment || 
-						   character.Items.HasAvailableItems(equipment, 1, canBeBroken: canBeBroken);
+						   character.Items.HasAvailableItems(equipment, 1, considerBroken: canBeBroken);
 				}
 
 				if (equipment is Accessory)

@@ -56,6 +56,8 @@ namespace Balance
 
         public CheatSettings cheats;
 
+        public CoopSettings Coop = new CoopSettings();
+
         /// <summary>
         /// Shown in the inspector only while DontUnlockByAchievements is true.
         /// </summary>

@@ -104,7 +104,7 @@ namespace Balance
 
             public AssetRef<DialogTooltip> DialogTooltip;
 
-            public AssetRef<DialogTooltip> DialogTooltipInterface;
+            public AssetRef<DialogTooltipIcon> DialogTooltipInterface;
 
             public AssetRef<GlobalTextTooltip> GlobalTooltip;
 

@@ -80,6 +80,25 @@ namespace Balance
 
         public AnimatedTexture EpicIcon { get; set; }
 
+        /// <summary>
+        /// The items the task surely gives when done: the fixed items of the AddSpecificItemsActions
+        /// in its post action, complex actions included. Random drops are drawn only when it is done.
+        /// </summary>
+        public IEnumerable<ItemInstance> Loot
+        {
+            get { return Flatten(task.postAction).OfType<AddSpecificItemsAction>().SelectMany(action => action.GetItems()); }
+        }
+
+        private static IEnumerable<ICharacterModifyAction> Flatten(ICharacterModifyAction action)
+        {
+            var complex = action as ComplexAction;
+            if (complex == null)
+                return action == null ? Enumerable.Empty<ICharacterModifyAction>() : new[] { action };
+            return (complex.Actions ?? Enumerable.Empty<ICharacterModifyAction>())
+                .Concat(complex.CustomActions ?? Enumerable.Empty<ICharacterModifyAction>())
+                .SelectMany(Flatten);
+        }
+
         public bool CanStart(CharacterEntity context)
         {
             return task.CanStart(context, TaskHolder, lifeTime) &&

@@ -69,9 +69,9 @@ namespace UnityEngine
             return owner.GetComponentInChildren<T>(includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type)
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            return owner.GetComponentInChildren(type);
+            return owner.GetComponentInChildren(type, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()

@@ -185,9 +185,9 @@ namespace UnityEngine
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
 
-        public Component GetComponentInChildren(Type type)
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            return GetComponentsInChildren(type, false).FirstOrDefault();
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>()

@@ -58,6 +58,11 @@ namespace UnityEngine
             return pressed.Contains(key);
         }
 
+        public static bool GetKeyDown(string name)
+        {
+            return GetKeyDown((KeyCode)System.Enum.Parse(typeof(KeyCode), name.Replace(" ", ""), true));
+        }
+
         public static bool GetKeyUp(KeyCode key)
         {
             return released.Contains(key);
