@@ -100,7 +100,7 @@ public class CharacterIconBaseUI : MonoBehaviour
 		// while the button is held.
 		if (IsMouseOverHeroButton && IsPointerDownHero && CurrentCharacter == InputController.CurrentCharacter)
 		{
-			InputController.CharacterSelected(CurrentCharacter, focused: true);
+			InputController.CharacterSelected(CurrentCharacter);
 		}
 	}
 
@@ -125,7 +125,7 @@ public class CharacterIconBaseUI : MonoBehaviour
 			// In multiplayer the hero is re-selected even if it is already current.
 			if (InputController.CurrentCharacter != hero || (R.game != null && R.game.IsMultiPlayer))
 			{
-				InputController.CharacterSelected(hero, focused: true);
+				InputController.CharacterSelected(hero);
 			}
 		});
 	}

@@ -972,7 +972,7 @@ public class GamePanel : SceneObj<GamePanel>
         // One frame passes so the altar animation starts before MurderCompleted is polled.
         yield return new WaitUntil(() => altar.MurderCompleted);
 
-        victim.HandleAction(new Balance.DisappearHeroAction(time: 0, needNotify: false, needAnimation: false));
+        victim.HandleAction(new Balance.DisappearHeroAction(disappearanceTime: 0, applyOnHolder: false, destroy: false));
         yield return null;
         blizzard.Destroy();
 

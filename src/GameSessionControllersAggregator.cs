@@ -43,6 +43,7 @@ public class GameSessionControllersAggregator : SingletonComponent<GameSessionCo
     public IStory story { get { return storyController; } }
     public bool IsHost { get { return !MainMenuScene.MultiplayerSelected || PhotonNetwork.isMasterClient; } }
     public bool IsMultiPlayer { get { return MainMenuScene.MultiplayerSelected; } }
+    public MultiPlayer coop { get { return regime as MultiPlayer; } }
     public Random random { get { return env.world.Random; } }
 
     Balance.ArcticBaseConfig.ZoneIndex selectedZone = new Balance.ArcticBaseConfig.ZoneIndex();

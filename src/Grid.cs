@@ -1,5 +1,5 @@
 /// <summary>
-/// None is 0 and the default; the directions then run Right, Down, Left, Up, from 1 to 4.
+/// None is 0 and the default; the directions then run Right, Down, Left, Up, from 1 to 4, and Center is 5.
 /// </summary>
 public enum GridAnchor
 {

@@ -116,6 +116,24 @@ public class ItemInstance
 	}
 
 	/// <summary>
+	///     Items carry no equipment slot of their own, so none is bound to one.
+	/// </summary>
+	public ItemSlot Slot
+	{
+		get { return null; }
+	}
+
+	public bool HasSlot
+	{
+		get { return Slot != null; }
+	}
+
+	public bool IsUseable
+	{
+		get { return item is ConsumableItem; }
+	}
+
+	/// <summary>
 	///     Количество предмета.
 	/// </summary>
 	public int Amount

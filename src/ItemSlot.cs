@@ -1,8 +1,15 @@
 /// <summary>
-/// A hero's equipment slot.
+/// A hero's equipment slot, named as the inventory names it.
 /// </summary>
-public enum ItemSlot
+public class ItemSlot
 {
-    LeftHand,
-    RightHand
+    public static readonly ItemSlot LeftHand = new ItemSlot("LeftHand");
+    public static readonly ItemSlot RightHand = new ItemSlot("RightHand");
+
+    public readonly string slotName;
+
+    private ItemSlot(string slotName)
+    {
+        this.slotName = slotName;
+    }
 }

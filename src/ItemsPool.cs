@@ -31,6 +31,20 @@ public class ItemsPool
         }
     }
 
+    public IEnumerable<ItemInstance> InventoryItems { get { return ReadableItems.Where(i => !i.HasSlot); } }
+
+    public IEnumerable<ItemInstance> EquipItems { get { return ReadableItems.Where(i => i.HasSlot); } }
+
+    public ItemInstance GetItemInSlot(ItemSlot slot)
+    {
+        return ReadableItems.FirstOrDefault(i => i.Slot == slot);
+    }
+
+    public ItemInstance Add(ItemInstance itemInstance)
+    {
+        return AddItems(itemInstance, true);
+    }
+
     public int ItemsCount
     {
         get { return items.Count; }

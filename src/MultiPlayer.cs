@@ -19,6 +19,8 @@ public class MultiPlayer : IGameRegime
 
     public RegimeConfig Config { get { return B.worldGeneration.MultiPlayer; } }
 
+    public bool isServer { get { return PhotonNetwork.isMasterClient; } }
+
     public IEnumerable<CharacterDescription> Characters {
         get
         {

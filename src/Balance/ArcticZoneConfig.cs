@@ -69,7 +69,7 @@ namespace Balance
 
         public CommonProps Entrance;
 
-        public AnomalyScaleSettings AnomalyScale;
+        public AnomalyScaleSettings AnomalyScale = new AnomalyScaleSettings();
 
         /// <summary>
         /// Each room gets one of these tags at random; with none, rooms are untagged.

@@ -57,6 +57,9 @@ namespace UnityEngine
                 return null;
             if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
                 return Activator.CreateInstance(type);
+            // A field named as a prefab stands for an asset, anything else for an object of the scene.
+            if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+                owner = null;
             if (type == typeof(GameObject))
                 return Blank(name, owner);
             if (typeof(Component).IsAssignableFrom(type))
@@ -82,7 +85,7 @@ namespace UnityEngine
         }
 
         /// <summary>A blank object standing for a scene or prefab object: a child of the script's object, or an asset.</summary>
-        static GameObject Blank(string name, Component owner)
+        internal static GameObject Blank(string name, Component owner)
         {
             bool underOwner = owner != null && owner.gameObject != null;
             var go = new GameObject(name, false, underOwner ? owner.gameObject.asset : true) { placeholder = true };

@@ -199,7 +199,10 @@ namespace UnityEngine
             Transform current = this;
             foreach (var part in name.Split('/'))
             {
+                var parent = current;
                 current = current.children.FirstOrDefault(c => c.name == part);
+                if (current == null && parent.gameObject.placeholder)
+                    current = Placeholders.Blank(part, parent).transform;
                 if (current == null)
                     return null;
             }
