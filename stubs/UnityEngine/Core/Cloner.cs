@@ -25,6 +25,8 @@ namespace UnityEngine
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
+            if (sourceObject.placeholder && !sourceObject.asset)
+                Placeholders.MakePrefab(sourceObject);
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var root = CloneHierarchy(sourceObject, map);
             foreach (var pair in map.ToArray())

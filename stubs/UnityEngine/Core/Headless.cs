@@ -153,6 +153,11 @@ namespace UnityEngine
             gameObjects.Add(go);
         }
 
+        internal static void Unregister(GameObject go)
+        {
+            gameObjects.Remove(go);
+        }
+
         internal static void QueueDestroy(Object obj)
         {
             if (!obj.destroyQueued)

@@ -84,6 +84,20 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>A placeholder the code instantiates stands for a prefab: it leaves the scene and becomes an asset.</summary>
+        internal static void MakePrefab(GameObject go)
+        {
+            if (go.activeInHierarchy)
+                Lifecycle.HierarchyActivationChanged(go, false);
+            go.transform.parent?.children.Remove(go.transform);
+            go.transform.ParentTo(null);
+            foreach (var t in go.GetComponentsInChildren<Transform>(true))
+            {
+                t.gameObject.asset = true;
+                Headless.Unregister(t.gameObject);
+            }
+        }
+
         /// <summary>A blank object standing for a scene or prefab object: a child of the script's object, or an asset.</summary>
         internal static GameObject Blank(string name, Component owner)
         {

@@ -13,6 +13,11 @@ namespace UnityEngine
         Quaternion localRot = Quaternion.identity;
         Vector3 localScl = Vector3.one;
 
+        internal void ParentTo(Transform newParent)
+        {
+            parentTransform = newParent;
+        }
+
         internal void CopyFrom(Transform other)
         {
             localPos = other.localPos;
