@@ -11,6 +11,8 @@ using UnityEngine.UI;
 /// </summary>
 public class TimeController : MonoBehaviour, IGameTime, IGameTimeScheduler
 {
+	class Log : LogModule<LogModuleConfigs.Global> { }
+
 	/// <summary>
 	/// Wrap period of the network clock. When a read comes back below the recorded start value,
 	/// this amount is added so elapsed time keeps growing.

@@ -104,7 +104,7 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
     bool flag = false;
     // Recipe looked up with no character description, so it can differ from the one RepairWindow
     // uses.
-    List<ItemInstance> recipes = ((ToolWeapon) this.item.item).GetRepairRecipe((Description) null).ToList<ItemInstance>();
+    List<ItemInstance> recipes = ((ToolWeapon) this.item.item).GetRepairRecipe((Balance.CharacterDescription) null).ToList<ItemInstance>();
     if (recipes.Count == 0)
       flag = true;
     foreach (ItemInstance recipe in recipes)

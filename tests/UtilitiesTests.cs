@@ -33,3 +33,31 @@ public class UtilitiesTests
         Assert.Throws<Exception>(() => StringParsers.Parse<long>("1"));
     }
 }
+
+public class CryptoAndSerializationTests
+{
+    [Fact]
+    public void DsaSignaturesVerifyOnlyForTheSignedData()
+    {
+        using (var dsa = new System.Security.Cryptography.DSACryptoServiceProvider(1024))
+        {
+            var data = System.Text.Encoding.UTF8.GetBytes("save file");
+            var signature = Crypto.GenerateDsaSignature(dsa.ExportCspBlob(true), data);
+            var publicBlob = dsa.ExportCspBlob(false);
+            Assert.True(Crypto.VerifyDsaSignature(publicBlob, data, signature));
+            Assert.False(Crypto.VerifyDsaSignature(publicBlob, System.Text.Encoding.UTF8.GetBytes("save filE"), signature));
+        }
+    }
+
+    [Fact]
+    public void FsJsonSerializerRoundTripsAndRefusesEmptyJson()
+    {
+        var range = new Range<int> { min = 2, max = 7 };
+        string json;
+        Assert.True(FullSerializer.fsJsonSerializer.TrySerialize(range, out json).Succeeded);
+        Range<int> back;
+        Assert.True(FullSerializer.fsJsonSerializer.TryDeserialize(json, out back).Succeeded);
+        Assert.Equal(7, back.max);
+        Assert.True(FullSerializer.fsJsonSerializer.TryDeserialize("", out back).Failed);
+    }
+}
