@@ -38,10 +38,8 @@ public static class PhotonNetwork
 
     static PhotonNetwork()
     {
-        // PUN registers the game's custom types when it starts; the game declares CustomTypes, so it is found by name.
-        var register = typeof(PhotonNetwork).Assembly.GetType("CustomTypes")?.GetMethod("Register", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        if (register != null)
-            register.Invoke(null, null);
+        // PUN registers the game's custom types when it starts.
+        CustomTypes.Register();
         Reset();
     }
 

@@ -22,6 +22,9 @@ namespace UnityEngine
         /// <summary>Loads an asset of a type from a file of data/; set by the start for the game's serialized assets.</summary>
         public static Func<string, Type, Object> AssetLoader;
 
+        /// <summary>Finds the data/ asset of a balance type for a serialized field; set by the start, else a blank instance is made.</summary>
+        public static Func<Type, ScriptableObject> AssetOfType;
+
         public static bool QuitRequested
         {
             get { return quitRequested; }

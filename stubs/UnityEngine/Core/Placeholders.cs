@@ -13,9 +13,6 @@ namespace UnityEngine
         const int MaxDepth = 3;
         [ThreadStatic] static int depth;
 
-        /// <summary>Finds the data/ asset of a balance type; set by the start, else a blank instance is made.</summary>
-        internal static Func<Type, ScriptableObject> AssetOfType;
-
         internal static bool IsSerialized(FieldInfo field)
         {
             if (field.IsStatic || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
@@ -68,7 +65,7 @@ namespace UnityEngine
                 return type == typeof(Transform) ? holder.transform : holder.GetComponent(type);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
-                return AssetOfType?.Invoke(type) ?? ScriptableObject.CreateInstance(type);
+                return Headless.AssetOfType?.Invoke(type) ?? ScriptableObject.CreateInstance(type);
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var asset = (Object)Activator.CreateInstance(type, true);
