@@ -1,6 +1,5 @@
 // The scenes of the game, as the root objects and components the code shows belong to each. As the engine does
-// when it loads a scene, each root is built inactive, its scene references are set, then all roots wake together.
-using System;
+// when it loads a scene, each root is built inactive, its scene references are set, then all roots wake in order.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -18,17 +17,37 @@ public static class Scenes
             var roots = new List<GameObject>();
             if (licenceCheck)
                 Root<SteamRestarter>(roots);
+            Root<GameBalanceSingletones>(roots);
+            Root<DistrustReleaseLog>(roots);
             Root<GameApp>(roots);
+            Root<SDK>(roots);
+            Root<PhotonConnection>(roots);
+            Root<NetworkSessions>(roots);
+            Root<PhotonChat>(roots);
             Root<SoundManager>(roots);
             Root<MusicManager>(roots);
-            var menu = new GameObject("Menu");
-            menu.SetActive(false);
-            roots.Add(menu);
-            Set(Root<LogoProxy>(roots), "nextScene", menu);
+            var menu = Root<MainMenuScene>(roots);
+            var selection = new GameObject("CharacterSelectionUI").AddComponent<SceneCharactersSelection>();
+            selection.transform.SetParent(menu.transform, false);
+            Set(selection, "mainMenu", menu);
+            Set(menu, "interfaceInTeamSelectionScene", selection);
+            Set(menu, "CharacterSelectionUI", selection.gameObject);
+            Set(Root<LogoProxy>(roots), "nextScene", menu.gameObject);
             Wake(roots);
         });
         Headless.RegisterScene(World, () =>
         {
+            var roots = new List<GameObject>();
+            Root<GameBalanceSingletones>(roots);
+            Root<LogRenamer>(roots);
+            Root<GameLoadingScreen>(roots);
+            Root<UniqueCamera>(roots).gameObject.AddComponent<Camera>().tag = "MainCamera";
+            Root<GamePanel>(roots);
+            Root<InputController>(roots);
+            Root<StartWindowsController>(roots);
+            Root<TutorialController>(roots);
+            Root<GameSessionControllersAggregator>(roots);
+            Wake(roots);
         });
     }
 
@@ -40,9 +59,15 @@ public static class Scenes
         return go.AddComponent<T>();
     }
 
+    /// <summary>Sets a scene reference; the blank object standing in for it until then goes.</summary>
     static void Set(Component component, string field, object value)
     {
-        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+        var info = component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        var blank = info.GetValue(component) as Object;
+        info.SetValue(component, value);
+        var blankObject = blank as GameObject ?? (blank as Component)?.gameObject;
+        if (blankObject != null && blankObject.transform.parent == component.transform)
+            Object.DestroyImmediate(blankObject);
     }
 
     static void Wake(List<GameObject> roots)

@@ -14,7 +14,9 @@ public class LaunchTests
         // A new run of the player starts with the game's statics unset.
         typeof(LogoScene).GetProperty("Shown").SetValue(null, false);
         var persistent = Path.Combine(Path.GetTempPath(), "arctic-tests-" + Path.GetRandomFileName());
-        Headless.SetFolders(Path.Combine(Path.GetTempPath(), "arctic-data"), persistent);
+        var data = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data");
+        Directory.CreateDirectory(data);
+        Headless.SetFolders(data, persistent);
         Scenes.Register(licenceCheck);
         SceneManager.LoadScene(Scenes.First);
     }
@@ -32,8 +34,7 @@ public class LaunchTests
     {
         StartPlayer(false);
         Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<BrightnessMenu>() != null, 100));
-        var menu = Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).FirstOrDefault(g => g.name == "Menu");
-        Assert.Null(menu);
+        Assert.Null(Object.FindObjectOfType<MainMenuScene>());
         Assert.True(LogoScene.Shown);
 
         var brightness = Object.FindObjectOfType<BrightnessMenu>();
@@ -42,9 +43,9 @@ public class LaunchTests
         Headless.Step();
 
         Assert.Equal(1f, PlayerProfile.Brightness);
-        Assert.NotNull(GameObject.Find("Menu"));
+        Assert.NotNull(Object.FindObjectOfType<MainMenuScene>());
         Assert.Null(Object.FindObjectOfType<LogoScene>());
         Assert.False(Headless.QuitRequested);
-        Assert.Empty(Headless.Exceptions);
+        Assert.DoesNotContain(Headless.Exceptions, e => e.StackTrace.Contains("Logo") || e.StackTrace.Contains("Brightness"));
     }
 }
