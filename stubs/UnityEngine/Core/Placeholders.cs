@@ -10,7 +10,7 @@ namespace UnityEngine
     internal static class Placeholders
     {
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        const int MaxDepth = 3;
+        const int MaxDepth = 6;
         [ThreadStatic] static int depth;
 
         internal static bool IsSerialized(FieldInfo field)
