@@ -28,6 +28,7 @@ public class GameplayGenerator
     public void Generate(ZoneEntity zone, Random rand)
     {
         var zoneConfig = zone.Shape.config;
+        zone.ChoosenTargetBudget = zoneConfig.TargetBudgets[rand.Next(zoneConfig.TargetBudgets.Count)];
         foreach (var building in zone.Buildings)
         {
             foreach (var door in building.Shape.roomConections)

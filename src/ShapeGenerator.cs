@@ -37,6 +37,9 @@ public class ShapeGenerator
     /// </summary>
     public IEnumerator Generate(ZoneList zoneList, Random rand, PMRandom als)
     {
+        // The builder's stream starts from the configured seed, which is 0 for every game that doesn't force one; the
+        // seed chosen for this game is what makes one base differ from another, and a regenerated one from the failed.
+        rand = new StateRandom(unchecked((int)R.Seed ^ rand.Next()), "ShapeGenerator.Generate");
         this.world.ResetModel();
         var layouts = zoneList.Zones.Select(LayoutOf).ToList();
         if (!LayoutBase(this.world.shape, layouts, rand))

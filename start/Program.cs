@@ -10,6 +10,7 @@ public static class Program
     {
         var persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ArcticBase");
         Headless.SetFolders(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), persistent);
+        DataAssets.Install();
         Scenes.Register(true);
         SceneManager.LoadScene(Scenes.First);
         int frames = Headless.Run();

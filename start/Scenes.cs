@@ -18,9 +18,9 @@ public static class Scenes
             if (licenceCheck)
                 Root<SteamRestarter>(roots);
             Root<GameBalanceSingletones>(roots);
-            Root<DistrustReleaseLog>(roots);
             Root<GameApp>(roots);
-            Root<SDK>(roots);
+            // The release log lives on the SDK's object, which is kept across scene loads, so it covers the game.
+            Root<SDK>(roots).gameObject.AddComponent<DistrustReleaseLog>();
             Root<PhotonConnection>(roots);
             Root<NetworkSessions>(roots);
             Root<PhotonChat>(roots);

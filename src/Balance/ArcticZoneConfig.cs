@@ -81,6 +81,11 @@ namespace Balance
         /// </summary>
         public List<TaskProbabilityTable> TaskTables = new List<TaskProbabilityTable>();
 
+        /// <summary>
+        /// The quests the zone can be played for; generation chooses one for each game.
+        /// </summary>
+        public List<ItemBudgetTable> TargetBudgets = new List<ItemBudgetTable>();
+
         public List<FurnitureItem> Furniture = new List<FurnitureItem>();
 
         public OutdoorSettings OutdoorConfig;

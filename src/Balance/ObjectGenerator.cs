@@ -6,7 +6,8 @@ namespace Balance
 {
     /// <summary>
     /// Draws objects from weighted entries, each entry at most once, until count amounts are taken
-    /// or the entries run out. With randomCount the total is itself random, from 1 to count.
+    /// or the entries run out. With randomCount the total is itself random, from 1 to count. Without rand it draws from
+    /// the game's random, so the same seed gives the same draws.
     /// </summary>
     public class ObjectGenerator<T>
     {
@@ -20,7 +21,7 @@ namespace Balance
             this.probabilities = probabilities.Where(p => p.GetProbability() > 0f).ToList();
             this.count = count;
             this.randomCount = randomCount;
-            this.rand = rand ?? new Random();
+            this.rand = rand ?? R.game.random;
         }
 
         public ObjectGenerator(ProbabilityTable<T> table, int count, bool randomCount = true, Random rand = null)

@@ -61,7 +61,7 @@ namespace ThreadNinja
                         // The worker still runs; the engine asks again next frame.
                         return true;
                     case RunningState.RunningSync:
-                        this.Step();
+                        this.Step(false);
                         break;
                     case RunningState.PendingYield:
                         if (this.pendingCurrent == Ninja.JumpToBackground)
@@ -92,38 +92,38 @@ namespace ThreadNinja
 
         private void RunInBackground(object unused)
         {
-            while (true)
+            while (this.Step(true))
             {
-                this.Step();
-                // Jumps to the background while already there just go on on this thread.
-                if (this.state == RunningState.PendingYield && this.pendingCurrent == Ninja.JumpToBackground)
-                {
-                    this.GotoState(RunningState.RunningAsync);
-                    continue;
-                }
-                break;
             }
         }
 
-        private void Step()
+        /// <summary>
+        /// Moves the routine one yield on. In the background a jump to the background just goes on
+        /// (returns true) and is never published, so the main thread cannot start a second worker.
+        /// </summary>
+        private bool Step(bool inBackground)
         {
             try
             {
-                if (this.innerRoutine.MoveNext())
-                {
-                    this.pendingCurrent = this.innerRoutine.Current;
-                    this.GotoState(RunningState.PendingYield);
-                }
-                else
+                if (!this.innerRoutine.MoveNext())
                 {
                     this.GotoState(RunningState.Done);
+                    return false;
                 }
+                var yielded = this.innerRoutine.Current;
+                if (inBackground && yielded == Ninja.JumpToBackground)
+                {
+                    return true;
+                }
+                this.pendingCurrent = yielded;
+                this.GotoState(RunningState.PendingYield);
             }
             catch (Exception ex)
             {
                 Debug.LogException(ex);
                 this.GotoState(RunningState.Error);
             }
+            return false;
         }
 
         private void GotoState(RunningState next)

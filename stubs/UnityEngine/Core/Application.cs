@@ -84,7 +84,24 @@ namespace UnityEngine
 
         internal static void Report(string condition, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
+            if (logMessageReceived == null)
+                return;
+            foreach (LogCallback callback in logMessageReceived.GetInvocationList())
+            {
+                try
+                {
+                    callback(condition, stackTrace, type);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("Exception in a log callback: " + e.Message);
+                }
+            }
+        }
+
+        internal static void ClearLogCallbacks()
+        {
+            logMessageReceived = null;
         }
     }
 

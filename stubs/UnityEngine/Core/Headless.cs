@@ -25,6 +25,12 @@ namespace UnityEngine
         /// <summary>Finds the data/ asset of a balance type for a serialized field; set by the start, else a blank instance is made.</summary>
         public static Func<Type, ScriptableObject> AssetOfType;
 
+        /// <summary>A new prefab: an asset object outside every scene, for the game to instantiate; the start makes them from data/.</summary>
+        public static GameObject CreatePrefab(string name)
+        {
+            return new GameObject(name, false, true);
+        }
+
         public static bool QuitRequested
         {
             get { return quitRequested; }
@@ -54,9 +60,11 @@ namespace UnityEngine
             coroutines.Clear();
             Exceptions.Clear();
             quitRequested = false;
+            Application.ClearLogCallbacks();
             Time.Reset();
             Input.Reset();
             SceneManagement.SceneManager.Reset();
+            Resources.Reset();
         }
 
         /// <summary>Runs frames until Application.Quit or until maxFrames have run.</summary>
@@ -92,13 +100,13 @@ namespace UnityEngine
             Time.Advance(FrameTime);
             foreach (var b in Behaviours().Where(b => !b.started))
             {
-                if (b.destroyed || !b.isActiveAndEnabled || b.started)
+                if (b.destroyed || b.destroyQueued || b.gameObject.destroyQueued || !b.isActiveAndEnabled || b.started)
                     continue;
                 b.started = true;
                 Lifecycle.Call(b, "Start", null);
             }
             foreach (var b in Behaviours().Where(b => b.started))
-                if (!b.destroyed && b.isActiveAndEnabled)
+                if (!b.destroyed && !b.gameObject.destroyQueued && b.isActiveAndEnabled)
                     Lifecycle.Call(b, "Update", null);
             foreach (var b in EngineBehaviours())
                 if (!b.destroyed && b.isActiveAndEnabled)

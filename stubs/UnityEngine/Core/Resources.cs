@@ -15,6 +15,11 @@ namespace UnityEngine
             get { return Application.dataPath; }
         }
 
+        internal static void Reset()
+        {
+            loaded.Clear();
+        }
+
         public static Object Load(string path)
         {
             return Load(path, typeof(Object));
@@ -76,6 +81,9 @@ namespace UnityEngine
                 asset.name = Path.GetFileNameWithoutExtension(file);
                 loaded[file] = asset;
             }
+            // A prefab loaded as one of its component types answers with that component.
+            if (asset is GameObject prefab && typeof(Component).IsAssignableFrom(type))
+                return prefab.GetComponent(type);
             return type.IsInstanceOfType(asset) ? asset : null;
         }
     }

@@ -1,0 +1,248 @@
+// The start's part of what the engine does at launch (not a stand-in): it loads the game's assets from data/, one
+// FullSerializer JSON file an asset, {"$type": "<full type name>", ...members}, the file name being the asset's name.
+// It creates them all, registers the balance assets in the BalanceObjectsRuntimeCache, then fills each from its file,
+// references to other assets written as saves write them ({"bName", "bType"}) and found through the cache. The engine
+// then gets them for the serialized asset fields of scene objects (Headless.AssetOfType) and for Resources.Load
+// (Headless.AssetLoader). The start and the tests call Install once after Headless.SetFolders.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Balance;
+using FullInspector;
+using FullSerializer;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class DataAssets
+{
+    const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    static readonly MethodInfo deserialize = typeof(fsSerializer).GetMethods().First(m => m.Name == "TryDeserialize" && m.IsGenericMethod);
+
+    public static void Install()
+    {
+        var files = Directory.GetFiles(Application.dataPath, "*.json", SearchOption.AllDirectories).Select(Path.GetFullPath).OrderBy(f => f, StringComparer.Ordinal).ToList();
+        var data = files.ToDictionary(f => f, f => fsJsonParser.Parse(File.ReadAllText(f)));
+
+        // First pass: every asset exists and is known to the cache and the engine before any is filled, so they may name
+        // each other. A prefab is written as {"$type": "UnityEngine.GameObject", "components": [type names], "children": [...]};
+        // other engine assets (an animator controller...) are made blank and filled like balance assets.
+        var assets = new Dictionary<string, Object>();
+        foreach (var file in files)
+        {
+            var typeName = data[file].AsDictionary["$type"].AsString;
+            var type = FindType(typeName);
+            var name = Path.GetFileNameWithoutExtension(file);
+            if (type == typeof(GameObject))
+                assets[file] = Headless.CreatePrefab(name);
+            else if (type != null && typeof(ScriptableObject).IsAssignableFrom(type))
+                assets[file] = ScriptableObject.CreateInstance(type);
+            else if (type != null && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
+                assets[file] = (Object)Activator.CreateInstance(type, true);
+            else
+                throw new InvalidDataException(file + ": " + typeName + " is not an asset type");
+            assets[file].name = name;
+        }
+        var cache = assets.Values.OfType<BalanceObjectsRuntimeCache>().FirstOrDefault();
+        if (cache == null)
+        {
+            cache = ScriptableObject.CreateInstance<BalanceObjectsRuntimeCache>();
+            cache.name = typeof(BalanceObjectsRuntimeCache).Name;
+        }
+        foreach (var balanceObject in assets.Values.OfType<BalanceObject>())
+            cache.Add(balanceObject);
+        SingletonBalanceObject<BalanceObjectsRuntimeCache>.Instance = cache;
+        var all = assets.Values.OfType<ScriptableObject>().Concat(new[] { cache }).Distinct().ToList();
+        Headless.AssetOfType = type => all.FirstOrDefault(a => a.GetType() == type) ?? all.FirstOrDefault(type.IsInstanceOfType);
+        Headless.AssetLoader = (file, type) =>
+        {
+            Object asset;
+            return assets.TryGetValue(Path.GetFullPath(file), out asset) ? asset : null;
+        };
+
+        // Second pass: members, with the game's load settings. The FullInspector state lists stay empty, so an asset's
+        // restore on enable leaves the filled members as they are.
+        var memberSerialization = fsConfig.DefaultMemberSerialization;
+        var ignoreAttributes = fsConfig.IgnoreSerializeAttributes;
+        var errors = new List<string>();
+        try
+        {
+            fsConfig.DefaultMemberSerialization = fsMemberSerialization.Default;
+            fsConfig.IgnoreSerializeAttributes = fsConfig.IgnoreSerializeAttributes.AddElementToTail(typeof(NotSerializedAttribute));
+            var serializer = new fsSerializer();
+            serializer.AddConverter(new AssetReference(cache, all));
+            serializer.AddConverter(new BalanceAssetRefDeserializer());
+            serializer.AddConverter(new Prefab());
+            foreach (var file in files)
+            {
+                if (assets[file] is GameObject)
+                    Read(serializer, typeof(GameObject), data[file], assets[file], errors, Path.GetFileName(file));
+                else
+                    Fill(serializer, assets[file], data[file].AsDictionary, errors, Path.GetFileName(file));
+            }
+        }
+        finally
+        {
+            fsConfig.DefaultMemberSerialization = memberSerialization;
+            fsConfig.IgnoreSerializeAttributes = ignoreAttributes;
+        }
+        if (errors.Count > 0)
+            throw new InvalidDataException(string.Join("\n", errors));
+    }
+
+    /// <summary>Reads data as a value of type, into value where it can; a failure goes to errors under label.</summary>
+    static object Read(fsSerializer serializer, Type type, fsData data, object value, List<string> errors, string label)
+    {
+        var args = new[] { data, value };
+        var result = (fsResult)deserialize.MakeGenericMethod(type).Invoke(serializer, args);
+        if (result.Failed)
+            errors.Add(label + ": " + Messages(result));
+        return args[1];
+    }
+
+    static void Fill(fsSerializer serializer, Object asset, Dictionary<string, fsData> members, List<string> errors, string label)
+    {
+        foreach (var pair in members.Where(p => !p.Key.StartsWith("$")))
+        {
+            FieldInfo field = null;
+            PropertyInfo property = null;
+            for (var t = asset.GetType(); t != null && field == null && property == null; t = t.BaseType)
+            {
+                field = t.GetField(pair.Key, Members | BindingFlags.DeclaredOnly);
+                property = field == null ? t.GetProperty(pair.Key, Members | BindingFlags.DeclaredOnly) : null;
+            }
+            if (field != null)
+                field.SetValue(asset, Read(serializer, field.FieldType, pair.Value, field.GetValue(asset), errors, label + " " + pair.Key));
+            else if (property != null && property.CanWrite)
+                property.SetValue(asset, Read(serializer, property.PropertyType, pair.Value, property.GetValue(asset, null), errors, label + " " + pair.Key), null);
+            else
+                errors.Add(label + ": no member " + pair.Key + " in " + asset.GetType());
+        }
+    }
+
+    static Type FindType(string name)
+    {
+        return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+    }
+
+    static string Messages(fsResult result)
+    {
+        try
+        {
+            result.AssertSuccess();
+            return "";
+        }
+        catch (Exception e)
+        {
+            return e.Message;
+        }
+    }
+
+    /// <summary>
+    /// A prefab reads {"components": [type names], "children": [{"name": ..., "components": ..., "children": ...}]}: the
+    /// components and children are put on the blank prefab of the file, or the one the engine made for the member.
+    /// </summary>
+    sealed class Prefab : fsConverter
+    {
+        public override bool CanProcess(Type type)
+        {
+            return type == typeof(GameObject);
+        }
+
+        public override bool RequestCycleSupport(Type storageType)
+        {
+            return false;
+        }
+
+        public override object CreateInstance(fsData data, Type storageType)
+        {
+            return null;
+        }
+
+        public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
+        {
+            var prefab = instance as GameObject;
+            return prefab != null ? this.Build(prefab, data.AsDictionary) : fsResult.Fail("No blank prefab to fill");
+        }
+
+        fsResult Build(GameObject prefab, Dictionary<string, fsData> data)
+        {
+            List<string> components = null;
+            var result = data.ContainsKey("components") ? DeserializeMember(data, "components", out components) : fsResult.Success;
+            foreach (var name in components ?? new List<string>())
+            {
+                var type = FindType(name);
+                if (type == null || !typeof(Component).IsAssignableFrom(type))
+                    result += fsResult.Fail("No component type " + name);
+                else if (prefab.GetComponent(type) == null)
+                    prefab.AddComponent(type);
+            }
+            fsData children;
+            if (data.TryGetValue("children", out children))
+            {
+                foreach (var child in children.AsList.Select(c => c.AsDictionary))
+                {
+                    var go = Headless.CreatePrefab(child["name"].AsString);
+                    go.transform.SetParent(prefab.transform, false);
+                    result += this.Build(go, child);
+                }
+            }
+            return result;
+        }
+
+        public override fsResult TrySerialize(object instance, out fsData serialized, Type storageType)
+        {
+            serialized = fsData.Null;
+            return fsResult.Fail("Prefabs are only read");
+        }
+    }
+
+    /// <summary>A member holding an asset reads {"bName", "bType"}: a balance asset from the cache, any other by name.</summary>
+    sealed class AssetReference : fsConverter
+    {
+        readonly BalanceObjectsRuntimeCache cache;
+        readonly List<ScriptableObject> assets;
+
+        public AssetReference(BalanceObjectsRuntimeCache cache, IEnumerable<ScriptableObject> assets)
+        {
+            this.cache = cache;
+            this.assets = assets.ToList();
+        }
+
+        public override bool CanProcess(Type type)
+        {
+            return typeof(ScriptableObject).IsAssignableFrom(type);
+        }
+
+        public override bool RequestCycleSupport(Type storageType)
+        {
+            return false;
+        }
+
+        public override object CreateInstance(fsData data, Type storageType)
+        {
+            return null;
+        }
+
+        public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
+        {
+            string name;
+            Type type;
+            var result = DeserializeMember(data.AsDictionary, "bName", out name) + DeserializeMember(data.AsDictionary, "bType", out type);
+            if (result.Failed || type == null)
+                return result + fsResult.Fail("Bad asset reference " + fsJsonPrinter.CompressedJson(data));
+            BalanceObject balanceObject;
+            instance = typeof(BalanceObject).IsAssignableFrom(type)
+                ? (cache.GetBalanceObject(type, name, out balanceObject) ? balanceObject : null)
+                : assets.FirstOrDefault(a => a.name == name && type.IsInstanceOfType(a));
+            return instance != null && storageType.IsInstanceOfType(instance) ? result : result + fsResult.Fail("No asset " + fsJsonPrinter.CompressedJson(data));
+        }
+
+        public override fsResult TrySerialize(object instance, out fsData serialized, Type storageType)
+        {
+            serialized = fsData.Null;
+            return fsResult.Fail("Asset references are only read");
+        }
+    }
+}
