@@ -61,7 +61,22 @@ public class ArcticBaseDungeon : Dungeon
             go.transform.SetParent(socket.parent != null ? socket.parent.transform : this.transform, true);
         }
 
+        if (!this.wasLoaded)
+        {
+            yield return this.StartCoroutine(R.game.regime.CreateCharacters(this.NewSquad(world)));
+        }
+
         world.SyncState();
         world.SetCurrentZone(world.CurrentZone ?? world.ZoneEntities[0]);
+    }
+
+    /// <summary>
+    /// The heroes the regime brings into a new game, side by side in the first room of the first zone.
+    /// </summary>
+    System.Collections.Generic.List<CharacterEntity> NewSquad(ArcticBaseEntity world)
+    {
+        var room = world.ZoneEntities[0].Buildings[0].Rooms[0].Shape.border.GetBounds().center;
+        var start = new Vector3(room.x, 0f, room.y) * B.ABC.GridCellSize;
+        return R.game.regime.Characters.Select((hero, i) => new CharacterEntity(hero, start + Vector3.right * i, Vector3.zero, world)).ToList();
     }
 }

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// Counter that calls its trigger with true when it leaves zero and with false when it comes back
-/// to zero. Reads as true while nonzero.
+/// to zero. Reads as true while nonzero; it never goes below zero.
 /// </summary>
 public class ZeroCounterTrigger
 {
@@ -27,6 +27,11 @@ public class ZeroCounterTrigger
 
     public static ZeroCounterTrigger operator --(ZeroCounterTrigger counter)
     {
+        // At zero there is nothing left to release: the counter never goes below it.
+        if (counter.State == 0)
+        {
+            return counter;
+        }
         counter.State--;
         if (counter.State == 0)
         {

@@ -74,7 +74,8 @@ public static class DataAssets
             serializer.AddConverter(new AssetReference(cache, all));
             serializer.AddConverter(new BalanceAssetRefDeserializer());
             serializer.AddConverter(new Prefab());
-            foreach (var file in files)
+            // Prefabs first, so an asset naming one of their components finds it.
+            foreach (var file in files.OrderBy(f => assets[f] is GameObject ? 0 : 1))
             {
                 if (assets[file] is GameObject)
                     Read(serializer, typeof(GameObject), data[file], assets[file], errors, Path.GetFileName(file));
@@ -140,8 +141,8 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"components": [type names], "children": [{"name": ..., "components": ..., "children": ...}]}: the
-    /// components and children are put on the blank prefab of the file, or the one the engine made for the member.
+    /// A prefab reads {"components": [type names], "empty": [member names], "children": [{"name": ..., "components": ..., ...}]}:
+    /// the components and children are put on the blank prefab of the file, or the one the engine made for the member.
     /// </summary>
     sealed class Prefab : fsConverter
     {
@@ -178,13 +179,35 @@ public static class DataAssets
                 else if (prefab.GetComponent(type) == null)
                     prefab.AddComponent(type);
             }
+            // Members the prefab leaves empty: references to scene objects, which a prefab cannot hold; their blanks go.
+            List<string> empty = null;
+            if (data.ContainsKey("empty"))
+                result += DeserializeMember(data, "empty", out empty);
+            foreach (var name in empty ?? new List<string>())
+            {
+                var member = prefab.GetComponents<Component>().Select(c => new { c, f = c.GetType().GetField(name, Members) }).FirstOrDefault(m => m.f != null);
+                if (member == null)
+                {
+                    result += fsResult.Fail("No member " + name + " on " + prefab.name);
+                    continue;
+                }
+                var blank = member.f.GetValue(member.c) as Component;
+                member.f.SetValue(member.c, null);
+                if (blank != null && blank.transform.parent == prefab.transform)
+                    Object.DestroyImmediate(blank.gameObject);
+            }
             fsData children;
             if (data.TryGetValue("children", out children))
             {
                 foreach (var child in children.AsList.Select(c => c.AsDictionary))
                 {
-                    var go = Headless.CreatePrefab(child["name"].AsString);
-                    go.transform.SetParent(prefab.transform, false);
+                    // A child the engine already made for a member of the prefab is the one described.
+                    var go = prefab.transform.Find(child["name"].AsString)?.gameObject;
+                    if (go == null)
+                    {
+                        go = Headless.CreatePrefab(child["name"].AsString);
+                        go.transform.SetParent(prefab.transform, false);
+                    }
                     result += this.Build(go, child);
                 }
             }

@@ -1,8 +1,12 @@
 // The scenes of the game, as the root objects and components the code shows belong to each. As the engine does
-// when it loads a scene, each root is built inactive, its scene references are set, then all roots wake in order.
+// when it loads a scene, the roots are built asleep (under an inactive holder), their scene references are set, then
+// they wake in order, each as it was saved: a root an earlier one's Awake turned off stays asleep.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using FullInspector;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Scenes
 {
@@ -19,20 +23,46 @@ public static class Scenes
                 Root<SteamRestarter>(roots);
             Root<GameBalanceSingletones>(roots);
             Root<GameApp>(roots);
+            // The SDK chooses Steam and names the game's achievements in its FullInspector state, as the scene saved it.
+            var sdk = Root<SDK>(roots);
+            var achievements = Headless.AssetOfType?.Invoke(typeof(Achievements));
+            ISerializedObject state = sdk;
+            state.SerializedObjectReferences = new List<Object>();
+            state.SerializedStateKeys = new List<string> { "impl" };
+            state.SerializedStateValues = new List<string> { "{\"$type\": \"SDK+SteamSDK\"}" };
+            if (achievements != null)
+            {
+                state.SerializedObjectReferences.Add(achievements);
+                state.SerializedStateKeys.Add("Achievements");
+                state.SerializedStateValues.Add("0");
+            }
             // The release log lives on the SDK's object, which is kept across scene loads, so it covers the game.
-            Root<SDK>(roots).gameObject.AddComponent<DistrustReleaseLog>();
+            sdk.gameObject.AddComponent<DistrustReleaseLog>();
             Root<PhotonConnection>(roots);
             Root<NetworkSessions>(roots);
             Root<PhotonChat>(roots);
             Root<SoundManager>(roots);
             Root<MusicManager>(roots);
-            var menu = Root<MainMenuScene>(roots);
-            var selection = new GameObject("CharacterSelectionUI").AddComponent<SceneCharactersSelection>();
-            selection.transform.SetParent(menu.transform, false);
+            var logo = Root<LogoProxy>(roots);
+            // The menu root holds the main menu and the team selection side by side: the menu shows one or the other.
+            var menuRoot = Root<Transform>(roots, "MainMenu").gameObject;
+            var menu = Child<MainMenuScene>(menuRoot, "MainMenuUI");
+            var selection = Child<SceneCharactersSelection>(menuRoot, "CharacterSelectionUI");
             Set(selection, "mainMenu", menu);
             Set(menu, "interfaceInTeamSelectionScene", selection);
             Set(menu, "CharacterSelectionUI", selection.gameObject);
-            Set(Root<LogoProxy>(roots), "nextScene", menu.gameObject);
+            Set(selection, "IconPlacePrefab", Resources.Load<GameObject>("Menu/IconPlace"));
+            Set(selection, "FullLengthIconPlacePrefab", Resources.Load<GameObject>("Menu/FullLengthIconPlace"));
+            Set(selection, "sceneChat", Child<SceneCharacterChat>(selection.gameObject, "Chat"));
+            // The intro movie plays on a quad of the selection screen.
+            var movie = Child<MeshRenderer>(selection.gameObject, "Movie");
+            movie.gameObject.AddComponent<AudioSource>();
+            movie.material = new Material(Shader.Find("Unlit/Texture")) { mainTexture = new MovieTexture { name = "Intro" } };
+            Set(selection, "Movie", movie);
+            var start = (CustomButton)Get(selection, "startButtonSingle");
+            start.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "StartButton", animationClips = new[] { new AnimationClip { name = "Clicked", length = 0.5f } } };
+            start.onClick.AddListener(selection.StartButtonClick);
+            Set(logo, "nextScene", menuRoot);
             Wake(roots);
         });
         Headless.RegisterScene(World, () =>
@@ -41,8 +71,17 @@ public static class Scenes
             Root<GameBalanceSingletones>(roots);
             Root<LogRenamer>(roots);
             Root<GameLoadingScreen>(roots);
-            Root<UniqueCamera>(roots).gameObject.AddComponent<Camera>().tag = "MainCamera";
-            Root<GamePanel>(roots);
+            var camera = Root<UniqueCamera>(roots).gameObject.AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            Child<AudioListener>(camera.gameObject, "Listener");
+            var panel = Root<GamePanel>(roots);
+            // The HUD canvas, scaled from the reference resolution the interface was drawn for.
+            panel.gameObject.AddComponent<Canvas>();
+            panel.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
+            Set(panel, "gamesOverUI", Resources.Load<GameOverUI>("UI/GameOverUI"));
+            // The panel's windows are made from their prefabs when the game has loaded.
+            foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
+                Set(panel, window, null);
             Root<InputController>(roots);
             Root<StartWindowsController>(roots);
             Root<TutorialController>(roots);
@@ -51,12 +90,30 @@ public static class Scenes
         });
     }
 
-    static T Root<T>(List<GameObject> roots) where T : Component
+    static T Root<T>(List<GameObject> roots, string name = null) where T : Component
     {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
+        if (roots.Count == 0)
+        {
+            var holder = new GameObject("Loading");
+            holder.SetActive(false);
+            roots.Add(holder);
+        }
+        var go = new GameObject(name ?? typeof(T).Name);
+        go.transform.SetParent(roots[0].transform, false);
         roots.Add(go);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
         return go.AddComponent<T>();
+    }
+
+    static object Get(Component component, string field)
+    {
+        return component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
     }
 
     /// <summary>Sets a scene reference; the blank object standing in for it until then goes.</summary>
@@ -72,7 +129,8 @@ public static class Scenes
 
     static void Wake(List<GameObject> roots)
     {
-        foreach (var go in roots)
-            go.SetActive(true);
+        foreach (var go in roots.Skip(1))
+            go.transform.SetParent(null, false);
+        Object.DestroyImmediate(roots[0]);
     }
 }

@@ -28,6 +28,7 @@ public static class PhotonNetwork
     static readonly List<PhotonView> instantiated = new List<PhotonView>();
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
     static readonly Dictionary<int, int> lastViewNumbers = new Dictionary<int, int>();
+    static readonly List<KeyValuePair<Hashtable, Hashtable>> checkedChanges = new List<KeyValuePair<Hashtable, Hashtable>>();
     static State state;
     static bool insideLobby;
     static double nextSerialize;
@@ -272,9 +273,10 @@ public static class PhotonNetwork
         return true;
     }
 
-    // Stand-in addition, not in PUN: a test adds a remote player to the current room, or to the named room (created
-    // when missing, the player its master client). Players of the local player's room get OnPhotonPlayerConnected.
-    public static PhotonPlayer AddRemotePlayer(string nickName, string roomName = null)
+    // Stand-in addition, not in PUN: a test adds a remote player, with the properties it joins with, to the current room,
+    // or to the named room (created when missing, the player its master client). Players of the local player's room get
+    // OnPhotonPlayerConnected.
+    public static PhotonPlayer AddRemotePlayer(string nickName, string roomName = null, Hashtable properties = null)
     {
         var target = roomName == null ? room : FindRoom(roomName);
         if (target == null && roomName == null)
@@ -282,6 +284,7 @@ public static class PhotonNetwork
         if (target == null)
             rooms.Add(target = new Room(roomName, new RoomOptions()));
         var remote = new PhotonPlayer(false, target.nextActor++, nickName) { room = target };
+        Merge(remote.CustomProperties, StringKeys(properties ?? new Hashtable()));
         target.players.Add(remote);
         if (target.master == null)
             target.master = remote;
@@ -342,13 +345,24 @@ public static class PhotonNetwork
             changed(set);
             return;
         }
+        // The server takes operations in the order they were sent: the check sees the changes sent before this one
+        // (applied here at once, or still on their way when checked too), not those sent after it.
+        var server = new Hashtable();
+        Merge(server, target);
+        foreach (var earlier in checkedChanges.Where(c => c.Key == target))
+            Merge(server, earlier.Value);
+        bool applies = expected.All(e => Equals(server[e.Key], e.Value));
+        var change = new KeyValuePair<Hashtable, Hashtable>(target, set);
+        if (applies)
+            checkedChanges.Add(change);
         Defer(() =>
         {
-            if (expected.Any(e => !Equals(target[e.Key], e.Value)))
+            if (!applies)
             {
                 Debug.LogWarning("SetCustomProperties not applied: a property no longer has its expected value.");
                 return;
             }
+            checkedChanges.Remove(change);
             Merge(target, set);
             changed(set);
         });
@@ -402,6 +416,7 @@ public static class PhotonNetwork
         instantiated.Clear();
         prefabs.Clear();
         lastViewNumbers.Clear();
+        checkedChanges.Clear();
         state = State.Disconnected;
         insideLobby = false;
         room = null;

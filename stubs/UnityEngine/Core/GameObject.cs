@@ -182,12 +182,15 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            var found = GetComponentInChildren(typeof(T), includeInactive);
+            return found == null ? default(T) : (T)(object)found;
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            // A placeholder stands for an object whose children the scene would hold: it answers as GetComponent does.
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault()
+                ?? (placeholder && (includeInactive || activeInHierarchy) ? GetComponent(type) : null);
         }
 
         public T[] GetComponentsInChildren<T>()
