@@ -71,12 +71,12 @@ public class ArcticBaseDungeon : Dungeon
     }
 
     /// <summary>
-    /// The heroes the regime brings into a new game, side by side in the first room of the first zone.
+    /// The squad the regime brings into a new game, side by side in the first room of the first zone.
     /// </summary>
     System.Collections.Generic.List<CharacterEntity> NewSquad(ArcticBaseEntity world)
     {
         var room = world.ZoneEntities[0].Buildings[0].Rooms[0].Shape.border.GetBounds().center;
         var start = new Vector3(room.x, 0f, room.y) * B.ABC.GridCellSize;
-        return R.game.regime.Characters.Select((hero, i) => new CharacterEntity(hero, start + Vector3.right * i, Vector3.zero, world)).ToList();
+        return R.game.regime.Characters.Select((hero, i) => new CharacterEntity(hero, start + Vector3.right * i, Vector3.zero, world) { IsInSquad = true }).ToList();
     }
 }

@@ -121,12 +121,13 @@ public class PropsEntity : ITaskHolder
     }
 
     /// <summary>
-    /// Binds the scene object made for this entity.
+    /// Binds the scene object made for this entity and gives it the locator of its tasks.
     /// </summary>
     void Attach(IProps instance)
     {
         this.instance = instance;
         instance.Init(this);
+        instance.UpdateTaskLocator(this.Tasks);
     }
 
     public virtual void OnInstanceAvailable(bool available)

@@ -12,7 +12,7 @@ using UnityEngine;
 public class RoomEntity
 {
     [SerializeField]
-    bool isAvailable;
+    bool isAvailable = true;
 
     [FullInspector.NotSerialized]
     bool isLightOn;

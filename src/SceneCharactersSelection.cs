@@ -562,7 +562,7 @@ public class SceneCharactersSelection : Photon.PunBehaviour
         // Friends already placed in any slot are left out of the invite list.
         var slotsID = SlotInstances.Select(x => x.networkSelector.playerInfoID);
 
-        invitePanelDetails.friends = SDK.Instance.FriendsInfo()
+        invitePanelDetails.friends = (SDK.Instance.FriendsInfo() ?? new FriendGUIDetails[0])
                                                  .Where(x => !slotsID.Contains(x.friendID))
                                                  .ToArray();
 

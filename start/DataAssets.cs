@@ -141,8 +141,9 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"components": [type names], "empty": [member names], "children": [{"name": ..., "components": ..., ...}]}:
-    /// the components and children are put on the blank prefab of the file, or the one the engine made for the member.
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "empty": [member names]}:
+    /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
+    /// component's member named as a child refers to it (the engine's placeholders take it), members in "empty" stay unset.
     /// </summary>
     sealed class Prefab : fsConverter
     {
@@ -169,8 +170,25 @@ public static class DataAssets
 
         fsResult Build(GameObject prefab, Dictionary<string, fsData> data)
         {
+            // Children first, so the components' members named as a child refer to it.
+            var result = fsResult.Success;
+            fsData children;
+            if (data.TryGetValue("children", out children))
+            {
+                foreach (var child in children.AsList.Select(c => c.AsDictionary))
+                {
+                    var go = prefab.transform.Find(child["name"].AsString)?.gameObject;
+                    if (go == null)
+                    {
+                        go = Headless.CreatePrefab(child["name"].AsString);
+                        go.transform.SetParent(prefab.transform, false);
+                    }
+                    result += this.Build(go, child);
+                }
+            }
             List<string> components = null;
-            var result = data.ContainsKey("components") ? DeserializeMember(data, "components", out components) : fsResult.Success;
+            if (data.ContainsKey("components"))
+                result += DeserializeMember(data, "components", out components);
             foreach (var name in components ?? new List<string>())
             {
                 var type = FindType(name);
@@ -195,21 +213,6 @@ public static class DataAssets
                 member.f.SetValue(member.c, null);
                 if (blank != null && blank.transform.parent == prefab.transform)
                     Object.DestroyImmediate(blank.gameObject);
-            }
-            fsData children;
-            if (data.TryGetValue("children", out children))
-            {
-                foreach (var child in children.AsList.Select(c => c.AsDictionary))
-                {
-                    // A child the engine already made for a member of the prefab is the one described.
-                    var go = prefab.transform.Find(child["name"].AsString)?.gameObject;
-                    if (go == null)
-                    {
-                        go = Headless.CreatePrefab(child["name"].AsString);
-                        go.transform.SetParent(prefab.transform, false);
-                    }
-                    result += this.Build(go, child);
-                }
             }
             return result;
         }

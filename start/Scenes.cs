@@ -70,6 +70,7 @@ public static class Scenes
             var roots = new List<GameObject>();
             Root<GameBalanceSingletones>(roots);
             Root<LogRenamer>(roots);
+            Root<SoundManager>(roots);
             Root<GameLoadingScreen>(roots);
             var camera = Root<UniqueCamera>(roots).gameObject.AddComponent<Camera>();
             camera.tag = "MainCamera";
@@ -79,6 +80,7 @@ public static class Scenes
             panel.gameObject.AddComponent<Canvas>();
             panel.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
             Set(panel, "gamesOverUI", Resources.Load<GameOverUI>("UI/GameOverUI"));
+            Set((Component)Get(panel, "drum"), "buttonPrefab", Resources.Load<CharacterIconControlUI>("UI/CharacterIcon"));
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);

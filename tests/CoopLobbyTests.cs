@@ -57,6 +57,7 @@ public class CoopLobbyTests : IDisposable
         Assert.True(start.interactable);
         Assert.Empty(Headless.Exceptions);
 
+        CoopMenu.Lobby.SkipIntroMovie = true;
         start.onClick.Invoke();
         Headless.Step();
         Headless.Step();
@@ -64,6 +65,8 @@ public class CoopLobbyTests : IDisposable
         Assert.Equal("2", CoopMenu.Property("PC"));
         Assert.True(CoopMenu.Lobby.startGameClicked);
         Assert.Equal(new[] { CoopMenu.Hero("Doctor"), CoopMenu.Hero("Engineer") }, SceneCharactersSelection.electedCharacters);
+        Assert.Empty(Headless.Exceptions);
+        Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.World, 300));
     }
 
     [Fact]

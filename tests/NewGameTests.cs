@@ -15,8 +15,8 @@ public class NewGameTests
     void Dump(string label)
     {
         output.WriteLine("== " + label);
-        foreach (var e in Headless.Exceptions.Take(12))
-            output.WriteLine(string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains("wrapper") && !l.Contains("System.Reflection")).Take(7)));
+        foreach (var e in Headless.Exceptions.Select(e => string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains("wrapper") && !l.Contains("System.Reflection")).Take(7))).Distinct().Take(12))
+            output.WriteLine(e);
         Headless.Exceptions.Clear();
     }
 
@@ -34,6 +34,7 @@ public class NewGameTests
         typeof(LogoScene).GetProperty("Shown").SetValue(null, false);
         Headless.SetFolders(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(Path.GetTempPath(), "arctic-tests-" + Path.GetRandomFileName()));
         DataAssets.Install();
+        output.WriteLine("sound " + (((Balance.GameSettings)Headless.AssetOfType(typeof(Balance.GameSettings))).soundSettings == null));
         Scenes.Register(false);
         SceneManager.LoadScene(Scenes.First);
         var ok = Headless.RunUntil(() => Object.FindObjectOfType<BrightnessMenu>() != null, 200);
@@ -76,7 +77,21 @@ public class NewGameTests
         foreach (var m in Object.FindObjectsOfType<MainMenuScene>()) output.WriteLine("MMS " + PathOf(m.transform));
         foreach (var m in Object.FindObjectsOfType<SceneCharactersSelection>()) output.WriteLine("SCS " + PathOf(m.transform));
         Headless.RunUntil(() => false, 60);
-        Dump("squad " + (R.game != null ? (R.game.world != null ? R.game.world.squad.Heroes.Count + " " + string.Join(",", R.game.world.squad.Heroes.Select(h => h.Description.name)) : "noworld") : "-"));
-
+        var p = GamePanel.SceneInstance;
+        output.WriteLine("time " + TimeManager.GameTime() + " stopped " + R.game.GetComponent<TimeController>().IsStopped() + " windows " + (p.inventoryWindow != null) + (p.toolsWindow != null) + (p.mapWindow != null) + (p.bioWindow != null) + " loading " + LoadingScreen.IsLoading);
+        Dump("squad " + (R.game.world != null ? R.game.world.squad.Heroes.Count + " " + string.Join(",", R.game.world.squad.Heroes.Select(h => h.Description.name)) : "noworld"));
+        ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
+        Headless.RunUntil(() => false, 30);
+        output.WriteLine("time " + TimeManager.GameTime() + " stopped " + R.game.GetComponent<TimeController>().IsStopped() + " loading " + LoadingScreen.IsLoading);
+        output.WriteLine("sound2 " + (B.gameSettings.soundSettings == null) + " same " + ReferenceEquals(Headless.AssetOfType(typeof(Balance.GameSettings)), B.gameSettings) + " " + B.gameSettings.name);
+        var hero = (Hero)R.game.world.squad.Heroes[0].Instance;
+        var locker = R.game.world.CurrentZone.AllProps.Where(x => x.Props.name == "Locker").OrderBy(x => (x.InstancePos - hero.transform.position).sqrMagnitude).First();
+        var task = locker.Tasks.Single();
+        output.WriteLine("locker " + locker.InstancePos + " hero " + hero.transform.position + " task " + task.task.name + " locator " + (locker.Instance.Locator != null) + " active " + locker.Instance.gameObject.activeSelf + " room " + (locker.Instance.Room == null ? "none" : locker.Instance.Room.IsAvailable.ToString()) + " items " + R.game.world.squad.Items.ItemsCount);
+        R.game.regime.StartTask(hero, new TaskData(task.task.name, locker.name, locker.GridPosition));
+        Headless.RunUntil(() => task.IsInProgress, 300);
+        output.WriteLine("started " + task.IsInProgress + " hero " + hero.transform.position + " time " + TimeManager.GameTime());
+        var done = Headless.RunUntil(() => task.IsCompleted, 300);
+        Dump("done " + done + " inprogress " + task.IsInProgress + " hero " + hero.transform.position + " items " + R.game.world.squad.Items.ItemsCount + " time " + TimeManager.GameTime());
     }
 }

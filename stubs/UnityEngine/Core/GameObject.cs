@@ -132,6 +132,9 @@ namespace UnityEngine
                         AddComponent(needed);
             var component = (Component)Activator.CreateInstance(componentType, true);
             Attach(component);
+            // Authoring a prefab, the editor points a new Selectable at the Graphic of its object (Selectable.Reset).
+            if (asset && component is UI.Selectable selectable && selectable.targetGraphic == null)
+                selectable.targetGraphic = GetComponent<UI.Graphic>();
             Placeholders.Fill(component);
             if (activeInHierarchy)
                 Lifecycle.Added(component);

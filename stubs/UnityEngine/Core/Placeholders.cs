@@ -1,5 +1,6 @@
 // Part of the engine stand-in: scenes and prefabs are not written, so a new script's serialized references that
-// a scene would have filled get blank placeholders (child objects, blank assets, new instances, empty lists).
+// a scene would have filled get blank placeholders (child objects, blank assets, new instances, empty lists); a child
+// already named as the field (a prefab from data/ describes its children) is taken instead.
 using System;
 using System.Collections;
 using System.Linq;
@@ -57,10 +58,15 @@ namespace UnityEngine
             // A field named as a prefab stands for an asset, anything else for an object of the scene.
             if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
                 owner = null;
+            // A child the prefab already has under the field's name is the object the field names.
+            var named = owner?.transform.children.FirstOrDefault(c => c.name == name)?.gameObject;
             if (type == typeof(GameObject))
-                return Blank(name, owner);
+                return named ?? Blank(name, owner);
             if (typeof(Component).IsAssignableFrom(type))
             {
+                var found = named == null ? null : type == typeof(Transform) ? named.transform : named.GetComponent(type);
+                if (found != null)
+                    return found;
                 var holder = Blank(name, owner);
                 return type == typeof(Transform) ? holder.transform : holder.GetComponent(type);
             }
