@@ -76,14 +76,15 @@ public class CoopLobbyTests : IDisposable
         CoopMenu.Join("Bob", "bob");
         ClickHero("Doctor");
 
-        SceneCharactersSelection.NewCharacter(CoopMenu.Hero("Doctor"), 1);
         ClickHero("Doctor");
+        // Bob's client claims the hero too before the host's claim has come back from the server.
+        SceneCharactersSelection.NewCharacter(CoopMenu.Hero("Doctor"), 1);
         Headless.Step();
         Headless.Step();
-        Assert.Equal("1", CoopMenu.Property("Doctor"));
-        Assert.Equal(new[] { "COPL", "SLPL", "EMT" }, States);
-        Assert.Null(CoopMenu.Lobby.SlotInstances[0].currentCharacter);
-        Assert.True(CoopMenu.Lobby.PersonageIcon(CoopMenu.Hero("Doctor")).SelectedByOther);
+        Assert.Equal("0", CoopMenu.Property("Doctor"));
+        Assert.Equal(new[] { "SLPL", "COPL", "EMT" }, States);
+        Assert.Equal(CoopMenu.Hero("Doctor"), CoopMenu.Lobby.SlotInstances[0].currentCharacter);
+        Assert.Null(CoopMenu.Lobby.SlotInstances[1].currentCharacter);
         Assert.Empty(Headless.Exceptions);
     }
 
