@@ -38,9 +38,9 @@ public static class Scenes
             }
             // The release log lives on the SDK's object, which is kept across scene loads, so it covers the game.
             sdk.gameObject.AddComponent<DistrustReleaseLog>();
-            Root<PhotonConnection>(roots);
+            // The chat lives on the connection's object, which is kept across scene loads, so it reaches the world.
+            Root<PhotonConnection>(roots).gameObject.AddComponent<PhotonChat>();
             Root<NetworkSessions>(roots);
-            Root<PhotonChat>(roots);
             Root<SoundManager>(roots);
             Root<MusicManager>(roots);
             var logo = Root<LogoProxy>(roots);

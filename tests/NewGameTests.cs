@@ -72,7 +72,7 @@ public class NewGameTests
         start.onClick.Invoke();
     }
 
-    static void StartTheWorld()
+    internal static void StartTheWorld()
     {
         PickTheTeamAndStart(NewGame(StartToTheMenu()));
         Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.World, 300));
