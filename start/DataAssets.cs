@@ -71,7 +71,7 @@ public static class DataAssets
             fsConfig.DefaultMemberSerialization = fsMemberSerialization.Default;
             fsConfig.IgnoreSerializeAttributes = fsConfig.IgnoreSerializeAttributes.AddElementToTail(typeof(NotSerializedAttribute));
             var serializer = new fsSerializer();
-            serializer.AddConverter(new AssetReference(cache, all));
+            serializer.AddConverter(new AssetReference(cache, all.Cast<Object>().Concat(assets.Values.Where(a => !(a is ScriptableObject) && !(a is GameObject)))));
             serializer.AddConverter(new BalanceAssetRefDeserializer());
             serializer.AddConverter(new Prefab());
             // Prefabs first, so an asset naming one of their components finds it.
@@ -141,7 +141,7 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "empty": [member names]}:
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "empty": [member names], "inactive": true}:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
     /// component's member named as a child refers to it (the engine's placeholders take it), members in "empty" stay unset.
     /// </summary>
@@ -171,6 +171,7 @@ public static class DataAssets
         fsResult Build(GameObject prefab, Dictionary<string, fsData> data)
         {
             // Children first, so the components' members named as a child refer to it.
+            Headless.Describe(prefab);
             var result = fsResult.Success;
             fsData children;
             if (data.TryGetValue("children", out children))
@@ -214,6 +215,8 @@ public static class DataAssets
                 if (blank != null && blank.transform.parent == prefab.transform)
                     Object.DestroyImmediate(blank.gameObject);
             }
+            if (data.ContainsKey("inactive"))
+                prefab.SetActive(false);
             return result;
         }
 
@@ -224,13 +227,13 @@ public static class DataAssets
         }
     }
 
-    /// <summary>A member holding an asset reads {"bName", "bType"}: a balance asset from the cache, any other by name.</summary>
+    /// <summary>A member holding an asset (a scriptable object, an animator controller, a clip...) reads {"bName", "bType"}: a balance asset from the cache, any other by name.</summary>
     sealed class AssetReference : fsConverter
     {
         readonly BalanceObjectsRuntimeCache cache;
-        readonly List<ScriptableObject> assets;
+        readonly List<Object> assets;
 
-        public AssetReference(BalanceObjectsRuntimeCache cache, IEnumerable<ScriptableObject> assets)
+        public AssetReference(BalanceObjectsRuntimeCache cache, IEnumerable<Object> assets)
         {
             this.cache = cache;
             this.assets = assets.ToList();
@@ -238,7 +241,7 @@ public static class DataAssets
 
         public override bool CanProcess(Type type)
         {
-            return typeof(ScriptableObject).IsAssignableFrom(type);
+            return typeof(Object).IsAssignableFrom(type) && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type);
         }
 
         public override bool RequestCycleSupport(Type storageType)
@@ -253,6 +256,12 @@ public static class DataAssets
 
         public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
         {
+            // An engine object written inline (not a reference) is left empty, as the serializer leaves it.
+            if (!typeof(ScriptableObject).IsAssignableFrom(storageType) && !(data.Type == fsDataType.Object && data.AsDictionary.ContainsKey("bName")))
+            {
+                instance = null;
+                return fsResult.Success;
+            }
             string name;
             Type type;
             var result = DeserializeMember(data.AsDictionary, "bName", out name) + DeserializeMember(data.AsDictionary, "bType", out type);

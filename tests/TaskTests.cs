@@ -1,29 +1,77 @@
-using System;
+using System.IO;
 using System.Linq;
 using Balance;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 
+/// <summary>Tasks on props in a new game started from the first scene: walk, start, work, complete or cancel.</summary>
 public class TaskTests
 {
-    readonly ITestOutputHelper output;
-    public TaskTests(ITestOutputHelper output) { this.output = output; }
+    static Hero hero;
+    static PropsEntity locker;
+    static TaskInstance search;
 
-    [Fact]
-    public void Probe()
+    /// <summary>The world of a new game with its clock running, the first hero selected and the locker nearest to it.</summary>
+    static void StartWithTheFirstHeroSelected()
     {
         NewGameTests.StartTheWorld();
-        foreach (var g in Headless.Exceptions.Select(e => string.Join(" | ", e.ToString().Split('\n').Take(3))).GroupBy(x => x)) output.WriteLine("EXC " + g.Count() + " " + g.Key);
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
         Headless.RunUntil(() => false, 10);
-        foreach (var h in R.game.world.squad.Heroes)
-        {
-            var hero = (Hero)h.Instance;
-            output.WriteLine(hero.name + " state " + hero.CurrentState + " canSelect " + hero.CanSelect + " behaviours " + hero.Animator.GetBehaviours<CharacterState>().Length + " pos " + hero.transform.position);
-        }
-        foreach (var p in R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any()))
-            output.WriteLine(p.caption + " " + string.Join(",", p.Tasks.Select(t => t.task.name + "/" + (t.task.InteractionAnimation == null ? "null" : t.task.InteractionAnimation.name) + "/" + (t.CustomPostAction != null) + "/" + t.task.postAction)) + " at " + p.InstancePos + " room " + (p.room != null));
+        hero = (Hero)R.game.world.squad.Heroes[0].Instance;
+        var position = hero.transform.position;
+        locker = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "Search")).OrderBy(p => (p.InstancePos - position).sqrMagnitude).First();
+        search = locker.Tasks.First(t => t.task.name == "Search");
+        InputController.CharacterSelected(hero);
+        Headless.Step();
+        Headless.Exceptions.Clear();
+    }
+
+    static int Canned()
+    {
+        return hero.Entity.Items.InventoryItems.Where(i => i.item.name == "Canned").Sum(i => i.Amount);
+    }
+
+    static void StartTheSearch()
+    {
+        locker.Locator.StartTask(search, hero);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == search, 600));
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Busy, 100));
+    }
+
+    [Fact]
+    public void AHeroWalksToTheSearchWorksBusyUntilItCompletesWithItsLootAndQuittingSavesTheGame()
+    {
+        StartWithTheFirstHeroSelected();
+        int canned = Canned();
+
+        StartTheSearch();
+        Assert.True(search.IsInProgress);
+        Assert.Equal(canned, Canned());
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 2000));
+        Assert.Equal(canned + 1, Canned());
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Idle, 100));
+        Assert.Empty(Headless.Exceptions);
+
+        Assert.False(GameSessionControllersAggregator.SaveExist);
+        Application.Quit();
+        Headless.Run();
+        Assert.True(File.Exists(GameSessionControllersAggregator.SavePath));
+    }
+
+    [Fact]
+    public void TheStopButtonOfTheHerosPortraitCancelsItsTaskWithoutTheLoot()
+    {
+        StartWithTheFirstHeroSelected();
+        int canned = Canned();
+        StartTheSearch();
+
+        Object.FindObjectsOfType<CharacterIconControlUI>().First(icon => icon.CurrentCharacter == hero).StopTaskAction();
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Idle, 100));
+        Assert.Null(hero.Entity.ActiveTask);
+        Assert.False(search.IsInProgress);
+        Headless.RunUntil(() => false, 700);
+        Assert.Equal(canned, Canned());
+        Assert.Empty(Headless.Exceptions);
     }
 }

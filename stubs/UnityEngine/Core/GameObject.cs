@@ -191,9 +191,9 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            // A placeholder stands for an object whose children the scene would hold: it answers as GetComponent does.
+            // A placeholder stands for an object whose children the scene would hold, active or not: it answers as GetComponent does.
             return GetComponentsInChildren(type, includeInactive).FirstOrDefault()
-                ?? (placeholder && (includeInactive || activeInHierarchy) ? GetComponent(type) : null);
+                ?? (placeholder ? GetComponent(type) : null);
         }
 
         public T[] GetComponentsInChildren<T>()

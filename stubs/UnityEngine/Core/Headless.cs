@@ -31,6 +31,12 @@ namespace UnityEngine
             return new GameObject(name, false, true);
         }
 
+        /// <summary>A blank object that data/ describes is a prefab like any other: it no longer answers for components it lacks.</summary>
+        public static void Describe(GameObject go)
+        {
+            go.placeholder = false;
+        }
+
         public static bool QuitRequested
         {
             get { return quitRequested; }

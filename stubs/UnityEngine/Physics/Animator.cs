@@ -1,5 +1,9 @@
 // Stand-in for the engine's Animator: keeps parameters, layer weights and each layer's current state, whose time runs on each frame; nothing is posed.
 // With no state graph, a played state that does not loop returns to the layer's resting state (hash 0, looping) when it ends, and triggers are consumed by the next update.
+// A controller with a state graph gives the animator its own copies of the states' behaviours and the parameters' defaults; the base layer starts in the
+// default state on the first update, then each update takes the first transition (from any state, then from the current one) whose conditions hold,
+// consuming the triggers it uses; a state that does not loop waits at its end for a transition with exit time. An override of the same controller
+// keeps the state, the parameters and the behaviours, as the engine does.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -28,6 +32,7 @@ namespace UnityEngine
         readonly Dictionary<int, Parameter> values = new Dictionary<int, Parameter>();
         readonly Dictionary<int, Layer> layers = new Dictionary<int, Layer>();
         readonly List<KeyValuePair<StateMachineBehaviour, int>> held = new List<KeyValuePair<StateMachineBehaviour, int>>();
+        readonly List<StateMachineBehaviour> fromController = new List<StateMachineBehaviour>();
         RuntimeAnimatorController controller;
 
         public float speed { get; set; } = 1f;
@@ -48,9 +53,25 @@ namespace UnityEngine
             {
                 if (ReferenceEquals(controller, value))
                     return;
+                bool sameGraph = controller != null && value != null && ReferenceEquals(controller.Graph, value.Graph);
                 controller = value;
+                if (sameGraph)
+                    return;
                 values.Clear();
                 layers.Clear();
+                held.RemoveAll(h => fromController.Contains(h.Key));
+                fromController.Clear();
+                if (value == null)
+                    return;
+                foreach (var p in value.Graph.Parameters)
+                    Set(p.name, p.type, p.type == AnimatorControllerParameterType.Float ? p.defaultFloat : p.type == AnimatorControllerParameterType.Int ? p.defaultInt : p.defaultBool ? 1f : 0f);
+                foreach (var state in value.Graph.States)
+                    foreach (var behaviour in state.behaviours.Where(b => b != null))
+                    {
+                        var copy = Instantiate(behaviour);
+                        fromController.Add(copy);
+                        AddBehaviour(copy, state.name);
+                    }
             }
         }
 
@@ -170,14 +191,50 @@ namespace UnityEngine
                 L(layerIndex).weight = weight;
         }
 
+        bool HasGraph
+        {
+            get { return controller != null && controller.Graph.States.Length > 0; }
+        }
+
         Layer L(int index)
         {
             if (!layers.TryGetValue(index, out var l))
             {
                 layers[index] = l = new Layer { weight = index == 0 ? 1f : 0f };
-                Enter(index, l, 0, 0, 0f);
+                if (index == 0 && HasGraph && !string.IsNullOrEmpty(controller.Graph.DefaultState))
+                    Enter(0, l, StringToHash(controller.Graph.DefaultState), StringToHash(LayerName(0) + "." + controller.Graph.DefaultState), 0f);
+                else
+                    Enter(index, l, 0, 0, 0f);
             }
             return l;
+        }
+
+        bool Holds(AnimatorCondition c)
+        {
+            float value = Get(c.parameter);
+            switch (c.mode)
+            {
+                case AnimatorConditionMode.If: return value != 0f;
+                case AnimatorConditionMode.IfNot: return value == 0f;
+                case AnimatorConditionMode.Greater: return value > c.threshold;
+                case AnimatorConditionMode.Less: return value < c.threshold;
+                case AnimatorConditionMode.Equals: return value == c.threshold;
+                default: return value != c.threshold;
+            }
+        }
+
+        void Transit(Layer l)
+        {
+            var graph = controller.Graph;
+            var current = graph.States.FirstOrDefault(s => StringToHash(s.name) == l.shortHash);
+            var transition = graph.AnyStateTransitions.Concat(current != null ? current.transitions : new AnimatorStateTransition[0])
+                .FirstOrDefault(t => StringToHash(t.destinationState) != l.shortHash && (!t.hasExitTime || l.time >= l.length) && t.conditions.All(Holds));
+            if (transition == null)
+                return;
+            foreach (var c in transition.conditions)
+                if (values.TryGetValue(StringToHash(c.parameter), out var p) && p.type == AnimatorControllerParameterType.Trigger)
+                    p.value = 0f;
+            Enter(0, l, StringToHash(transition.destinationState), StringToHash(LayerName(0) + "." + transition.destinationState), 0f);
         }
 
         AnimatorStateInfo Info(Layer l)
@@ -246,7 +303,7 @@ namespace UnityEngine
                 l.fullHash = fullHash;
                 l.clip = controller == null ? null : shortHash == 0 ? controller.Clips().FirstOrDefault() : controller.Motion(NameOf(shortHash));
                 l.length = l.clip != null && l.clip.length > 0f ? l.clip.length : 1f;
-                l.loop = shortHash == 0 || l.clip != null && l.clip.isLooping;
+                l.loop = shortHash == 0 || l.clip != null && l.clip.isLooping || index == 0 && HasGraph && NameOf(shortHash) == controller.Graph.DefaultState;
                 l.time = 0f;
             }
             if (!float.IsNegativeInfinity(normalizedTime))
@@ -276,12 +333,16 @@ namespace UnityEngine
             if (controller == null)
                 return;
             float dt = deltaTime * speed;
+            if (HasGraph)
+                L(0);
             foreach (var pair in layers.ToArray())
             {
                 var l = pair.Value;
                 l.time += dt;
                 l.transition = Mathf.Max(0f, l.transition - dt);
-                if (!l.loop && l.time >= l.length)
+                if (pair.Key == 0 && HasGraph)
+                    Transit(l);
+                else if (!l.loop && l.time >= l.length)
                     Enter(pair.Key, l, 0, 0, 0f);
                 Notify(pair.Key, l, (b, i) => b.OnStateUpdate(this, i, pair.Key));
             }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's AnimatorControllerParameter: the name and type of an Animator parameter.
+// Stand-in for the engine's AnimatorControllerParameter: the name, type and default value of an Animator parameter.
 namespace UnityEngine
 {
     public class AnimatorControllerParameter
@@ -6,6 +6,12 @@ namespace UnityEngine
         public string name { get; set; }
 
         public AnimatorControllerParameterType type { get; set; }
+
+        public float defaultFloat { get; set; }
+
+        public int defaultInt { get; set; }
+
+        public bool defaultBool { get; set; }
     }
 
     public enum AnimatorControllerParameterType

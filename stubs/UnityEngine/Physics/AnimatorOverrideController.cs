@@ -41,6 +41,11 @@ namespace UnityEngine
             return Originals.Select(c => this[c]).ToArray();
         }
 
+        internal override RuntimeAnimatorController Graph
+        {
+            get { return runtimeAnimatorController == null ? this : runtimeAnimatorController.Graph; }
+        }
+
         internal override List<string> Layers
         {
             get { return runtimeAnimatorController == null ? base.Layers : runtimeAnimatorController.Layers; }

@@ -17,7 +17,20 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public RectTransform fillRect { get => m_FillRect; set => m_FillRect = value; }
+        // A slider the scene did not wire gets a blank fill child, as its placeholders do.
+        public RectTransform fillRect
+        {
+            get
+            {
+                if (m_FillRect == null)
+                {
+                    m_FillRect = new GameObject("Fill").AddComponent<RectTransform>();
+                    m_FillRect.SetParent(transform, false);
+                }
+                return m_FillRect;
+            }
+            set => m_FillRect = value;
+        }
         public SliderEvent onValueChanged => m_OnValueChanged;
 
         public float minValue
