@@ -74,6 +74,11 @@ public static class Scenes
             Root<GameLoadingScreen>(roots);
             var camera = Root<UniqueCamera>(roots).gameObject.AddComponent<Camera>();
             camera.tag = "MainCamera";
+            // The isometric view: an orthographic camera looking down on the ground at 30 degrees, with the pause's grayscale effect.
+            camera.orthographic = true;
+            camera.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
+            camera.transform.position = camera.transform.rotation * Vector3.back * 100f;
+            camera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.Grayscale>().enabled = false;
             Child<AudioListener>(camera.gameObject, "Listener");
             var panel = Root<GamePanel>(roots);
             // The HUD canvas, scaled from the reference resolution the interface was drawn for.
@@ -81,10 +86,17 @@ public static class Scenes
             panel.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
             Set(panel, "gamesOverUI", Resources.Load<GameOverUI>("UI/GameOverUI"));
             Set((Component)Get(panel, "drum"), "buttonPrefab", Resources.Load<CharacterIconControlUI>("UI/CharacterIcon"));
+            // The clock on the HUD: day, hours and minutes.
+            Set(Child<GameTimeUI>(panel.gameObject, "GameTime"), "withMinutes", true);
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);
-            Root<InputController>(roots);
+            // A click moves the hero when the mouse moved less than 5 px (25 squared) since the press.
+            var input = Root<InputController>(roots);
+            Set(input, "isClickedOnSamePosDistance", 25f);
+            // The window around the current hero within which the camera pans freely, in viewport units from the centre.
+            input.cameraWindowMin = new Vector2(-0.2f, -0.2f);
+            input.cameraWindowMax = new Vector2(0.2f, 0.2f);
             Root<StartWindowsController>(roots);
             Root<TutorialController>(roots);
             Root<GameSessionControllersAggregator>(roots);

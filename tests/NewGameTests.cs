@@ -14,7 +14,7 @@ public class NewGameTests
     static readonly string[] Heroes = { "Engineer", "Doctor", "Radioman" };
 
     /// <summary>A new run of the player on the game's data: the logo, the brightness asked on first launch, the menu.</summary>
-    static MainMenuScene StartToTheMenu()
+    internal static MainMenuScene StartToTheMenu()
     {
         Headless.Reset();
         typeof(LogoScene).GetProperty("Shown").SetValue(null, false);
@@ -32,7 +32,7 @@ public class NewGameTests
         return Object.FindObjectOfType<MainMenuScene>();
     }
 
-    static T Named<T>(Component root, string name) where T : Component
+    internal static T Named<T>(Component root, string name) where T : Component
     {
         return root.GetComponentsInChildren<T>(true).First(c => c.name == name);
     }

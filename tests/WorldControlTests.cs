@@ -1,0 +1,146 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The world of a new game in the player's hands: the clock, its pause and scale, selecting a hero and moving it by click.</summary>
+public class WorldControlTests
+{
+    static TimeController clock;
+
+    /// <summary>The world of a new game with its clock running (the loading screen clicked).</summary>
+    static void StartTheClock()
+    {
+        NewGameTests.StartTheWorld();
+        ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
+        Headless.RunUntil(() => false, 10);
+        clock = R.game.GetComponent<TimeController>();
+        Headless.Exceptions.Clear();
+    }
+
+    static void Press(KeyCode key)
+    {
+        Input.Press(key);
+        Headless.Step();
+        Input.Release(key);
+        Headless.Step();
+    }
+
+    /// <summary>In-game time passed over the given frames.</summary>
+    static TimeSpan Passed(int frames)
+    {
+        var time = clock.InGameTime;
+        Headless.RunUntil(() => false, frames);
+        return clock.InGameTime - time;
+    }
+
+    /// <summary>A left click of the mouse on a point of the ground.</summary>
+    static void Click(Vector3 ground)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+        Headless.Step();
+        Press(KeyCode.Mouse0);
+    }
+
+    static Hero HeroAt(int index)
+    {
+        return (Hero)R.game.world.squad.Heroes[index].Instance;
+    }
+
+    [Fact]
+    public void TheClockShownOnTheHudStopsOnThePauseKeyRunsAgainOnItAndRunsFasterWhenTimeIsScaled()
+    {
+        StartTheClock();
+        var label = GamePanel.SceneInstance.GetComponentInChildren<GameTimeUI>();
+        var text = label.GetComponentInChildren<Text>(true);
+        var normal = Passed(30);
+        Assert.True(normal > TimeSpan.Zero);
+        Assert.Equal(string.Format("1d 00:{0:00}", clock.InGameTime.Minutes), text.text);
+
+        Press(KeyCode.Space);
+        Assert.True(GamePanel.ActivePause);
+        Assert.True(GamePanel.SceneInstance.activePauseLabel.activeSelf);
+        var shown = text.text;
+        Assert.Equal(TimeSpan.Zero, Passed(90));
+        Assert.Equal(shown, text.text);
+
+        Press(KeyCode.Space);
+        Assert.False(GamePanel.ActivePause);
+        Assert.True(Passed(90) > TimeSpan.FromMinutes(2));
+        Assert.NotEqual(shown, text.text);
+
+        R.game.regime.ScaleTime(2f);
+        Assert.InRange(Passed(30).TotalSeconds, normal.TotalSeconds * 1.9, normal.TotalSeconds * 2.1);
+        R.game.regime.ScaleTime(1f);
+        Assert.InRange(Passed(30).TotalSeconds, normal.TotalSeconds * 0.9, normal.TotalSeconds * 1.1);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void AWindowOpenedDuringThePauseKeepsTimeStoppedIgnoresThePauseKeyAndClosingItBringsThePauseBack()
+    {
+        StartTheClock();
+        Press(KeyCode.Space);
+        Press(KeyCode.M);
+        Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.CurrentWindow is MapWindow, 60));
+        Assert.Equal(TimeSpan.Zero, Passed(30));
+        Press(KeyCode.Space);
+        Assert.Equal(TimeSpan.Zero, Passed(30));
+
+        Press(KeyCode.M);
+        Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.CurrentWindow == null, 60));
+        Assert.True(GamePanel.ActivePause);
+        Assert.Equal(TimeSpan.Zero, Passed(30));
+        Press(KeyCode.Space);
+        Assert.True(Passed(30) > TimeSpan.Zero);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void ScalingTimeDuringThePauseLeavesTheGameStopped()
+    {
+        StartTheClock();
+        Press(KeyCode.Space);
+        R.game.regime.ScaleTime(0.5f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(TimeSpan.Zero, Passed(30));
+    }
+
+    [Fact]
+    public void TheHeroPickedByItsPortraitWalksInAStraightLineToTheClickedFloorPoint()
+    {
+        StartTheClock();
+        var doctor = HeroAt(1);
+        Assert.NotSame(doctor, InputController.CurrentCharacter);
+        var portrait = Object.FindObjectsOfType<CharacterIconControlUI>().First(icon => icon.CurrentCharacter == doctor);
+        portrait.GetComponentsInChildren<Button>(true).First(b => b.name == "characterButton").onClick.Invoke();
+        Headless.Step();
+        Assert.Same(doctor, InputController.CurrentCharacter);
+
+        var start = doctor.transform.position;
+        var target = start + new Vector3(0f, 0f, -1.5f);
+        Click(target);
+        Assert.True(Headless.RunUntil(() => (doctor.transform.position - start).magnitude > 0.3f, 60));
+        var onTheWay = doctor.transform.position;
+        Assert.True(Vector3.Cross(target - start, onTheWay - start).magnitude < 0.01f);
+        Assert.True(Headless.RunUntil(() => (doctor.transform.position - target).magnitude < 0.1f, 300));
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void AClickOnAnotherHeroSelectsItInsteadOfSendingTheSelectedOneThere()
+    {
+        StartTheClock();
+        var selected = InputController.CurrentCharacter;
+        var other = R.game.world.squad.Heroes.Select(h => (Hero)h.Instance).First(h => h != selected);
+        var start = selected.transform.position;
+
+        Click(other.transform.position);
+        Assert.Same(other, InputController.CurrentCharacter);
+        Headless.RunUntil(() => false, 30);
+        Assert.Equal(start, selected.transform.position);
+        Assert.Empty(Headless.Exceptions);
+    }
+}
