@@ -14,6 +14,9 @@ public class BaseGenerationTests
     static ArcticBaseEntity StartWorld(Action<ArcticBaseConfig> adjust)
     {
         Headless.Reset();
+        // A run straight into the world, as after a normal new game, whatever the test before chose in the menu.
+        typeof(MainMenuScene).GetProperty("TutorialSelected").SetValue(null, false);
+        MainMenuScene.MultiplayerSelected = false;
         Headless.SetFolders(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(Path.GetTempPath(), "arctic-tests-" + Path.GetRandomFileName()));
         DataAssets.Install();
         adjust((ArcticBaseConfig)Headless.AssetOfType(typeof(ArcticBaseConfig)));
@@ -77,16 +80,14 @@ public class BaseGenerationTests
     [Fact]
     public void AGameWithoutAForcedSeedGetsItsOwnBaseAndAFailedGenerationIsRedoneWithAnotherSeed()
     {
-        UnityEngine.Random.InitState(1);
-        var first = Describe(StartWorld(config => { }));
-        UnityEngine.Random.InitState(2);
-        Assert.NotEqual(first, Describe(StartWorld(config => { })));
+        var first = Describe(StartWorld(config => UnityEngine.Random.InitState(1)));
+        Assert.NotEqual(first, Describe(StartWorld(config => UnityEngine.Random.InitState(2))));
 
         // Six buildings often don't fit into the warehouses zone: the first generations of this game fail and are redone.
         var restarts = 0;
-        UnityEngine.Random.InitState(4);
         var world = StartWorld(config =>
         {
+            UnityEngine.Random.InitState(4);
             BalanceObject zone;
             SingletonBalanceObject<BalanceObjectsRuntimeCache>.Instance.GetBalanceObject(typeof(ArcticZoneConfig), "Warehouses", out zone);
             ((ArcticZoneConfig)zone).BuildingCount = 6;

@@ -55,7 +55,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.Register(name, build);
         }
 
-        /// <summary>Destroys everything and starts the clock again, as a new run of the player.</summary>
+        /// <summary>Destroys everything and starts the clock and the random generator again, as a new run of the player.</summary>
         public static void Reset()
         {
             foreach (var go in gameObjects.ToArray())
@@ -68,6 +68,7 @@ namespace UnityEngine
             quitRequested = false;
             Application.ClearLogCallbacks();
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             SceneManagement.SceneManager.Reset();
             Resources.Reset();
