@@ -34,6 +34,7 @@ public class ArcticBaseDungeon : Dungeon
         if (this.wasLoaded)
         {
             builder.SetEntityConfig(config, world);
+            this.Restore(world);
         }
         else
         {
@@ -61,13 +62,33 @@ public class ArcticBaseDungeon : Dungeon
             go.transform.SetParent(socket.parent != null ? socket.parent.transform : this.transform, true);
         }
 
-        if (!this.wasLoaded)
-        {
-            yield return this.StartCoroutine(R.game.regime.CreateCharacters(this.NewSquad(world)));
-        }
+        // A loaded world brings back the squad of its save; a new one the squad the regime chose.
+        yield return this.StartCoroutine(R.game.regime.CreateCharacters(this.wasLoaded ? world.squad.Characters.ToList() : this.NewSquad(world)));
 
         world.SyncState();
         world.SetCurrentZone(world.CurrentZone ?? world.ZoneEntities[0]);
+    }
+
+    /// <summary>
+    /// A loaded world's shapes come back without what the save leaves out: their links to their
+    /// entities and the zones' scene objects, made here as the generation makes them.
+    /// </summary>
+    void Restore(ArcticBaseEntity world)
+    {
+        foreach (var zone in world.ZoneEntities)
+        {
+            zone.Shape.entity = zone;
+            zone.Shape.Inspection = new GameObject("Zone " + zone.Shape.config.name);
+            zone.Shape.Inspection.transform.SetParent(this.transform, false);
+            zone.Shape.hiddenZoneInspection = new GameObject("Hidden zone " + zone.Shape.config.name);
+            zone.Shape.hiddenZoneInspection.transform.SetParent(this.transform, false);
+            foreach (var building in zone.Buildings)
+            {
+                building.Shape.entity = building;
+                foreach (var room in building.Rooms.Concat(new[] { building.StreetRoom }))
+                    room.Shape.entity = room;
+            }
+        }
     }
 
     /// <summary>

@@ -82,7 +82,7 @@ public class CharacterIconInventory : MonoBehaviour, IDropHandler
         ReturnItemToUse();
         itemToUse = val;
         ShowTaskProgress(itemToUse.item.UseTask);
-        this.CurrentCharacter.ItemsPool.Pool.RemoveItem(itemToUse);
+        this.CurrentCharacter.ItemsPool.Pool.RemoveItem(itemToUse, 1);
         R.game.progress.OnItemChanged(itemToUse, 1, ItemChangedType.SetForUse);
     }
 

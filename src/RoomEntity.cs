@@ -20,14 +20,21 @@ public class RoomEntity
     [FullInspector.NotSerialized]
     float temperature;
 
-    public RoomEntity(RoomShape shape)
+    /// <summary>
+    /// A room read from a save: its runtime lists, which the save leaves out, start empty.
+    /// </summary>
+    RoomEntity()
+    {
+        this.HeatEmitters = new List<IHeatEmitter>();
+        this.roofTiles = new List<RoofTile>();
+    }
+
+    public RoomEntity(RoomShape shape) : this()
     {
         this.Shape = shape;
         shape.entity = this;
         this.Props = new List<PropsEntity>();
         this.DecorProps = new List<PropsEntity>();
-        this.HeatEmitters = new List<IHeatEmitter>();
-        this.roofTiles = new List<RoofTile>();
         this.Effects = new EffectContainer
         {
             enter = new EffectApplier(new EffectIntroducer[0]),

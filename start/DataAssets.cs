@@ -141,7 +141,7 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "empty": [member names], "inactive": true}:
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "inactive": true}:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
     /// component's member named as a child refers to it (the engine's placeholders take it), members in "empty" stay unset.
     /// </summary>
@@ -198,6 +198,23 @@ public static class DataAssets
                 else if (prefab.GetComponent(type) == null)
                     prefab.AddComponent(type);
             }
+            // Values the prefab gives its components' members ({"members": {name: value}}), each read into the component declaring it.
+            fsData values;
+            if (data.TryGetValue("members", out values))
+            {
+                foreach (var pair in values.AsDictionary)
+                {
+                    var member = prefab.GetComponents<Component>().Select(c => new { c, f = Field(c.GetType(), pair.Key) }).FirstOrDefault(m => m.f != null);
+                    if (member == null)
+                    {
+                        result += fsResult.Fail("No member " + pair.Key + " on " + prefab.name);
+                        continue;
+                    }
+                    var args = new[] { pair.Value, member.f.GetValue(member.c) };
+                    result += (fsResult)deserialize.MakeGenericMethod(member.f.FieldType).Invoke(Serializer, args);
+                    member.f.SetValue(member.c, args[1]);
+                }
+            }
             // Members the prefab leaves empty: references to scene objects, which a prefab cannot hold; their blanks go.
             List<string> empty = null;
             if (data.ContainsKey("empty"))
@@ -224,6 +241,17 @@ public static class DataAssets
         {
             serialized = fsData.Null;
             return fsResult.Fail("Prefabs are only read");
+        }
+
+        static FieldInfo Field(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, Members | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return field;
+            }
+            return null;
         }
     }
 

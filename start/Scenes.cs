@@ -80,7 +80,7 @@ public static class Scenes
             camera.transform.position = camera.transform.rotation * Vector3.back * 100f;
             camera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.Grayscale>().enabled = false;
             Child<AudioListener>(camera.gameObject, "Listener");
-            var panel = Root<GamePanel>(roots);
+            var panel = Root<GamePanel>(roots, ui: true);
             // The HUD canvas, scaled from the reference resolution the interface was drawn for.
             panel.gameObject.AddComponent<Canvas>();
             panel.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
@@ -104,7 +104,7 @@ public static class Scenes
         });
     }
 
-    static T Root<T>(List<GameObject> roots, string name = null) where T : Component
+    static T Root<T>(List<GameObject> roots, string name = null, bool ui = false) where T : Component
     {
         if (roots.Count == 0)
         {
@@ -113,6 +113,8 @@ public static class Scenes
             roots.Add(holder);
         }
         var go = new GameObject(name ?? typeof(T).Name);
+        if (ui)
+            go.AddComponent<RectTransform>();
         go.transform.SetParent(roots[0].transform, false);
         roots.Add(go);
         return go.GetComponent<T>() ?? go.AddComponent<T>();
@@ -121,6 +123,8 @@ public static class Scenes
     static T Child<T>(GameObject parent, string name) where T : Component
     {
         var go = new GameObject(name);
+        if (parent.transform is RectTransform)
+            go.AddComponent<RectTransform>();
         go.transform.SetParent(parent.transform, false);
         return go.AddComponent<T>();
     }

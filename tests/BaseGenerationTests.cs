@@ -18,6 +18,8 @@ public class BaseGenerationTests
         typeof(MainMenuScene).GetProperty("TutorialSelected").SetValue(null, false);
         MainMenuScene.MultiplayerSelected = false;
         Headless.SetFolders(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(Path.GetTempPath(), "arctic-tests-" + Path.GetRandomFileName()));
+        // The player's folder is new, so no save of an earlier run is continued.
+        typeof(Paths).GetField("inited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         DataAssets.Install();
         adjust((ArcticBaseConfig)Headless.AssetOfType(typeof(ArcticBaseConfig)));
         Scenes.Register(false);

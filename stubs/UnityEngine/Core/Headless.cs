@@ -201,6 +201,28 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Destroys a scene's objects together, as an unloaded scene's are: every script is disabled, then told of its end,
+        /// before any of them is gone, so each still finds the others.
+        /// </summary>
+        internal static void DestroyTogether(IList<GameObject> roots)
+        {
+            var behaviours = roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).Where(b => !b.destroyed).ToList();
+            foreach (var b in behaviours)
+                Lifecycle.Disable(b);
+            foreach (var b in behaviours)
+            {
+                b.StopAllCoroutines();
+                b.CancelInvoke();
+                if (b.awoken)
+                    Lifecycle.Call(b, "OnDestroy", null);
+            }
+            foreach (var b in behaviours)
+                b.destroyed = true;
+            foreach (var root in roots)
+                DestroyNow(root);
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj.destroyed)

@@ -105,7 +105,8 @@ namespace UnityEngine
         internal static GameObject Blank(string name, Component owner)
         {
             bool underOwner = owner != null && owner.gameObject != null;
-            var go = new GameObject(name, false, underOwner ? owner.gameObject.asset : true) { placeholder = true };
+            // Under a UI element a blank is a UI element too, with a RectTransform.
+            var go = new GameObject(name, underOwner && owner.transform is RectTransform, underOwner ? owner.gameObject.asset : true) { placeholder = true };
             if (underOwner)
                 go.transform.SetParent(owner.transform, false);
             return go;

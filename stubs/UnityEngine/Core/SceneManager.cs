@@ -140,8 +140,7 @@ namespace UnityEngine.SceneManagement
         {
             if (mode == LoadSceneMode.Single)
             {
-                foreach (var go in Headless.Live().Where(g => g.transform.parent == null && !g.keptOnLoad))
-                    Headless.DestroyNow(go);
+                Headless.DestroyTogether(Headless.Live().Where(g => g.transform.parent == null && !g.keptOnLoad).ToList());
             }
             var scene = new Scene { handle = nextHandle++, sceneName = scenes[index].Key, index = index };
             if (mode == LoadSceneMode.Single || !active.IsValid())

@@ -1,0 +1,107 @@
+using System.Linq;
+using Balance;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The heroes' bodies (warmth, health, anabiosis, death) and the squad's inventory, in a new game's world with the clock running.</summary>
+public class BodyAndInventoryTests
+{
+    static CharacterEntity[] StartWithTheClockRunning()
+    {
+        NewGameTests.StartTheWorld();
+        ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
+        Headless.RunUntil(() => false, 10);
+        Headless.Exceptions.Clear();
+        return R.game.world.squad.Heroes.ToArray();
+    }
+
+    static void Press(KeyCode key)
+    {
+        Input.Press(key);
+        Headless.Step();
+        Input.Release(key);
+        Headless.Step();
+    }
+
+    static int Canned()
+    {
+        return R.game.world.squad.Items.ReadableItems.Where(i => i.item.name == "Canned").Sum(i => i.Amount);
+    }
+
+    [Fact]
+    public void WarmthMovesTowardsTheRoomsHeatAndAHeroAtZeroHealthFallsIntoAnabiosisThenDiesWhenItsCriticalHealthRunsOut()
+    {
+        var heroes = StartWithTheClockRunning();
+
+        // The heroes warm their rooms with their own heat: a warm hero cools towards its room, a chilled one warms.
+        var chilled = heroes[0];
+        chilled.stats[StatType.Warmth].value = 0;
+        Assert.True(chilled.EnvironmentTemperature > 0);
+        Headless.RunUntil(() => false, 60);
+        Assert.True(chilled.stats[StatType.Warmth].value > 0);
+        Assert.All(heroes.Skip(1), h => Assert.True(h.stats[StatType.Warmth].value < 100 && h.stats[StatType.Warmth].value > h.EnvironmentTemperature));
+
+        // Health at zero: anabiosis with its countdown of critical health, then the "death" trigger and the Dead state.
+        var hero = heroes[0].Instance;
+        heroes[0].stats[StatType.Health].value = 0;
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Anabiosis, 30));
+        Assert.NotNull(heroes[0].AnabiosisEntity);
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Dead, 300));
+        Assert.True(hero.IsDead);
+        Assert.Equal(0, heroes[0].AnabiosisEntity.Fuel);
+
+        // The rest of the squad stands, so the game goes on.
+        Assert.All(heroes.Skip(1), h => Assert.False(h.Instance.IsFallen));
+        Assert.Null(Object.FindObjectOfType<GameOverUI>());
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void CannedFoodDroppedOnAHerosPortraitInTheInventoryIsEatenWhenTheWindowClosesRaisingItsFoodAndTakingOneFromTheStack()
+    {
+        var hero = (Hero)StartWithTheClockRunning()[0].Instance;
+        InputController.CharacterSelected(hero);
+        Headless.Step();
+        hero.Entity.stats[StatType.Food].value = 50;
+        int canned = Canned();
+
+        Press(KeyCode.I);
+        var inventory = GamePanel.SceneInstance.inventoryWindow;
+        Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.CurrentWindow == inventory, 60));
+        var food = inventory.GetComponentsInChildren<ItemImage>().First(i => i.Item.item.name == "Canned");
+        var portrait = inventory.GetComponentsInChildren<CharacterIconInventory>().First(i => i.CurrentCharacter == hero);
+        var drag = new PointerEventData(EventSystem.current) { pointerDrag = food.gameObject };
+        food.OnBeginDrag(drag);
+        portrait.OnDrop(drag);
+        food.OnEndDrag(drag);
+        Assert.Equal(canned - 1, Canned());
+
+        Press(KeyCode.Escape);
+        Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.CurrentWindow == null, 60));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null, 60));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 300));
+        Assert.Equal(80, hero.Entity.stats[StatType.Food].value, 3);
+        Assert.Equal(canned - 1, Canned());
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void AHeroCoolsSlowerInAParkaThanWithoutIt()
+    {
+        var hero = StartWithTheClockRunning()[2];
+        Assert.Equal("Parka", hero.Ammo.CurrentOuterwear.name);
+        var start = hero.stats[StatType.Warmth].value;
+        Headless.RunUntil(() => false, 60);
+        var inParka = start - hero.stats[StatType.Warmth].value;
+
+        hero.Ammo.DetachOuterwear();
+        Headless.RunUntil(() => false, 5);
+        start = hero.stats[StatType.Warmth].value;
+        Headless.RunUntil(() => false, 60);
+        var without = start - hero.stats[StatType.Warmth].value;
+        Assert.True(inParka > 0 && inParka < without * 0.75);
+        Assert.Empty(Headless.Exceptions);
+    }
+}

@@ -1,0 +1,30 @@
+using System.Linq;
+using Balance;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The end of a game: the whole squad fallen, the game over screen, back to the main menu.</summary>
+public class GameOverTests
+{
+    [Fact]
+    public void WhenTheWholeSquadHasFallenTheGameOverScreenShowsAndItsMainMenuChoiceLeadsBackToTheMenu()
+    {
+        NewGameTests.StartTheWorld();
+        ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
+        Headless.RunUntil(() => false, 10);
+        Headless.Exceptions.Clear();
+
+        foreach (var hero in R.game.world.squad.Heroes)
+            hero.stats[StatType.Health].value = 0;
+        Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<GameOverUI>() != null, 600));
+        Assert.True(GameOverUI.active);
+        Assert.All(R.game.world.squad.Heroes, hero => Assert.True(hero.Instance.IsFallen));
+
+        Headless.Step();
+        NewGameTests.Named<ButtonWithBrackets>(Object.FindObjectOfType<GameOverUI>(), "quitButton").OnPointerClick(null);
+        Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.First && Object.FindObjectOfType<MainMenuScene>() != null, 600));
+        Assert.Empty(Headless.Exceptions);
+    }
+}

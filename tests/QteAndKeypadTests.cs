@@ -1,0 +1,122 @@
+using System.Linq;
+using Balance;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>QTE choices during a hero's task, and keypads on props.</summary>
+public class QteAndKeypadTests
+{
+    static Hero hero;
+    static PropsEntity locker;
+
+    static void StartWithTheFirstHeroSelected()
+    {
+        NewGameTests.StartTheWorld();
+        ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
+        Headless.RunUntil(() => false, 10);
+        hero = (Hero)R.game.world.squad.Heroes[0].Instance;
+        var position = hero.transform.position;
+        locker = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "Search")).OrderBy(p => (p.InstancePos - position).sqrMagnitude).First();
+        InputController.CharacterSelected(hero);
+        Headless.Step();
+        Headless.Exceptions.Clear();
+    }
+
+    static T Asset<T>(string name) where T : BalanceObject
+    {
+        BalanceObject asset;
+        Assert.True(SingletonBalanceObject<BalanceObjectsRuntimeCache>.Instance.GetBalanceObject(typeof(T), name, out asset));
+        return (T)asset;
+    }
+
+    static int Amount(string item)
+    {
+        return hero.Entity.Items.InventoryItems.Where(i => i.item.name == item).Sum(i => i.Amount);
+    }
+
+    [Fact]
+    public void AQteShowsHalfwayThroughTheTaskAndTheChoiceClickedRunsItsAction()
+    {
+        StartWithTheFirstHeroSelected();
+        var task = new TaskInstance(Asset<Task>("SearchByTheNoise"), locker);
+        locker.Tasks.Add(task);
+        int canned = Amount("Canned"), bandages = Amount("Bandage");
+
+        locker.Locator.StartTask(task, hero);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == task, 600));
+        Assert.True(Headless.RunUntil(() => hero.MakingDecision != null, 1000));
+        var dialog = hero.MakingDecision;
+        Assert.Same(Asset<QTE>("StrangeNoise"), dialog.CurrentQTE);
+        var progress = task.lifeTime.NormalizedTime;
+        Assert.InRange(progress, 0.5, 0.6);
+        var look = NewGameTests.Named<Button>(dialog, "yesButton");
+        Assert.Equal("StrangeNoise_Look", look.GetComponentInChildren<TranslateText>().LocalizationKey);
+        Assert.Equal("StrangeNoise_Ignore", NewGameTests.Named<Button>(dialog, "noButton").GetComponentInChildren<TranslateText>().LocalizationKey);
+
+        // The task waits on the choice.
+        Headless.RunUntil(() => false, 30);
+        Assert.Equal(progress, task.lifeTime.NormalizedTime);
+        Assert.Same(hero.Entity.ActiveTask, task);
+
+        look.onClick.Invoke();
+        Assert.Equal(canned + 1, Amount("Canned"));
+        Assert.Equal(bandages, Amount("Bandage"));
+        Assert.False(dialog.isActiveAndEnabled);
+        Assert.True(Headless.RunUntil(() => dialog == null, 100));
+        Assert.True(hero.MakingDecision == null);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 2000));
+        Assert.DoesNotContain(task, locker.Tasks);
+        Assert.Equal(canned + 1, Amount("Canned"));
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void TheQteControllerPicksEachQteInItsShareOfTheRollAndNothingInTheLeftover()
+    {
+        StartWithTheFirstHeroSelected();
+        var creak = Asset<QTE>("Creak");
+        var knock = Asset<QTE>("Knock");
+        var controller = new QTEController();
+
+        var picks = Enumerable.Range(0, 400).Select(_ => controller.GetSuitableQTE(new[] { creak, knock })).ToList();
+        Assert.InRange(picks.Count(q => q == creak), 70, 130);
+        Assert.InRange(picks.Count(q => q == knock), 165, 235);
+        Assert.InRange(picks.Count(q => q == null), 70, 130);
+        Assert.Equal(picks.Where(q => q != null), controller.History);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void AQteThatComesOnceGivesWayToTheOneDependingOnItAndComesAgainInAnotherZone()
+    {
+        StartWithTheFirstHeroSelected();
+        var first = Asset<QTE>("FirstHowl");
+        var again = Asset<QTE>("HowlAgain");
+        var here = R.game.world.ZoneEntities[0].QteController;
+        var there = R.game.world.ZoneEntities[1].QteController;
+
+        Assert.Same(first, here.GetSuitableQTE(new[] { again, first }));
+        Assert.Same(again, here.GetSuitableQTE(new[] { again, first }));
+        Assert.Same(first, there.GetSuitableQTE(new[] { again, first }));
+        Assert.Equal(new[] { first, again, first }, R.game.world.QTEHistory);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void TheCodePapersDrawnForAKeypadAreOnePerPartEachWithAnotherWordOfItsPart()
+    {
+        NewGameTests.StartToTheMenu();
+        var table = Asset<ItemBudgetTable>("CodePapersBudget");
+        var draws = Enumerable.Range(0, 40).Select(seed => table.GenerateItems(new System.Random(seed), 3)).ToList();
+
+        Assert.All(draws, papers =>
+        {
+            Assert.Equal(new[] { 0, 1 }, papers.Select(p => ((PaperPartItem)p.item).partIndex));
+            Assert.All(papers, p => Assert.Equal(1, p.count));
+            var words = papers.Select(p => (int.Parse(((PaperPartItem)p.item).partWord) - 1) % 3).ToList();
+            Assert.NotEqual(words[0], words[1]);
+        });
+        Assert.Equal(6, draws.SelectMany(papers => papers.Select(p => p.item)).Distinct().Count());
+    }
+}
