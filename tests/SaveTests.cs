@@ -97,6 +97,13 @@ public class SaveTests
         Assert.Equal("{\"world\": [garbage", File.ReadAllText(corrupted[0]));
         Assert.False(continueButton.IsActive);
         Assert.Equal(Scenes.First, SceneManager.GetActiveScene().name);
+        // The player is told, with only an OK to answer.
+        var message = Object.FindObjectOfType<YesNoMessageBox>();
+        Assert.Equal("Save_Corrupted_Message", message.GetComponentsInChildren<TranslateText>().Single(t => t.name == "messageText").LocalizationKey);
+        Assert.False(message.GetComponentsInChildren<Transform>(true).Single(t => t.name == "noButton").gameObject.activeSelf);
+        message.YesClick();
+        Headless.Step();
+        Assert.Null(Object.FindObjectOfType<YesNoMessageBox>());
         Assert.Empty(Headless.Exceptions);
     }
 

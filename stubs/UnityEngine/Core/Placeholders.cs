@@ -58,8 +58,9 @@ namespace UnityEngine
             // A field named as a prefab stands for an asset, anything else for an object of the scene.
             if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
                 owner = null;
-            // A child the prefab already has under the field's name is the object the field names.
-            var named = owner?.transform.children.FirstOrDefault(c => c.name == name)?.gameObject;
+            // A child the prefab already has under the field's name is the object the field names; deeper, one that data/ describes.
+            var named = (owner?.transform.children.FirstOrDefault(c => c.name == name)
+                ?? owner?.GetComponentsInChildren<Transform>(true).FirstOrDefault(c => c.name == name && !c.gameObject.placeholder && c.gameObject.asset))?.gameObject;
             if (type == typeof(GameObject))
                 return named ?? Blank(name, owner);
             if (typeof(Component).IsAssignableFrom(type))
