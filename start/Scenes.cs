@@ -39,8 +39,12 @@ public static class Scenes
             // The release log lives on the SDK's object, which is kept across scene loads, so it covers the game.
             sdk.gameObject.AddComponent<DistrustReleaseLog>();
             // The chat lives on the connection's object, which is kept across scene loads, so it reaches the world.
-            Root<PhotonConnection>(roots).gameObject.AddComponent<PhotonChat>();
-            Root<NetworkSessions>(roots);
+            var connection = Root<PhotonConnection>(roots).gameObject;
+            connection.AddComponent<PhotonChat>();
+            // The connection sends its RPCs (a new co-op session, the room save) through the scene view on its object.
+            connection.AddComponent<PhotonView>();
+            // The saved co-op sessions live there too: the connection records a new session from the world.
+            connection.AddComponent<NetworkSessions>();
             Root<SoundManager>(roots);
             Root<MusicManager>(roots);
             var logo = Root<LogoProxy>(roots);
@@ -86,6 +90,8 @@ public static class Scenes
             panel.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
             Set(panel, "gamesOverUI", Resources.Load<GameOverUI>("UI/GameOverUI"));
             Set((Component)Get(panel, "drum"), "buttonPrefab", Resources.Load<CharacterIconControlUI>("UI/CharacterIcon"));
+            // The panel waiting for a reconnecting partner is hidden until one is awaited.
+            panel.connectingPlayerParent.SetActive(false);
             // The clock on the HUD: day, hours and minutes.
             Set(Child<GameTimeUI>(panel.gameObject, "GameTime"), "withMinutes", true);
             // The panel's windows are made from their prefabs when the game has loaded.
