@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Balance;
 using FullInspector;
 using UnityEngine;
@@ -183,7 +184,10 @@ public class AchievementTests : IDisposable
         Headless.Reset();
         MainMenuScene.MultiplayerSelected = false;
         MainMenuScene.isEasyMode = false;
+        typeof(MainMenuScene).GetProperty("TutorialSelected").SetValue(null, false);
         Headless.SetFolders(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), persistent);
+        // A new game in this player's folder: no save another test left is continued.
+        typeof(Paths).GetField("inited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         DataAssets.Install();
         ((GameSettings)Headless.AssetOfType(typeof(GameSettings))).tagSettings.tags.Add(
             new TagSettings.TagNames { kind = "PlayerStatTag", names = new[] { "zones_passed" } });

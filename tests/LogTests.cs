@@ -86,6 +86,7 @@ public class LogTests : IDisposable
     public void NetworkLinesCarryPhotonTimeAndNoGameTimeOutsideAGame()
     {
         Headless.Reset();
+        this.written.Clear();
         NetworkLog.Enabled = true;
         NetworkLog.NetLog("{0} initialize", "Doctor");
         Assert.Single(this.written);
