@@ -12,15 +12,9 @@ public class QteAndKeypadTests
 
     static void StartWithTheFirstHeroSelected()
     {
-        NewGameTests.StartTheWorld();
-        ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
-        Headless.RunUntil(() => false, 10);
-        hero = (Hero)R.game.world.squad.Heroes[0].Instance;
-        var position = hero.transform.position;
-        locker = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "Search")).OrderBy(p => (p.InstancePos - position).sqrMagnitude).First();
-        InputController.CharacterSelected(hero);
-        Headless.Step();
-        Headless.Exceptions.Clear();
+        TaskTests.StartWithTheFirstHeroSelected();
+        hero = TaskTests.hero;
+        locker = TaskTests.locker;
     }
 
     static T Asset<T>(string name) where T : BalanceObject

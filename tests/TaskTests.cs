@@ -8,12 +8,12 @@ using Object = UnityEngine.Object;
 /// <summary>Tasks on props in a new game started from the first scene: walk, start, work, complete or cancel.</summary>
 public class TaskTests
 {
-    static Hero hero;
-    static PropsEntity locker;
+    internal static Hero hero;
+    internal static PropsEntity locker;
     static TaskInstance search;
 
     /// <summary>The world of a new game with its clock running, the first hero selected and the locker nearest to it.</summary>
-    static void StartWithTheFirstHeroSelected()
+    internal static void StartWithTheFirstHeroSelected()
     {
         NewGameTests.StartTheWorld();
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
