@@ -97,6 +97,22 @@ public static class Scenes
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);
+            // Development builds: the developer panel, opened from a HUD button, holds the cheats' buttons and the stats readout.
+            if (CheatManager.Enabled)
+            {
+                var cheats = Child<CheatPanelUI>(panel.gameObject, "DevPanel");
+                Set(panel, "devPanel", cheats.gameObject);
+                Set(cheats, "cheatPanel", cheats.gameObject);
+                Child<Button>(cheats.gameObject, "AddEffect").onClick.AddListener(cheats.AddEffectClick);
+                Child<Button>(cheats.gameObject, "AddItem").onClick.AddListener(cheats.AddItemClick);
+                Child<Button>(cheats.gameObject, "AddMadness").onClick.AddListener(cheats.AddMadnessClick);
+                Child<Button>(cheats.gameObject, "AddPlayerStats").onClick.AddListener(cheats.AddPlayerStatsClick);
+                Child<Button>(cheats.gameObject, "Anabiosis").onClick.AddListener(cheats.Anabiosis);
+                Child<Button>(cheats.gameObject, "Die").onClick.AddListener(cheats.Die);
+                Child<Button>(cheats.gameObject, "Close").onClick.AddListener(cheats.Close);
+                Child<CharacterStatsUI>(cheats.gameObject, "Stats");
+                Child<Button>(panel.gameObject, "DevPanelButton").onClick.AddListener(panel.ShowDevPanel);
+            }
             // A click moves the hero when the mouse moved less than 5 px (25 squared) since the press.
             var input = Root<InputController>(roots);
             Set(input, "isClickedOnSamePosDistance", 25f);
