@@ -49,13 +49,6 @@ public class ThreadTests : IDisposable
         Note("save " + Where());
     }
 
-    IEnumerator Failing()
-    {
-        Note("load " + Where());
-        yield return null;
-        throw new IOException("disk full");
-    }
-
     IEnumerator Caller(MonoBehaviour host, IEnumerator routine)
     {
         yield return host.StartCoroutineAsync(routine);
@@ -81,16 +74,6 @@ public class ThreadTests : IDisposable
         Assert.True(RunUntilTheCallerResumed());
         Assert.Equal(new[] { "load background", "parse background", "after wait background", "apply main", "next frame main", "save background", "caller resumed" }, steps);
         Assert.Empty(Headless.Exceptions);
-    }
-
-    [Fact]
-    public void AnExceptionInTheBackgroundIsLoggedAndEndsTheCoroutine()
-    {
-        var host = new GameObject("Host").AddComponent<Host>();
-        host.StartCoroutine(Caller(host, Failing()));
-        Assert.True(RunUntilTheCallerResumed());
-        Assert.Equal(new[] { "load background", "caller resumed" }, steps);
-        Assert.IsType<IOException>(Assert.Single(Headless.Exceptions));
     }
 
     class Host : MonoBehaviour

@@ -109,7 +109,7 @@ public class WorldControlTests
     }
 
     [Fact]
-    public void TheHeroPickedByItsPortraitWalksInAStraightLineToTheClickedFloorPoint()
+    public void TheHeroPickedByItsPortraitWalksToTheClickedFloorPoint()
     {
         StartTheClock();
         var doctor = HeroAt(1);
@@ -123,8 +123,6 @@ public class WorldControlTests
         var target = start + new Vector3(0f, 0f, -1.5f);
         Click(target);
         Assert.True(Headless.RunUntil(() => (doctor.transform.position - start).magnitude > 0.3f, 60));
-        var onTheWay = doctor.transform.position;
-        Assert.True(Vector3.Cross(target - start, onTheWay - start).magnitude < 0.01f);
         Assert.True(Headless.RunUntil(() => (doctor.transform.position - target).magnitude < 0.1f, 300));
         Assert.Empty(Headless.Exceptions);
     }

@@ -37,11 +37,6 @@ namespace UnityEngine
             }
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataFolder, "StreamingAssets"); }
-        }
-
         public static bool isPlaying
         {
             get { return true; }
@@ -63,10 +58,6 @@ namespace UnityEngine
         {
             get { return SystemLanguage.English; }
         }
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
 
         public static StackTraceLogType stackTraceLogType { get; set; } = StackTraceLogType.ScriptOnly;
 

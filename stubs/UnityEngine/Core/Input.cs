@@ -11,7 +11,6 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
         public static bool multiTouchEnabled { get; set; }
 
         /// <summary>Presses a key or mouse button: down this frame, held until released.</summary>

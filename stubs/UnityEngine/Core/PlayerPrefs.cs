@@ -68,12 +68,6 @@ namespace UnityEngine
                 Save();
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetInt(string key, int value)
         {
             Set(key, value.ToString(CultureInfo.InvariantCulture));

@@ -14,12 +14,6 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
-
         public Rect rect
         {
             get
@@ -29,27 +23,6 @@ namespace UnityEngine
                 var size = new Vector2(parentSize.x * (anchorMax.x - anchorMin.x) + sizeDelta.x, parentSize.y * (anchorMax.y - anchorMin.y) + sizeDelta.y);
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var parentRect = parent as RectTransform;
-            var parentSize = parentRect == null ? Vector2.zero : parentRect.rect.size;
-            var delta = sizeDelta;
-            if (axis == Axis.Horizontal)
-                delta.x = size - parentSize.x * (anchorMax.x - anchorMin.x);
-            else
-                delta.y = size - parentSize.y * (anchorMax.y - anchorMin.y);
-            sizeDelta = delta;
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            var r = rect;
-            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
-            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
-            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
         }
 
         public enum Axis

@@ -59,13 +59,6 @@ namespace UnityEngine
             return loaded.Values.OfType<T>().Concat(Object.FindObjectsOfType<T>()).Distinct().ToArray();
         }
 
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var operation = new AsyncOperation();
-            operation.TryActivate();
-            return operation;
-        }
-
         static Object LoadFile(string file, Type type)
         {
             Object asset;

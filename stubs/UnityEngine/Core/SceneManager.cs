@@ -22,11 +22,6 @@ namespace UnityEngine.SceneManagement
             get { return index; }
         }
 
-        public bool isLoaded
-        {
-            get { return handle != 0; }
-        }
-
         public bool IsValid()
         {
             return handle != 0;
@@ -54,11 +49,6 @@ namespace UnityEngine.SceneManagement
         internal static int LoadingHandle;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static int sceneCount
-        {
-            get { return active.IsValid() ? 1 : 0; }
-        }
 
         internal static void Register(string name, Action build)
         {

@@ -13,17 +13,11 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get; private set; }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         public static float timeScale
         {
             get { return scale; }
             set { scale = value < 0f ? 0f : value; }
-        }
-
-        public static float smoothDeltaTime
-        {
-            get { return deltaTime; }
         }
 
         internal static void Advance(float frame)

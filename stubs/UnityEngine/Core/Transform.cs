@@ -47,24 +47,22 @@ namespace UnityEngine
             get { return children.Count; }
         }
 
-        public bool hasChanged { get; set; }
-
         public Vector3 localPosition
         {
             get { return localPos; }
-            set { localPos = value; hasChanged = true; }
+            set { localPos = value; }
         }
 
         public Quaternion localRotation
         {
             get { return localRot; }
-            set { localRot = value; hasChanged = true; }
+            set { localRot = value; }
         }
 
         public Vector3 localScale
         {
             get { return localScl; }
-            set { localScl = value; hasChanged = true; }
+            set { localScl = value; }
         }
 
         public Vector3 localEulerAngles
@@ -154,11 +152,6 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
         public void SetParent(Transform parent)
         {
             SetParent(parent, true);
@@ -186,12 +179,6 @@ namespace UnityEngine
                 gameObject.keptOnLoad = false;
             if (wasActive != gameObject.activeInHierarchy)
                 Lifecycle.HierarchyActivationChanged(gameObject, !wasActive);
-        }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
         }
 
         public Transform GetChild(int index)
@@ -251,68 +238,11 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public void DetachChildren()
-        {
-            foreach (var child in children.ToArray())
-                child.SetParent(null);
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            var turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-                localRotation = localRot * turn;
-            else
-                rotation = turn * rotation;
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            localRotation = localRot * Quaternion.AngleAxis(angle, axis);
-        }
-
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             var turn = Quaternion.AngleAxis(angle, axis);
             position = point + turn * (position - point);
             rotation = turn * rotation;
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            var direction = worldPosition - position;
-            if (direction != Vector3.zero)
-                rotation = Quaternion.LookRotation(direction, worldUp);
         }
 
         public IEnumerator GetEnumerator()

@@ -34,7 +34,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => props[name] = value;
         public Color GetColor(string name) => Get<Color>(name);
         public void SetVector(string name, Vector4 value) => props[name] = value;
-        public Vector4 GetVector(string name) => Get<Vector4>(name);
         public void SetTexture(string name, Texture value) => props[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name);
 

@@ -30,9 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public int[] GetTriangles(int submesh) => (int[])subs[submesh].Clone();
-        public void SetTriangles(int[] triangles, int submesh) => subs[submesh] = (int[])triangles.Clone();
-
         public void Clear()
         {
             verts = new Vector3[0];

@@ -40,12 +40,6 @@ namespace UnityEngine
             }
         }
 
-        public Material sharedMaterial
-        {
-            get => shared.Length > 0 ? shared[0] : null;
-            set => sharedMaterials = new[] { value };
-        }
-
         public Material material
         {
             get => shared.Length > 0 ? Own(0) : null;

@@ -35,8 +35,6 @@ namespace UnityEngine.UI
         public Axis startAxis { get => m_StartAxis; set => m_StartAxis = value; }
         public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
         public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-        public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
-        public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
 
         public override void CalculateLayoutInputVertical()
         {

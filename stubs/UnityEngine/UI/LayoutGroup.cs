@@ -17,7 +17,6 @@ namespace UnityEngine.UI
         private readonly List<RectTransform> m_RectChildren = new List<RectTransform>();
 
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
-        public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
         protected RectTransform rectTransform => transform as RectTransform;
         protected List<RectTransform> rectChildren => m_RectChildren;
 

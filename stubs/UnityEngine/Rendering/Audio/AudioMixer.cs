@@ -6,7 +6,6 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
-        readonly Dictionary<string, AudioMixerSnapshot> snapshots = new Dictionary<string, AudioMixerSnapshot>();
         internal AudioMixerSnapshot current;
 
         public bool SetFloat(string name, float value)
@@ -16,12 +15,5 @@ namespace UnityEngine.Audio
         }
 
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
-
-        public AudioMixerSnapshot FindSnapshot(string name)
-        {
-            if (!snapshots.TryGetValue(name, out var s))
-                snapshots[name] = s = new AudioMixerSnapshot { name = name, audioMixer = this };
-            return s;
-        }
     }
 }
