@@ -582,7 +582,7 @@ public class PhotonConnection : PunBehaviour
             PhotonNetwork.room.SetCustomProperties(customProps, null, false);
         }
 
-        if (B.gameSettings.networkSettings.disconnectAllifSomeoneDisconnected && R.game.IsFinalZone)
+        if (B.gameSettings.networkSettings.disconnectAllifSomeoneDisconnected && R.game != null && R.game.IsFinalZone)
         {
             MainMenuScene.needToShowDisconnectError = true;
             LeavePhotonServer();
@@ -969,7 +969,8 @@ public class PhotonConnection : PunBehaviour
     {
         WaitingForJoin = true;
         currentSession = null;
-        PhotonNetwork.JoinRandomRoom();
+        // Only rooms made for a random game (not private or continued ones) take a random player.
+        PhotonNetwork.JoinRandomRoom(new ExitGames.Client.Photon.Hashtable { { RoomProperties.RANDOM_ROOM_READY, 1 } }, 0);
     }
 
     public void JoinOrCreateRandomGame()
@@ -1274,13 +1275,15 @@ public class PhotonConnection : PunBehaviour
         return obj;
     }
 
-    // Only simple value types may come from other players
+    // Only simple value types may come from other players, and a hero's synced state (HeroNetworkController.RPCSyncState)
     sealed class PrimitiveTypesBinder : SerializationBinder
     {
+        static readonly Type[] syncStateTypes = { typeof(SyncState), typeof(ItemSync), typeof(CharacterStats), typeof(List<ItemSync>), typeof(List<int>) };
+
         public override Type BindToType(string assemblyName, string typeName)
         {
             Type type = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
-            if (type == null || !(type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)))
+            if (type == null || !(type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || Array.IndexOf(syncStateTypes, type) >= 0))
             {
                 throw new SerializationException("Type not allowed: " + typeName);
             }

@@ -143,7 +143,7 @@ public static class DataAssets
     /// <summary>
     /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "inactive": true}:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
-    /// component's member named as a child refers to it (the engine's placeholders take it), members in "empty" stay unset.
+    /// component's member named as a child refers to it (the engine's placeholders take it), an array member lists children by name, members in "empty" stay unset.
     /// </summary>
     sealed class Prefab : fsConverter
     {
@@ -208,6 +208,12 @@ public static class DataAssets
                     if (member == null)
                     {
                         result += fsResult.Fail("No member " + pair.Key + " on " + prefab.name);
+                        continue;
+                    }
+                    // An array of objects lists the prefab's children by name.
+                    if (member.f.FieldType == typeof(GameObject[]) && pair.Value.Type == fsDataType.Array)
+                    {
+                        member.f.SetValue(member.c, pair.Value.AsList.Select(n => prefab.transform.Find(n.AsString).gameObject).ToArray());
                         continue;
                     }
                     var args = new[] { pair.Value, member.f.GetValue(member.c) };

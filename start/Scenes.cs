@@ -40,6 +40,8 @@ public static class Scenes
             sdk.gameObject.AddComponent<DistrustReleaseLog>();
             // The chat lives on the connection's object, which is kept across scene loads, so it reaches the world.
             var connection = Root<PhotonConnection>(roots).gameObject;
+            // The connection joins the lobby on connecting, so the saved sessions' rooms are listed.
+            connection.GetComponent<PhotonConnection>().autoJoinLobby = true;
             connection.AddComponent<PhotonChat>();
             // The connection sends its RPCs (a new co-op session, the room save) through the scene view on its object.
             connection.AddComponent<PhotonView>();
@@ -57,7 +59,10 @@ public static class Scenes
             Set(menu, "CharacterSelectionUI", selection.gameObject);
             Set(selection, "IconPlacePrefab", Resources.Load<GameObject>("Menu/IconPlace"));
             Set(selection, "FullLengthIconPlacePrefab", Resources.Load<GameObject>("Menu/FullLengthIconPlace"));
-            Set(selection, "sceneChat", Child<SceneCharacterChat>(selection.gameObject, "Chat"));
+            var chat = Child<SceneCharacterChat>(selection.gameObject, "Chat");
+            // Each slot's player writes in its own colour, in the lobby and in the world.
+            chat.nicknameColors = new[] { new Color(1f, 0.8f, 0.2f), new Color(0.4f, 0.8f, 1f), new Color(0.6f, 1f, 0.4f) };
+            Set(selection, "sceneChat", chat);
             // The intro movie plays on a quad of the selection screen.
             var movie = Child<MeshRenderer>(selection.gameObject, "Movie");
             movie.gameObject.AddComponent<AudioSource>();
@@ -66,6 +71,9 @@ public static class Scenes
             var start = (CustomButton)Get(selection, "startButtonSingle");
             start.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "StartButton", animationClips = new[] { new AnimationClip { name = "Clicked", length = 0.5f } } };
             start.onClick.AddListener(selection.StartButtonClick);
+            // The co-op start button plays the same click.
+            ((CustomButton)Get(selection, "startButtonMulti")).gameObject.AddComponent<Animator>().runtimeAnimatorController = start.GetComponent<Animator>().runtimeAnimatorController;
+            Set(menu.continueSessionsUI, "sessionPrefab", Resources.Load<GameObject>("Menu/NetworkSession"));
             Set(logo, "nextScene", menuRoot);
             Wake(roots);
         });
@@ -92,6 +100,8 @@ public static class Scenes
             Set((Component)Get(panel, "drum"), "buttonPrefab", Resources.Load<CharacterIconControlUI>("UI/CharacterIcon"));
             // The panel waiting for a reconnecting partner is hidden until one is awaited.
             panel.connectingPlayerParent.SetActive(false);
+            // The world chat colours each slot's player as the lobby chat does.
+            panel.chatPanel.nicknameColors = new[] { new Color(1f, 0.8f, 0.2f), new Color(0.4f, 0.8f, 1f), new Color(0.6f, 1f, 0.4f) };
             // The clock on the HUD: day, hours and minutes.
             Set(Child<GameTimeUI>(panel.gameObject, "GameTime"), "withMinutes", true);
             // The panel's windows are made from their prefabs when the game has loaded.

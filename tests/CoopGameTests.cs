@@ -15,8 +15,8 @@ public class CoopGameTests : IDisposable
     }
 
     /// <summary>The host claims the Doctor, Bob the Engineer, both ready, the host starts; Bob's client reports each
-    /// step of the start as it would, and the host clicks the loading screen.</summary>
-    static PhotonPlayer StartTheCoopWorld()
+    /// step of the start as it would, creating his hero after the host's unless told not to, and the host clicks the loading screen.</summary>
+    internal static PhotonPlayer StartTheCoopWorld(bool partnersHero = true)
     {
         CoopMenu.HostPublicLobby();
         var bob = CoopMenu.Join("Bob", "bob");
@@ -33,7 +33,11 @@ public class CoopGameTests : IDisposable
         CoopMenu.Lobby.SkipIntroMovie = true;
         CoopMenu.Field<CustomButton>(CoopMenu.Lobby, "startButtonMulti").onClick.Invoke();
         Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.World, 300));
-        bob.SetCustomProperties(CoopMenu.Props("CSYNC", true, "CSCRD", true, "CRFG", true, "RTSG", true));
+        bob.SetCustomProperties(CoopMenu.Props("CSYNC", true));
+        Assert.True(Headless.RunUntil(() => PhotonNetwork.player.GetProperty<bool>("CSCRD"), 100));
+        if (partnersHero)
+            PhotonNetwork.InstantiateAsRemote(bob, "Hero", Vector3.zero, Quaternion.identity, new object[] { "Engineer" });
+        bob.SetCustomProperties(CoopMenu.Props("CSCRD", true, "CRFG", true, "RTSG", true));
         Assert.True(Headless.RunUntil(() => HeroNetworkController.MyCharacter != null && LoadingScreen.Instance != null, 100));
         Headless.RunUntil(() => false, 15);
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
@@ -64,9 +68,49 @@ public class CoopGameTests : IDisposable
     }
 
     [Fact]
-    public void AGuestWhoDropsOutDuringTheGameFreesHisSlotAndTheHostPlaysOn()
+    public void ThePartnersHeroStandsInTheHostsWorldAndHisMoveTaskAndStateReachIt()
     {
         var bob = StartTheCoopWorld();
+        Assert.Equal(new[] { "Doctor", "Engineer" }, R.game.world.squad.Heroes.Select(h => h.Description.name).OrderBy(n => n));
+        var engineer = (Hero)R.game.world.squad.Heroes.Single(h => h.Description.name == "Engineer").Instance;
+        Assert.NotNull(engineer);
+        Assert.False(engineer.NetCtrl.photonView.isMine);
+        Assert.Equal("Bob", engineer.NetCtrl.NickName);
+        Headless.Exceptions.Clear();
+
+        // Bob clicks the floor next to his hero: his client sends the move.
+        var start = engineer.transform.position;
+        var target = start + new Vector3(0f, 0f, -1.5f);
+        var move = new MoveData { sourcePos = start, mousePos = target, ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(target)) };
+        PhotonNetwork.RpcAsRemote(bob, engineer.NetCtrl.photonView, "RPCSetTargetPoint", PhotonTargets.AllViaServer, move);
+        Assert.True(Headless.RunUntil(() => (engineer.transform.position - target).magnitude < 0.1f, 300));
+
+        // Bob starts searching the nearest locker.
+        var locker = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "Search")).OrderBy(p => (p.InstancePos - target).sqrMagnitude).First();
+        var search = locker.Tasks.First(t => t.task.name == "Search");
+        var task = new TaskData(search.task.name, locker.name, locker.GridPosition);
+        PhotonNetwork.RpcAsRemote(bob, engineer.NetCtrl.photonView, "RPCStartTask", PhotonTargets.AllViaServer, task);
+        Assert.True(Headless.RunUntil(() => engineer.Entity.ActiveTask == search, 600));
+
+        // Bob's client reports his hero's state.
+        var state = new SyncState { items = new System.Collections.Generic.List<ItemSync>(), effects = new System.Collections.Generic.List<int>(), ignoreEffects = new System.Collections.Generic.List<int>() };
+        state.stats.currentTime = R.game.env.TimeSinceStartInSec;
+        state.stats.health = 42;
+        state.stats.food = engineer.Entity.stats[Balance.StatType.Food].value;
+        state.stats.stamina = engineer.Entity.stats[Balance.StatType.Stamina].value;
+        state.stats.warmth = engineer.Entity.stats[Balance.StatType.Warmth].value;
+        PhotonNetwork.RpcAsRemote(bob, engineer.NetCtrl.photonView, "RPCSyncState", PhotonTargets.Others, (object)PhotonConnection.ObjectToByteArray(state));
+        Headless.Step();
+        Headless.Step();
+        Assert.Equal(42, engineer.Entity.stats[Balance.StatType.Health].value, 0);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void AGuestWhoDropsOutDuringTheGameFreesHisSlotAndTheHostPlaysOn()
+    {
+        // Bob's hero has not reached the host: the notice of a hero's player leaving is a speech bubble, which data/ lacks yet.
+        var bob = StartTheCoopWorld(false);
         Headless.Exceptions.Clear();
 
         PhotonNetwork.RemoveRemotePlayer(bob);

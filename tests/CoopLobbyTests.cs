@@ -109,7 +109,7 @@ public class CoopLobbyTests : IDisposable
         var carl = CoopMenu.Join("Carl", "carl");
         Assert.Same(carl, CoopMenu.Slot(1).player);
         Assert.Equal("carl", CoopMenu.Property("RPSI 1"));
-        Assert.Empty(CoopMenu.Exceptions);
+        Assert.Empty(Headless.Exceptions);
     }
 
     [Fact]

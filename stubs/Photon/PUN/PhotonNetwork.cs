@@ -172,13 +172,21 @@ public static class PhotonNetwork
 
     public static bool JoinRandomRoom()
     {
+        return JoinRandomRoom(null, 0);
+    }
+
+    // The server matches the expected properties against those a room lists in the lobby, and the room's size when given.
+    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
+    {
         if (!Ready("JoinRandomRoom"))
             return false;
+        var expected = StringKeys(expectedCustomRoomProperties ?? new Hashtable());
         Defer(() =>
         {
             if (state != State.Joining)
                 return;
-            var found = rooms.FirstOrDefault(r => r.IsOpen && r.IsVisible && !r.Full);
+            var found = rooms.FirstOrDefault(r => r.IsOpen && r.IsVisible && !r.Full && (expectedMaxPlayers == 0 || r.MaxPlayers == expectedMaxPlayers)
+                && expected.All(e => Equals(r.Listed().CustomProperties[e.Key], e.Value)));
             if (found == null)
                 Fail("OnPhotonRandomJoinFailed", 32760, "No match found");
             else
@@ -213,6 +221,11 @@ public static class PhotonNetwork
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current state: " + state);
             return null;
         }
+        return Instantiate(player, prefabName, position, rotation, data);
+    }
+
+    static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data)
+    {
         GameObject prefab;
         if (!prefabs.TryGetValue(prefabName, out prefab) || prefab == null)
             prefabs[prefabName] = prefab = Resources.Load<GameObject>(prefabName);
@@ -228,16 +241,47 @@ public static class PhotonNetwork
         foreach (var view in go.GetComponentsInChildren<PhotonView>(true))
         {
             int number;
-            lastViewNumbers.TryGetValue(player.ID, out number);
-            lastViewNumbers[player.ID] = ++number;
-            view.viewID = player.ID * 1000 + number;
-            view.ownerId = player.ID;
+            lastViewNumbers.TryGetValue(owner.ID, out number);
+            lastViewNumbers[owner.ID] = ++number;
+            view.viewID = owner.ID * 1000 + number;
+            view.ownerId = owner.ID;
             view.instantiationData = data;
             instantiated.Add(view);
         }
         go.SetActive(active);
-        go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(player, time, go.GetComponent<PhotonView>()), SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner, time, go.GetComponent<PhotonView>()), SendMessageOptions.DontRequireReceiver);
         return go;
+    }
+
+    // Stand-in addition, not in PUN: a remote player of the local player's room instantiates a networked object on its
+    // client; it arrives here on the next frame as the network delivers it, owned by that player, with its data.
+    public static void InstantiateAsRemote(PhotonPlayer remote, string prefabName, Vector3 position, Quaternion rotation, object[] data)
+    {
+        if (remote == null || remote.IsLocal || remote.room != room)
+            throw new InvalidOperationException("InstantiateAsRemote needs a remote player of the local player's room.");
+        var sent = (object[])PhotonPeer.Transfer(data);
+        Defer(() =>
+        {
+            if (remote.room == room)
+                Instantiate(remote, prefabName, position, rotation, sent);
+        });
+    }
+
+    // Stand-in addition, not in PUN: a remote player's client sends an RPC on a view; it runs here on the next frame when
+    // the target takes in the local player.
+    public static void RpcAsRemote(PhotonPlayer remote, PhotonView view, string methodName, PhotonTargets target, params object[] parameters)
+    {
+        if (remote == null || remote.IsLocal || remote.room != room)
+            throw new InvalidOperationException("RpcAsRemote needs a remote player of the local player's room.");
+        if (target == PhotonTargets.MasterClient && !isMasterClient)
+            return;
+        var args = (object[])PhotonPeer.Transfer(parameters ?? new object[0]);
+        var info = new PhotonMessageInfo(remote, time, view);
+        Defer(() =>
+        {
+            if (view != null && remote.room == room)
+                view.ExecuteRpc(methodName, args, info);
+        });
     }
 
     public static void DestroyPlayerObjects(PhotonPlayer targetPlayer)
@@ -274,15 +318,15 @@ public static class PhotonNetwork
     }
 
     // Stand-in addition, not in PUN: a test adds a remote player, with the properties it joins with, to the current room,
-    // or to the named room (created when missing, the player its master client). Players of the local player's room get
+    // or to the named room (created when missing, with the given options, the player its master client). Players of the local player's room get
     // OnPhotonPlayerConnected.
-    public static PhotonPlayer AddRemotePlayer(string nickName, string roomName = null, Hashtable properties = null)
+    public static PhotonPlayer AddRemotePlayer(string nickName, string roomName = null, Hashtable properties = null, RoomOptions options = null)
     {
         var target = roomName == null ? room : FindRoom(roomName);
         if (target == null && roomName == null)
             throw new InvalidOperationException("AddRemotePlayer needs the local player in a room, or a room name.");
         if (target == null)
-            rooms.Add(target = new Room(roomName, new RoomOptions()));
+            rooms.Add(target = new Room(roomName, options ?? new RoomOptions()));
         var remote = new PhotonPlayer(false, target.nextActor++, nickName) { room = target };
         Merge(remote.CustomProperties, StringKeys(properties ?? new Hashtable()));
         target.players.Add(remote);
