@@ -64,4 +64,36 @@ public class ChatTests : IDisposable
         Assert.Equal("<color=" + chat.nicknameColors[1].ToRGBHex() + ">Bob:</color> <color=" + chat.regularTextColor.ToRGBHex() + ">hi</color>", lines[1]);
         Assert.Empty(Headless.Exceptions);
     }
+
+    static void Press(KeyCode key)
+    {
+        Input.Press(key);
+        Headless.Step();
+        Input.Release(key);
+        Headless.Step();
+    }
+
+    [Fact]
+    public void InTheWorldTheHostTypesALineAfterTheChatKeyAndBothPlayersLinesShowInTheirSlotColours()
+    {
+        CoopGameTests.StartTheCoopWorld();
+        var chat = GamePanel.SceneInstance.chatPanel;
+        Headless.Exceptions.Clear();
+
+        Press(KeyCode.Return);
+        Assert.True(chat.inputPanel.activeInHierarchy);
+        chat.inputline.text = "hello";
+        Press(KeyCode.Return);
+        new RemoteChat("bob", PhotonNetwork.room.Name).Client.PublishMessage(PhotonNetwork.room.Name, "hi");
+        Headless.Step();
+        Headless.Step();
+
+        var lines = chat.messageBox.text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(2, lines.Length);
+        Assert.Equal("<color=" + chat.hostColor.ToRGBHex() + ">" + LC.T("Coop_HostLabel") + "</color> <color=" + chat.nicknameColors[0].ToRGBHex() + ">"
+            + PhotonNetwork.player.NickName + ":</color> <color=" + chat.regularTextColor.ToRGBHex() + ">hello</color>", lines[0]);
+        Assert.Equal("<color=" + chat.nicknameColors[1].ToRGBHex() + ">Bob:</color> <color=" + chat.regularTextColor.ToRGBHex() + ">hi</color>", lines[1]);
+        Assert.Equal(Scenes.World, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Empty(Headless.Exceptions);
+    }
 }
