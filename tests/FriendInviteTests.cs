@@ -51,6 +51,13 @@ public class FriendInviteTests : IDisposable
         var joined = CoopMenu.Join("Bob", "bob");
         Assert.Equal("COPL", CoopMenu.Property("RPSS 1"));
         Assert.Same(joined, CoopMenu.Slot(1).player);
+
+        // Bob leaves the lobby: his slot opens to invites again.
+        PhotonNetwork.RemoveRemotePlayer(joined);
+        Headless.Step();
+        Headless.Step();
+        Assert.Equal("CBI", CoopMenu.Property("RPSS 1"));
+        Assert.True(CoopMenu.Slot(1).inviteButton.gameObject.activeSelf);
         Assert.Empty(Headless.Exceptions);
     }
 
