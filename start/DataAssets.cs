@@ -168,6 +168,9 @@ public static class DataAssets
             return prefab != null ? this.Build(prefab, data.AsDictionary) : fsResult.Fail("No blank prefab to fill");
         }
 
+        /// <summary>The prefab whose members are being read, for the references to its own objects.</summary>
+        internal static GameObject Building;
+
         fsResult Build(GameObject prefab, Dictionary<string, fsData> data)
         {
             // Children first, so the components' members named as a child refer to it.
@@ -211,7 +214,9 @@ public static class DataAssets
                         continue;
                     }
                     var args = new[] { pair.Value, member.f.GetValue(member.c) };
+                    Building = prefab;
                     result += (fsResult)deserialize.MakeGenericMethod(member.f.FieldType).Invoke(Serializer, args);
+                    Building = null;
                     member.f.SetValue(member.c, args[1]);
                 }
             }
@@ -255,7 +260,7 @@ public static class DataAssets
         }
     }
 
-    /// <summary>A member holding an asset (a scriptable object, an animator controller, a clip...) reads {"bName", "bType"}: a balance asset from the cache, any other by name.</summary>
+    /// <summary>A member holding an asset (a scriptable object, an animator controller, a clip...) reads {"bName", "bType"}: a balance asset from the cache, a prefab of data/ by its path (as a component or object), any other by name; in a prefab, {"child": path} names one of its own objects.</summary>
     sealed class AssetReference : fsConverter
     {
         readonly BalanceObjectsRuntimeCache cache;
@@ -284,6 +289,13 @@ public static class DataAssets
 
         public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
         {
+            // A prefab's member may name an object of the prefab itself, {"child": "path/under/it"}.
+            fsData child;
+            if (data.Type == fsDataType.Object && data.AsDictionary.TryGetValue("child", out child) && Prefab.Building != null)
+            {
+                instance = Prefab.Building.transform.Find(child.AsString)?.gameObject;
+                return instance != null ? fsResult.Success : fsResult.Fail("No child " + child.AsString + " in " + Prefab.Building.name);
+            }
             // An engine object written inline (not a reference) is left empty, as the serializer leaves it.
             if (!typeof(ScriptableObject).IsAssignableFrom(storageType) && !(data.Type == fsDataType.Object && data.AsDictionary.ContainsKey("bName")))
             {
@@ -298,6 +310,8 @@ public static class DataAssets
             BalanceObject balanceObject;
             instance = typeof(BalanceObject).IsAssignableFrom(type)
                 ? (cache.GetBalanceObject(type, name, out balanceObject) ? balanceObject : null)
+                : typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)
+                ? Resources.Load(name, type)
                 : assets.FirstOrDefault(a => a.name == name && type.IsInstanceOfType(a));
             return instance != null && storageType.IsInstanceOfType(instance) ? result : result + fsResult.Fail("No asset " + fsJsonPrinter.CompressedJson(data));
         }

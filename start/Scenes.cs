@@ -48,6 +48,7 @@ public static class Scenes
             Root<SoundManager>(roots);
             Root<MusicManager>(roots);
             var logo = Root<LogoProxy>(roots);
+            Set(logo, "logoScenePrefab", Resources.Load<LogoScene>("UI/LogoScene"));
             // The menu root holds the main menu and the team selection side by side: the menu shows one or the other.
             var menuRoot = Root<Transform>(roots, "MainMenu").gameObject;
             var menu = Child<MainMenuScene>(menuRoot, "MainMenuUI");
@@ -55,8 +56,20 @@ public static class Scenes
             Set(selection, "mainMenu", menu);
             Set(menu, "interfaceInTeamSelectionScene", selection);
             Set(menu, "CharacterSelectionUI", selection.gameObject);
+            // The co-op menu and the saved sessions list (its own panel) start hidden.
+            ((GameObject)Get(menu, "coopMenu")).SetActive(false);
+            Set(menu.continueSessionsUI, "continueSessionsPanel", menu.continueSessionsUI.gameObject);
+            menu.continueSessionsUI.gameObject.SetActive(false);
+            // Each difficulty button knows the other, so hovering one resets the other's highlight.
+            var challenge = (ButtonChangeDifficulty)Get(menu, "startGameChallengeButton");
+            var adventure = (ButtonChangeDifficulty)Get(menu, "startGameAdventureButton");
+            challenge.otherButtons = new[] { adventure };
+            adventure.otherButtons = new[] { challenge };
+            Set(menu, "creditsPrefab", Resources.Load<GameObject>("UI/Credits"));
             Set(selection, "IconPlacePrefab", Resources.Load<GameObject>("Menu/IconPlace"));
             Set(selection, "FullLengthIconPlacePrefab", Resources.Load<GameObject>("Menu/FullLengthIconPlace"));
+            // The third hero's slot opens with the achievement that unlocks the third hero.
+            Set(selection, "UnlockAchievement3rdCharacter", selection.charactersPreset.AllCharacters.Select(c => c.UnlockAchievement).FirstOrDefault(a => a != null));
             Set(selection, "sceneChat", Child<SceneCharacterChat>(selection.gameObject, "Chat"));
             // The intro movie plays on a quad of the selection screen.
             var movie = Child<MeshRenderer>(selection.gameObject, "Movie");
@@ -103,7 +116,6 @@ public static class Scenes
             // The window around the current hero within which the camera pans freely, in viewport units from the centre.
             input.cameraWindowMin = new Vector2(-0.2f, -0.2f);
             input.cameraWindowMax = new Vector2(0.2f, 0.2f);
-            Root<StartWindowsController>(roots);
             Root<TutorialController>(roots);
             Root<GameSessionControllersAggregator>(roots);
             Wake(roots);

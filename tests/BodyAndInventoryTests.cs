@@ -90,7 +90,7 @@ public class BodyAndInventoryTests
     [Fact]
     public void AHeroCoolsSlowerInAParkaThanWithoutIt()
     {
-        var hero = StartWithTheClockRunning()[2];
+        var hero = StartWithTheClockRunning()[1];
         Assert.Equal("Parka", hero.Ammo.CurrentOuterwear.name);
         var start = hero.stats[StatType.Warmth].value;
         Headless.RunUntil(() => false, 60);

@@ -11,7 +11,8 @@ using Object = UnityEngine.Object;
 /// <summary>A new game from the first scene, behind the licence check, driven as a player drives it.</summary>
 public class NewGameTests
 {
-    static readonly string[] Heroes = { "Engineer", "Doctor", "Radioman" };
+    /// <summary>The heroes a new player can pick: the radio operator is locked until the squad has passed into a next zone.</summary>
+    static readonly string[] Heroes = { "Engineer", "Doctor" };
 
     /// <summary>A new run of the player on the game's data: the logo, the brightness asked on first launch, the menu.</summary>
     internal static MainMenuScene StartToTheMenu()
@@ -58,12 +59,15 @@ public class NewGameTests
         return Object.FindObjectOfType<SceneCharactersSelection>();
     }
 
-    /// <summary>Clicks each hero of the roster twice (select, then into the first free slot) and Start; runs until the world stands.</summary>
+    /// <summary>Clicks each hero of the roster a player can click twice (select, then into the first free slot) and Start; runs until the world stands.</summary>
     static void PickTheTeamAndStart(SceneCharactersSelection selection)
     {
+        Headless.Step();
         foreach (var icon in selection.GetComponentsInChildren<CharactersSelectionPersonageIcon>())
         {
             var button = icon.GetComponentInChildren<Button>(true);
+            if (!button.interactable)
+                continue;
             if (!icon.IsSelected)
                 button.onClick.Invoke();
             button.onClick.Invoke();
@@ -86,7 +90,35 @@ public class NewGameTests
     public void NewGameOffersTheTutorialThenTheDifficultyThenTheTeamSelection()
     {
         var menu = StartToTheMenu();
-        var selection = NewGame(menu);
+
+        // The keyboard: down to Credits, whose text scrolls until Escape closes it.
+        for (int i = 0; i < 4; i++)
+            Press(KeyCode.DownArrow);
+        Assert.True(Named<ButtonWithBrackets>(menu, "creditsButton").IsSelect);
+        Press(KeyCode.Return);
+        var credits = Object.FindObjectOfType<CreditsUI>();
+        Assert.NotNull(credits);
+        var text = credits.GetComponentInChildren<Text>();
+        var y = text.transform.localPosition.y;
+        Headless.RunUntil(() => false, 10);
+        Assert.True(text.transform.localPosition.y > y);
+        Assert.Equal(LC.T("CREDITS_NAMES"), text.text);
+        Assert.NotEqual("CREDITS_NAMES", text.text);
+        Press(KeyCode.Escape);
+        Assert.Null(Object.FindObjectOfType<CreditsUI>());
+
+        // Down past Quit wraps to New Game; Return offers the tutorial, Escape declines it; Right moves from Challenge to Adventure, Return picks it.
+        Press(KeyCode.DownArrow);
+        Press(KeyCode.DownArrow);
+        Assert.True(Named<ButtonWithBrackets>(menu, "newGameButton").IsSelect);
+        Press(KeyCode.Return);
+        Assert.NotNull(Object.FindObjectOfType<YesNoMessageBox>());
+        Press(KeyCode.Escape);
+        Assert.True(Named<Transform>(menu, "difficulty").gameObject.activeSelf);
+        Press(KeyCode.RightArrow);
+        Assert.False(Named<ButtonChangeDifficulty>(menu, "startGameChallengeButton").IsSelect);
+        Press(KeyCode.Return);
+        var selection = Object.FindObjectOfType<SceneCharactersSelection>();
 
         Assert.NotNull(selection);
         Assert.True(MainMenuScene.isEasyMode);
@@ -97,16 +129,60 @@ public class NewGameTests
     }
 
     [Fact]
-    public void ThreeHeroesPickedInTheTeamSelectionStartTheWorld()
+    public void ANewPlayersRosterLocksTheRadioOperatorAndTheThirdSlotUntilTheSquadPassesIntoTheNextZone()
     {
         var selection = NewGame(StartToTheMenu());
-        Assert.Equal(Heroes.Length, selection.GetComponentsInChildren<CharactersSelectionPersonageIcon>().Length);
+        Headless.Step();
+        var icons = selection.GetComponentsInChildren<CharactersSelectionPersonageIcon>();
+        Assert.Equal(3, icons.Length);
+        // The radio operator shows its padlock and what unlocks it; the third slot is locked and says why.
+        var radioman = icons.Single(i => i.currentCharacter.name == "Radioman");
+        Assert.False(radioman.IsAvailable);
+        Assert.False(radioman.GetComponentInChildren<Button>(true).interactable);
+        Assert.Equal(string.Format(LC.T("ZonePassed"), 0, 1), radioman.GetComponent<UniversalTooltip>().textKey);
+        Assert.Equal(new[] { false, false, true }, selection.SlotInstances.Select(s => s.locked));
+        Assert.Equal(LC.T("OverloadedReflector"), selection.SlotInstances[2].Tooltip.textKey);
+        Assert.All(selection.GetComponentsInChildren<TranslateText>(), t => Assert.Equal(LC.T(t.LocalizationKey), t.TargetText.text));
+        Assert.Equal(LC.T("Locked_Slot_caption"), selection.SlotInstances[2].characterName.TargetText.text);
         PickTheTeamAndStart(selection);
 
         Assert.Equal(Heroes, SceneCharactersSelection.electedCharacters.Select(c => c.name));
         Assert.Empty(Headless.Exceptions);
         Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.World, 300));
         Assert.Null(Object.FindObjectOfType<MainMenuScene>());
+
+        // In play: one hero performs the ritual at the snow drift, the other sacrifices it, and the squad passes into the next zone.
+        Assert.True(Headless.RunUntil(() => R.game != null && R.game.world != null && R.game.world.squad.Heroes.Count == Heroes.Length && LoadingScreen.IsLoading, 2000));
+        ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
+        Headless.RunUntil(() => false, 10);
+        var drift = R.game.world.CurrentZone.Blockers.Single();
+        var heroes = R.game.world.squad.Heroes.Select(h => (Hero)h.Instance).ToList();
+        InputController.CharacterSelected(heroes[0]);
+        Headless.Step();
+        drift.Locator.StartTask(drift.Tasks.First(t => t.task.name == "Ritual"), heroes[0]);
+        Assert.True(Headless.RunUntil(() => heroes[0].Entity.Tasks.Any(t => t.task.name == "Sacrifice"), 600));
+        InputController.CharacterSelected(heroes[1]);
+        Headless.Step();
+        heroes[0].Locator.StartTask(heroes[0].Entity.Tasks.First(t => t.task.name == "Sacrifice"), heroes[1]);
+        Assert.True(Headless.RunUntil(() => R.game.world.CurrentZone == R.game.world.ZoneEntities[1] && !GamePanel.SceneInstance.NextZoneTransition, 1200));
+        Assert.True(SDK.Instance.GetAchievement(radioman.currentCharacter.UnlockAchievement));
+
+        // Back in the menu after the game is lost, the menu tells of the third hero and the next roster has it and three slots.
+        foreach (var hero in R.game.world.squad.Heroes)
+            hero.stats[Balance.StatType.Health].value = 0;
+        Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<GameOverUI>() != null, 600));
+        Headless.Step();
+        Named<ButtonWithBrackets>(Object.FindObjectOfType<GameOverUI>(), "quitButton").OnPointerClick(null);
+        Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<MainMenuScene>() != null, 600));
+        var menu = Object.FindObjectOfType<MainMenuScene>();
+        Assert.True(Named<Transform>(menu, "messageUnlocked3rdPersonage").gameObject.activeSelf);
+        Named<ButtonWithBrackets>(menu, "newGameButton").OnPointerClick(null);
+        Headless.Step();
+        Named<ButtonChangeDifficulty>(menu, "startGameAdventureButton").OnPointerClick(null);
+        Headless.Step();
+        selection = Object.FindObjectOfType<SceneCharactersSelection>();
+        Assert.All(selection.GetComponentsInChildren<CharactersSelectionPersonageIcon>(), icon => Assert.True(icon.GetComponentInChildren<Button>(true).interactable));
+        Assert.All(selection.SlotInstances, slot => Assert.False(slot.locked));
     }
 
     [Fact]

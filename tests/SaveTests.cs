@@ -70,7 +70,7 @@ public class SaveTests
         continueButton.OnPointerClick(null);
         Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.World, 300));
         Assert.True(Headless.RunUntil(() => R.game != null && R.game.world != null && R.game.world.CurrentZone != null
-            && R.game.world.squad.Heroes.Count == 3 && GamePanel.SceneInstance.toolsWindow != null, 2000));
+            && R.game.world.squad.Heroes.Count == 2 && GamePanel.SceneInstance.toolsWindow != null, 2000));
 
         Assert.True(R.game.Dungeon.wasLoaded);
         Assert.Equal(seed, R.Seed);
