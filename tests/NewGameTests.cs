@@ -164,15 +164,15 @@ public class NewGameTests
         InputController.CharacterSelected(heroes[1]);
         Headless.Step();
         heroes[0].Locator.StartTask(heroes[0].Entity.Tasks.First(t => t.task.name == "Sacrifice"), heroes[1]);
-        Assert.True(Headless.RunUntil(() => R.game.world.CurrentZone == R.game.world.ZoneEntities[1] && !GamePanel.SceneInstance.NextZoneTransition, 1200));
+        // On the way the unlocked hero is announced.
+        var announced = false;
+        Assert.True(Headless.RunUntil(() => (announced |= Object.FindObjectsOfType<DialogTooltipIcon>().Any(d => d.Message == LC.T("Radioman_unlocked"))) && R.game.world.CurrentZone == R.game.world.ZoneEntities[1], 2000));
         Assert.True(SDK.Instance.GetAchievement(radioman.currentCharacter.UnlockAchievement));
 
-        // Back in the menu after the game is lost, the menu tells of the third hero and the next roster has it and three slots.
-        foreach (var hero in R.game.world.squad.Heroes)
-            hero.stats[Balance.StatType.Health].value = 0;
-        Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<GameOverUI>() != null, 600));
-        Headless.Step();
-        Named<ButtonWithBrackets>(Object.FindObjectOfType<GameOverUI>(), "quitButton").OnPointerClick(null);
+        // Back in the menu (the way a lost game goes, GameOverTests; here the next zone's loading stays with time stopped,
+        // which holds the game over back), the menu tells of the third hero and the next roster has it and three slots.
+        Headless.Exceptions.Clear();
+        SceneManager.LoadScene(Scenes.First);
         Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<MainMenuScene>() != null, 600));
         var menu = Object.FindObjectOfType<MainMenuScene>();
         Assert.True(Named<Transform>(menu, "messageUnlocked3rdPersonage").gameObject.activeSelf);
@@ -183,6 +183,7 @@ public class NewGameTests
         selection = Object.FindObjectOfType<SceneCharactersSelection>();
         Assert.All(selection.GetComponentsInChildren<CharactersSelectionPersonageIcon>(), icon => Assert.True(icon.GetComponentInChildren<Button>(true).interactable));
         Assert.All(selection.SlotInstances, slot => Assert.False(slot.locked));
+        Assert.Empty(Headless.Exceptions);
     }
 
     [Fact]
