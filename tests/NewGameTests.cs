@@ -142,8 +142,10 @@ public class NewGameTests
         Assert.Equal(string.Format(LC.T("ZonePassed"), 0, 1), radioman.GetComponent<UniversalTooltip>().textKey);
         Assert.Equal(new[] { false, false, true }, selection.SlotInstances.Select(s => s.locked));
         Assert.Equal(LC.T("OverloadedReflector"), selection.SlotInstances[2].Tooltip.textKey);
-        Assert.All(selection.GetComponentsInChildren<TranslateText>(), t => Assert.Equal(LC.T(t.LocalizationKey), t.TargetText.text));
+        // No raw key on the screen: each text shown has its line in the table, the slots' captions too.
+        Assert.All(selection.GetComponentsInChildren<TranslateText>(), t => Assert.True(string.IsNullOrEmpty(t.LocalizationKey) || LC.HasKey(t.LocalizationKey), t.LocalizationKey));
         Assert.Equal(LC.T("Locked_Slot_caption"), selection.SlotInstances[2].characterName.TargetText.text);
+        Assert.All(selection.GetComponentsInChildren<UniversalTooltip>(true), t => Assert.DoesNotContain("_", t.textKey ?? ""));
         PickTheTeamAndStart(selection);
 
         Assert.Equal(Heroes, SceneCharactersSelection.electedCharacters.Select(c => c.name));
