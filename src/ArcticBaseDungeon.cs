@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Balance;
 using DungeonArchitect;
@@ -61,12 +62,38 @@ public class ArcticBaseDungeon : Dungeon
             var go = ((PropsEntity)socket.metadata).CreateInstance();
             go.transform.SetParent(socket.parent != null ? socket.parent.transform : this.transform, true);
         }
+        this.PlaceWalls(builder);
 
         // A loaded world brings back the squad of its save; a new one the squad the regime chose.
         yield return this.StartCoroutine(R.game.regime.CreateCharacters(this.wasLoaded ? world.squad.Characters.ToList() : this.NewSquad(world)));
 
         world.SyncState();
         world.SetCurrentZone(world.CurrentZone ?? world.ZoneEntities[0]);
+    }
+
+    /// <summary>
+    /// The walls stand where the theme puts its wall and window pieces, a door's cell left open: one box a cell long on the
+    /// Walls layer under the walls object of its room or building, which moves with the dungeon.
+    /// </summary>
+    void PlaceWalls(ArcticBaseDungeonBuilder builder)
+    {
+        var openings = new[] { ArcticBaseDungeonBuilder.INSIDE_DOOR, ArcticBaseDungeonBuilder.OUTSIDE_DOOR, ArcticBaseDungeonBuilder.ROOF_SNOW };
+        var walls = builder.PropSockets.Where(s => s.metadata is WallTransform && !openings.Any(s.SocketType.StartsWith));
+        foreach (var group in walls.GroupBy(s => s.parent))
+        {
+            // A piece's forward runs along its cell of the wall.
+            var lines = group.Select(s =>
+            {
+                var middle = s.Transform.MultiplyPoint3x4(Vector3.zero);
+                var along = s.Transform.MultiplyPoint3x4(Vector3.forward * B.ABC.GridCellSize / 2f) - middle;
+                return new KeyValuePair<Vector2, Vector2>(B.ABC.ToGrid(middle - along), B.ABC.ToGrid(middle + along));
+            });
+            List<BoxCollider> colliders = null;
+            InterriorGenerator.CreateLineColliders(lines, 0.2f, group.Key, ref colliders);
+            colliders.ForEach(c => c.gameObject.AddComponent<WallTile>());
+            group.Key.SetLayerRecursively("Walls");
+            group.Key.transform.SetParent(this.transform, true);
+        }
     }
 
     /// <summary>
@@ -92,12 +119,13 @@ public class ArcticBaseDungeon : Dungeon
     }
 
     /// <summary>
-    /// The squad the regime brings into a new game, side by side in the first room of the first zone.
+    /// The squad the regime brings into a new game, side by side across the middle of the first room of the first zone,
+    /// each an equal share of the room's width from the next and from the walls.
     /// </summary>
     System.Collections.Generic.List<CharacterEntity> NewSquad(ArcticBaseEntity world)
     {
-        var room = world.ZoneEntities[0].Buildings[0].Rooms[0].Shape.border.GetBounds().center;
-        var start = new Vector3(room.x, 0f, room.y) * B.ABC.GridCellSize;
-        return R.game.regime.Characters.Select((hero, i) => new CharacterEntity(hero, start + Vector3.right * i, Vector3.zero, world) { IsInSquad = true }).ToList();
+        var room = world.ZoneEntities[0].Buildings[0].Rooms[0].Shape.border.GetBounds();
+        var heroes = R.game.regime.Characters.ToList();
+        return heroes.Select((hero, i) => new CharacterEntity(hero, new Vector3(room.xMin + room.width * (i + 1) / (heroes.Count + 1), 0f, room.center.y) * B.ABC.GridCellSize, Vector3.zero, world) { IsInSquad = true }).ToList();
     }
 }

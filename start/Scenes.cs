@@ -94,6 +94,10 @@ public static class Scenes
             panel.connectingPlayerParent.SetActive(false);
             // The clock on the HUD: day, hours and minutes.
             Set(Child<GameTimeUI>(panel.gameObject, "GameTime"), "withMinutes", true);
+            // The game log the L key opens: a log scrolled to its newest message.
+            var log = Child<ScrolledGameLog>(panel.gameObject, "GameLog");
+            Child<ScrollRect>(log.gameObject, "Scroll");
+            Set(panel, "gameLogOpened", log);
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);

@@ -2,12 +2,13 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
-/// <summary>The world's HUD: the camera the player pans and zooms, the game log.</summary>
+/// <summary>The world's HUD: the camera the player pans and zooms, the game log, the speech bubbles.</summary>
 public class HudTests
 {
     [Fact]
-    public void TheScrollKeysPanTheCameraTheWheelZoomsItAndTheOpenedLogListsTheGamesMessages()
+    public void TheScrollKeysPanTheCameraTheWheelZoomsItTheOpenedLogListsEachMessageOnceAndAHeroSaysWhatItDoesInABubble()
     {
         NewGameTests.StartTheWorld();
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
@@ -37,7 +38,18 @@ public class HudTests
         GamePanelLog.Print("radio check");
         Headless.Step();
         var log = GamePanel.SceneInstance.GetComponentsInChildren<IGameLog>().First(l => l.isActiveAndEnabled);
-        Assert.Contains(log.GetComponentsInChildren<Text>(), text => text.text == "radio check");
+        Assert.Single(log.GetComponentsInChildren<Text>(), text => text.text == "radio check");
+
+        // The hero sent to search the nearest locker says so: a bubble over it, one with its name and words, a log line.
+        var hero = (Hero)R.game.world.squad.Heroes[0].Instance;
+        var locker = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "Search")).OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
+        locker.Locator.StartTask(locker.Tasks.First(t => t.task.name == "Search"), hero);
+        var words = LC.T("Search_phrase");
+        Assert.True(Headless.RunUntil(() => Object.FindObjectsOfType<DialogTooltipIcon>().Any(d => d.IsVisible && d.Message == words), 900));
+        var bubble = Object.FindObjectsOfType<DialogTooltipIcon>().First(d => d.Message == words);
+        Assert.Contains(bubble.GetComponentsInChildren<Text>(), text => text.text == hero.Entity.Description.Caption);
+        Assert.Contains(Object.FindObjectsOfType<DialogTooltip>(), d => d.Speaker == hero && d.isActiveAndEnabled);
+        Assert.Single(log.GetComponentsInChildren<Text>(), text => text.text.Contains(words));
         Assert.Empty(Headless.Exceptions);
     }
 }

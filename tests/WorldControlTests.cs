@@ -109,7 +109,7 @@ public class WorldControlTests
     }
 
     [Fact]
-    public void TheHeroPickedByItsPortraitWalksInAStraightLineToTheClickedFloorPoint()
+    public void TheHeroPickedByItsPortraitWalksStraightToAFloorPointOfItsRoomAndThroughTheDoorIntoTheNextRoom()
     {
         StartTheClock();
         var doctor = HeroAt(1);
@@ -120,12 +120,31 @@ public class WorldControlTests
         Assert.Same(doctor, InputController.CurrentCharacter);
 
         var start = doctor.transform.position;
-        var target = start + new Vector3(0f, 0f, -1.5f);
+        var target = start + new Vector3(0.8f, 0f, -1.2f);
         Click(target);
         Assert.True(Headless.RunUntil(() => (doctor.transform.position - start).magnitude > 0.3f, 60));
         var onTheWay = doctor.transform.position;
         Assert.True(Vector3.Cross(target - start, onTheWay - start).magnitude < 0.01f);
         Assert.True(Headless.RunUntil(() => (doctor.transform.position - target).magnitude < 0.1f, 300));
+
+        // A point of the next room past the wall beside the door, the corner farthest from the door.
+        var room = doctor.Entity.CurrentRoom;
+        var door = room.Building.GetDoorsForRoom(room).First(d => d.Shape.roomA != null && d.Shape.roomB != null);
+        var next = (door.Shape.roomA == room.Shape ? door.Shape.roomB : door.Shape.roomA).entity;
+        var doorway = door.Instance.transform.position;
+        var bounds = next.Shape.border.GetBounds();
+        var corner = new[] { bounds.min, bounds.max, new Vector2(bounds.xMin, bounds.yMax), new Vector2(bounds.xMax, bounds.yMin) }
+            .Select(c => new Vector3(c.x + Mathf.Sign(bounds.center.x - c.x), 0f, c.y + Mathf.Sign(bounds.center.y - c.y)) * B.ABC.GridCellSize)
+            .OrderBy(c => (c - doorway).sqrMagnitude).Last();
+        Click(corner);
+        float byTheDoor = float.MaxValue;
+        Assert.True(Headless.RunUntil(() =>
+        {
+            byTheDoor = Mathf.Min(byTheDoor, (doctor.transform.position - doorway).magnitude);
+            return doctor.Entity.CurrentRoom == next && !doctor.Goes;
+        }, 1200));
+        Assert.True(byTheDoor < 0.3f);
+        Assert.True((doctor.transform.position - corner).magnitude < 0.6f);
         Assert.Empty(Headless.Exceptions);
     }
 

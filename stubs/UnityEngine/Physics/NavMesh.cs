@@ -1,4 +1,8 @@
-// Stand-in for the engine's NavMesh: the walkable surface is open everywhere, so paths are straight lines and samples land where asked.
+// Stand-in for the engine's NavMesh: the walkable surface is the ground less the walls (the solid colliders of the Walls
+// layer, which a baked mesh leaves out), so paths are straight lines that end partial where they meet a wall, and samples
+// land where asked.
+using System.Linq;
+
 namespace UnityEngine
 {
     public static class NavMesh
@@ -7,9 +11,19 @@ namespace UnityEngine
 
         public static int pathfindingIterationsPerFrame { get; set; } = 100;
 
+        const float WallClearance = 0.05f;
+
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
         {
-            path.Set(new[] { sourcePosition, targetPosition }, NavMeshPathStatus.PathComplete);
+            // Cast just above the ground; a partial path stops short of the wall, at its start when the wall is right there.
+            var way = targetPosition - sourcePosition;
+            var wall = way == Vector3.zero ? default(RaycastHit) : Physics.RaycastAll(new Ray(sourcePosition + Vector3.up * 0.1f, way), way.magnitude, LayerMask.GetMask("Walls")).FirstOrDefault(h => !h.collider.isTrigger);
+            if (wall.collider == null)
+                path.Set(new[] { sourcePosition, targetPosition }, NavMeshPathStatus.PathComplete);
+            else if (wall.distance > WallClearance)
+                path.Set(new[] { sourcePosition, sourcePosition + way.normalized * (wall.distance - WallClearance) }, NavMeshPathStatus.PathPartial);
+            else
+                path.Set(new[] { sourcePosition }, NavMeshPathStatus.PathPartial);
             return true;
         }
 
