@@ -72,21 +72,25 @@ public class ArcticBaseDungeon : Dungeon
     }
 
     /// <summary>
-    /// The walls stand where the theme puts its wall and window pieces, a door's cell left open: one box a cell long on the
-    /// Walls layer under the walls object of its room or building, which moves with the dungeon.
+    /// The walls between rooms stand where the theme puts their wall and window pieces, a door's cell left open: one box a
+    /// cell long on the Walls layer under the walls object of its room, which moves with the dungeon. A building's outer
+    /// walls are left out, as the outdoors around the buildings is walked without them.
     /// </summary>
     void PlaceWalls(ArcticBaseDungeonBuilder builder)
     {
-        var openings = new[] { ArcticBaseDungeonBuilder.INSIDE_DOOR, ArcticBaseDungeonBuilder.OUTSIDE_DOOR, ArcticBaseDungeonBuilder.ROOF_SNOW };
-        var walls = builder.PropSockets.Where(s => s.metadata is WallTransform && !openings.Any(s.SocketType.StartsWith));
+        var sockets = builder.PropSockets.Where(s => s.metadata is WallTransform).ToList();
+        System.Func<PropSocket, Vector3> middle = s => s.Transform.MultiplyPoint3x4(Vector3.zero);
+        var outside = new[] { ArcticBaseDungeonBuilder.OUTSIDE_WALL, ArcticBaseDungeonBuilder.OUTSIDE_WINDOW, ArcticBaseDungeonBuilder.OUTSIDE_DOOR };
+        var inside = new[] { ArcticBaseDungeonBuilder.INSIDE_WALL, ArcticBaseDungeonBuilder.INSIDE_WINDOW };
+        var outer = new HashSet<Vector3>(sockets.Where(s => outside.Any(s.SocketType.StartsWith)).Select(middle));
+        var walls = sockets.Where(s => inside.Any(s.SocketType.StartsWith) && !outer.Contains(middle(s)));
         foreach (var group in walls.GroupBy(s => s.parent))
         {
             // A piece's forward runs along its cell of the wall.
             var lines = group.Select(s =>
             {
-                var middle = s.Transform.MultiplyPoint3x4(Vector3.zero);
-                var along = s.Transform.MultiplyPoint3x4(Vector3.forward * B.ABC.GridCellSize / 2f) - middle;
-                return new KeyValuePair<Vector2, Vector2>(B.ABC.ToGrid(middle - along), B.ABC.ToGrid(middle + along));
+                var along = s.Transform.MultiplyPoint3x4(Vector3.forward * B.ABC.GridCellSize / 2f) - middle(s);
+                return new KeyValuePair<Vector2, Vector2>(B.ABC.ToGrid(middle(s) - along), B.ABC.ToGrid(middle(s) + along));
             });
             List<BoxCollider> colliders = null;
             InterriorGenerator.CreateLineColliders(lines, 0.2f, group.Key, ref colliders);

@@ -16,8 +16,8 @@ public class AnomalyTests
         var heroes = R.game.world.squad.Heroes.ToList();
         var description = B.ABC.characters.AllAnomalies.Single();
 
-        // The regime spawns the zone's anomaly a few steps away from the squad.
-        var npc = (NPC)R.game.regime.CharacterInstantiate(description, heroes[0].InstancePos + new Vector3(4, 0, 0));
+        // The regime spawns the zone's anomaly a few steps away from the squad, in its room.
+        var npc = (NPC)R.game.regime.CharacterInstantiate(description, heroes[0].InstancePos + new Vector3(2.5f, 0, 0));
         Assert.True(Headless.RunUntil(() => npc.EffectsApplier != null, 100));
         Assert.Contains(npc.Entity, R.game.world.squad.Characters);
         var hero = npc.Entity.HeroToPursuit;

@@ -41,13 +41,13 @@ public class StoryAndZoneTests
         InputController.CharacterSelected(victim);
         Headless.Step();
         drift.Locator.StartTask(drift.Tasks.First(t => t.task.name == "Ritual"), victim);
-        Assert.True(Headless.RunUntil(() => victim.Entity.Tasks.Any(t => t.task.name == "Sacrifice"), 600));
+        Assert.True(Headless.RunUntil(() => victim.Entity.Tasks.Any(t => t.task.name == "Sacrifice"), 1500));
 
         // Another hero sacrifices it: the murder at the drift, then the squad goes through into the next zone.
         InputController.CharacterSelected(murderer);
         Headless.Step();
         victim.Locator.StartTask(victim.Entity.Tasks.First(t => t.task.name == "Sacrifice"), murderer);
-        Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.NextZoneTransition, 600));
+        Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.NextZoneTransition, 1500));
         Assert.True(Headless.RunUntil(() => world.CurrentZone == next, 600));
 
         Assert.True(victim.IsDead);
