@@ -34,7 +34,9 @@ public class HudTests
         Input.SetAxis("Mouse ScrollWheel", 0f);
         Assert.True(camera.orthographicSize < size);
 
-        GamePanel.SceneInstance.OpenCloseLog();
+        Input.Press(KeyCode.L);
+        Headless.Step();
+        Input.Release(KeyCode.L);
         GamePanelLog.Print("radio check");
         Headless.Step();
         var log = GamePanel.SceneInstance.GetComponentsInChildren<IGameLog>().First(l => l.isActiveAndEnabled);
