@@ -117,6 +117,10 @@ public static class Scenes
             panel.chatPanel.nicknameColors = new[] { new Color(1f, 0.8f, 0.2f), new Color(0.4f, 0.8f, 1f), new Color(0.6f, 1f, 0.4f) };
             // The clock on the HUD: day, hours and minutes.
             Set(Child<GameTimeUI>(panel.gameObject, "GameTime"), "withMinutes", true);
+            // The game log the L key opens: a log scrolled to its newest message.
+            var log = Child<ScrolledGameLog>(panel.gameObject, "GameLog");
+            Child<ScrollRect>(log.gameObject, "Scroll");
+            Set(panel, "gameLogOpened", log);
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);
