@@ -452,7 +452,10 @@ public class Hero : Character
         }
 
         if (Entity.CurrentToolWeapon != null)
+        {
             Entity.Items.AddItems(Entity.CurrentToolWeapon);
+            Ammo.AttachToolWeapon(Entity.Items[Entity.Items.ItemsCount - 1]);
+        }
 
         if (Entity.CurrentAccessory != null)
         {

@@ -204,15 +204,19 @@ public static class DataAssets
             {
                 foreach (var pair in values.AsDictionary)
                 {
-                    var member = prefab.GetComponents<Component>().Select(c => new { c, f = Field(c.GetType(), pair.Key) }).FirstOrDefault(m => m.f != null);
+                    var member = prefab.GetComponents<Component>().Select(c => new { c, f = Field(c.GetType(), pair.Key), p = Property(c.GetType(), pair.Key) }).FirstOrDefault(m => m.f != null || (m.p != null && m.p.CanWrite));
                     if (member == null)
                     {
                         result += fsResult.Fail("No member " + pair.Key + " on " + prefab.name);
                         continue;
                     }
-                    var args = new[] { pair.Value, member.f.GetValue(member.c) };
-                    result += (fsResult)deserialize.MakeGenericMethod(member.f.FieldType).Invoke(Serializer, args);
-                    member.f.SetValue(member.c, args[1]);
+                    // A component's serialized property (a collider's isTrigger...) is set as a field is.
+                    var args = new[] { pair.Value, member.f != null ? member.f.GetValue(member.c) : member.p.GetValue(member.c, null) };
+                    result += (fsResult)deserialize.MakeGenericMethod(member.f != null ? member.f.FieldType : member.p.PropertyType).Invoke(Serializer, args);
+                    if (member.f != null)
+                        member.f.SetValue(member.c, args[1]);
+                    else
+                        member.p.SetValue(member.c, args[1], null);
                 }
             }
             // Members the prefab leaves empty: references to scene objects, which a prefab cannot hold; their blanks go.
@@ -241,6 +245,17 @@ public static class DataAssets
         {
             serialized = fsData.Null;
             return fsResult.Fail("Prefabs are only read");
+        }
+
+        static PropertyInfo Property(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                var property = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (property != null)
+                    return property;
+            }
+            return null;
         }
 
         static FieldInfo Field(Type type, string name)
