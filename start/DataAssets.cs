@@ -141,12 +141,14 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "inactive": true}:
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "onClick": method, "inactive": true}:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
     /// component's member named as a child refers to it (the engine's placeholders take it), members in "empty" stay unset.
     /// </summary>
     sealed class Prefab : fsConverter
     {
+        readonly List<Func<fsResult>> clicks = new List<Func<fsResult>>();
+
         public override bool CanProcess(Type type)
         {
             return type == typeof(GameObject);
@@ -165,7 +167,14 @@ public static class DataAssets
         public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
         {
             var prefab = instance as GameObject;
-            return prefab != null ? this.Build(prefab, data.AsDictionary) : fsResult.Fail("No blank prefab to fill");
+            if (prefab == null)
+                return fsResult.Fail("No blank prefab to fill");
+            var result = this.Build(prefab, data.AsDictionary);
+            // Clicks last, when the components above the buttons are there.
+            foreach (var click in this.clicks)
+                result += click();
+            this.clicks.Clear();
+            return result;
         }
 
         fsResult Build(GameObject prefab, Dictionary<string, fsData> data)
@@ -197,6 +206,19 @@ public static class DataAssets
                     result += fsResult.Fail("No component type " + name);
                 else if (prefab.GetComponent(type) == null)
                     prefab.AddComponent(type);
+            }
+            // A button's click saved with the prefab ({"onClick": method}): the method of the component above it that has it.
+            fsData click;
+            if (data.TryGetValue("onClick", out click))
+            {
+                this.clicks.Add(() =>
+                {
+                    var target = prefab.GetComponentsInParent<Component>(true).FirstOrDefault(c => c.GetType().GetMethod(click.AsString, Type.EmptyTypes) != null);
+                    if (target == null || prefab.GetComponent<UnityEngine.UI.Button>() == null)
+                        return fsResult.Fail("No button or no method " + click.AsString + " for " + prefab.name);
+                    prefab.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(target, click.AsString);
+                    return fsResult.Success;
+                });
             }
             // Values the prefab gives its components' members ({"members": {name: value}}), each read into the component declaring it.
             fsData values;

@@ -27,7 +27,12 @@ public class BodyAndInventoryTests
 
     static int Canned()
     {
-        return R.game.world.squad.Items.ReadableItems.Where(i => i.item.name == "Canned").Sum(i => i.Amount);
+        return Count("Canned");
+    }
+
+    static int Count(string item)
+    {
+        return R.game.world.squad.Items.ReadableItems.Where(i => i.item.name == item).Sum(i => i.Amount);
     }
 
     [Fact]
@@ -40,17 +45,25 @@ public class BodyAndInventoryTests
         chilled.stats[StatType.Warmth].value = 0;
         Assert.True(chilled.EnvironmentTemperature > 0);
         Headless.RunUntil(() => false, 60);
-        Assert.True(chilled.stats[StatType.Warmth].value > 0);
+        Assert.True(chilled.stats[StatType.Warmth].value > 0, "warm");
         Assert.All(heroes.Skip(1), h => Assert.True(h.stats[StatType.Warmth].value < 100 && h.stats[StatType.Warmth].value > h.EnvironmentTemperature));
 
         // Health at zero: anabiosis with its countdown of critical health, then the "death" trigger and the Dead state.
         var hero = heroes[0].Instance;
         heroes[0].stats[StatType.Health].value = 0;
-        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Anabiosis, 30));
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Anabiosis, 30), "anabiosis " + hero.CurrentState);
         Assert.NotNull(heroes[0].AnabiosisEntity);
-        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Dead, 300));
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Dead, 300), "dead " + hero.CurrentState);
         Assert.True(hero.IsDead);
         Assert.Equal(0, heroes[0].AnabiosisEntity.Fuel);
+
+        // The cold brings Freezing, which costs health while it lasts; a madness comes through the madness config.
+        var cold = heroes[1];
+        cold.stats[StatType.Warmth].value = 0;
+        Assert.True(Headless.RunUntil(() => cold.Effects.Any(e => e.effect.name == "Freezing"), 60), "freezing " + cold.stats[StatType.Warmth].value);
+        Assert.True(Headless.RunUntil(() => cold.stats[StatType.Health].value < 100, 200), "health " + cold.stats[StatType.Health].value);
+        cold.HandleAction(new AddMadness());
+        Assert.Contains(cold.Effects, e => e.effect is Madness);
 
         // The rest of the squad stands, so the game goes on.
         Assert.All(heroes.Skip(1), h => Assert.False(h.Instance.IsFallen));
@@ -65,7 +78,9 @@ public class BodyAndInventoryTests
         InputController.CharacterSelected(hero);
         Headless.Step();
         hero.Entity.stats[StatType.Food].value = 50;
+        hero.Entity.stats[StatType.Health].value = 50;
         int canned = Canned();
+        int bandages = Count("Bandage");
 
         Press(KeyCode.I);
         var inventory = GamePanel.SceneInstance.inventoryWindow;
@@ -84,6 +99,21 @@ public class BodyAndInventoryTests
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 300));
         Assert.Equal(80, hero.Entity.stats[StatType.Food].value, 3);
         Assert.Equal(canned - 1, Canned());
+
+        // A bandage dropped the same way heals.
+        Press(KeyCode.I);
+        Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.CurrentWindow == inventory, 60));
+        var bandage = inventory.GetComponentsInChildren<ItemImage>().FirstOrDefault(i => i.Item.item.name == "Bandage");
+        Assert.True(bandage != null, "bandage " + string.Join(",", inventory.GetComponentsInChildren<ItemImage>().Select(i => i.Item == null ? "null" : i.Item.item.name)));
+        drag = new PointerEventData(EventSystem.current) { pointerDrag = bandage.gameObject };
+        bandage.OnBeginDrag(drag);
+        inventory.GetComponentsInChildren<CharacterIconInventory>().First(i => i.CurrentCharacter == hero).OnDrop(drag);
+        bandage.OnEndDrag(drag);
+        Press(KeyCode.Escape);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null, 60));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 300));
+        Assert.True(hero.Entity.stats[StatType.Health].value > 70, "healed " + hero.Entity.stats[StatType.Health].value);
+        Assert.Equal(bandages - 1, Count("Bandage"));
         Assert.Empty(Headless.Exceptions);
     }
 

@@ -23,16 +23,15 @@ public class RepairTests
         return R.game.world.squad.Items.ReadableItems.Where(i => i.item.name == "Tape").Sum(i => i.Amount);
     }
 
-    /// <summary>A new game whose squad holds a worn crowbar (40 of 100) and the given tape; a workbench stands by the
-    /// locker nearest to the first hero, who uses it until the tools window opens on it; then the crowbar's tile is clicked.</summary>
+    /// <summary>A new game whose squad holds a worn crowbar (40 of 100) and the given tape; the first hero uses the
+    /// workbench of its room until the tools window opens on it; then the crowbar's tile is clicked.</summary>
     static void ChooseTheWornCrowbarAtTheWorkbench(int tape)
     {
         NewGameTests.StartTheWorld();
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
         Headless.RunUntil(() => false, 10);
         var hero = (Hero)R.game.world.squad.Heroes[0].Instance;
-        var locker = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "Search")).OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
-        var workbench = PropsEntity.CreateAndAttach(Asset<CommonProps>("Workbench"), locker);
+        var workbench = R.game.world.CurrentZone.AllProps.Where(p => p.Props.name == "Workbench").OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
         crowbar = R.game.world.squad.Items.AddItems(new ItemInstance(Asset<Item>("Crowbar"), 1) { Durability = 40 });
         if (tape > 0)
             R.game.world.squad.Items.AddItems(new ItemInstance(Asset<Item>("Tape"), tape));
@@ -61,7 +60,7 @@ public class RepairTests
         Assert.Equal(40, crowbar.Durability);
         Assert.Equal(1, Tape());
 
-        repair.RepairClick();
+        RepairButton().onClick.Invoke();
         Assert.True(RepairWindow.isRepairing);
         Assert.True(Headless.RunUntil(() => !RepairWindow.isRepairing, 200));
         Assert.Equal(crowbar.item.maxDurability, crowbar.Durability);

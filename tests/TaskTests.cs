@@ -53,6 +53,13 @@ public class TaskTests
         Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Idle, 100));
         Assert.Empty(Headless.Exceptions);
 
+        // A careful search needs the crowbar, which the radio operator holds from the start and the engineer lacks.
+        var careful = R.game.world.CurrentZone.AllProps.SelectMany(p => p.Tasks).First(t => t.task.name == "SearchCarefully");
+        var radioman = R.game.world.squad.Heroes.Single(h => h.Ammo.CurrentToolWeapon != null && h.Ammo.CurrentToolWeapon.name == "Crowbar");
+        Assert.False(careful.task.CanStart(hero.Entity, careful.TaskHolder));
+        Assert.NotEqual("", careful.task.GetConditionsMessage(hero.Entity, careful.TaskHolder));
+        Assert.True(careful.task.CanStart(radioman, careful.TaskHolder));
+
         Assert.False(GameSessionControllersAggregator.SaveExist);
         Application.Quit();
         Headless.Run();

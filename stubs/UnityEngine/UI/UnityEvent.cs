@@ -1,4 +1,5 @@
-// Stand-in for the engine's UnityEvent: keeps runtime listeners and calls them in order on Invoke.
+// Stand-in for the engine's UnityEvent: keeps the persistent calls a prefab is saved with (a target object and its
+// method, copied with the prefab) and runtime listeners, and calls them in that order on Invoke.
 using System;
 using System.Collections.Generic;
 
@@ -7,14 +8,30 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent
     {
+        [Serializable]
+        class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+        }
+
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         private readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => m_Calls.Add(call);
         public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
         public void RemoveAllListeners() => m_Calls.Clear();
 
+        /// <summary>A call saved with the prefab, as the editor adds it.</summary>
+        public void AddPersistentListener(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+
         public void Invoke()
         {
+            foreach (var call in m_PersistentCalls.ToArray())
+            {
+                if (call.target != null)
+                    call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes).Invoke(call.target, null);
+            }
             foreach (var call in m_Calls.ToArray())
             {
                 call();
