@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Balance;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -32,9 +33,28 @@ public class TaskTests
         return hero.Entity.Items.InventoryItems.Where(i => i.item.name == "Canned").Sum(i => i.Amount);
     }
 
+    static void Click(Vector3 ground)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+        Headless.Step();
+        Input.Press(KeyCode.Mouse0);
+        Headless.Step();
+        Input.Release(KeyCode.Mouse0);
+        Headless.Step();
+    }
+
+    /// <summary>The hero steps back from the locker (away from the others), still near enough for its task lighter to
+    /// light it; the mouse over the locker shows the locator's buttons and the search's button is clicked.</summary>
     static void StartTheSearch()
     {
-        locker.Locator.StartTask(search, hero);
+        var back = hero.transform.position + new Vector3(0f, 0f, -1.5f);
+        Click(back);
+        Assert.True(Headless.RunUntil(() => (hero.transform.position - back).magnitude < 0.3f, 300));
+        Assert.True(locker.Locator.IsLight);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(locker.InstancePos);
+        TaskLocatorButton button = null;
+        Assert.True(Headless.RunUntil(() => (button = locker.Locator.TaskButtons.FirstOrDefault(b => b.CurrentTask == search && b.gameObject.activeInHierarchy)) != null, 60));
+        button.GetComponentInChildren<Button>(true).onClick.Invoke();
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == search, 600));
         Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Busy, 100));
     }
