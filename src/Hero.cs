@@ -231,6 +231,7 @@ public class Hero : Character
         modelSelectionCircle.SetActive(IsThisSelected && CanMove && IsVisible);
 
         ActivateSnoreSound();
+        PrepareButtonsToExchange();
         UpdateCameraFrost();
 
         redCircle.SetActive(damageIcon != null);

@@ -141,7 +141,7 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "onClick": method, "inactive": true}:
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value or {"child": path}}, "empty": [member names], "onClick": method, "inactive": true}:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
     /// component's member named as a child refers to it (the engine's placeholders take it), members in "empty" stay unset.
     /// </summary>
@@ -232,9 +232,15 @@ public static class DataAssets
                         result += fsResult.Fail("No member " + pair.Key + " on " + prefab.name);
                         continue;
                     }
-                    // A component's serialized property (a collider's isTrigger...) is set as a field is.
+                    // A component's serialized property (a collider's isTrigger...) is set as a field is; {"child": path} names
+                    // an object of the prefab (a button's target graphic...).
+                    var memberType = member.f != null ? member.f.FieldType : member.p.PropertyType;
                     var args = new[] { pair.Value, member.f != null ? member.f.GetValue(member.c) : member.p.GetValue(member.c, null) };
-                    result += (fsResult)deserialize.MakeGenericMethod(member.f != null ? member.f.FieldType : member.p.PropertyType).Invoke(Serializer, args);
+                    var child = pair.Value.Type == fsDataType.Object && pair.Value.AsDictionary.ContainsKey("child") ? prefab.transform.Find(pair.Value.AsDictionary["child"].AsString) : null;
+                    if (child != null)
+                        args[1] = memberType == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(memberType);
+                    else
+                        result += (fsResult)deserialize.MakeGenericMethod(memberType).Invoke(Serializer, args);
                     if (member.f != null)
                         member.f.SetValue(member.c, args[1]);
                     else

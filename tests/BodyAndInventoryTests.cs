@@ -2,6 +2,7 @@ using System.Linq;
 using Balance;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -45,23 +46,23 @@ public class BodyAndInventoryTests
         chilled.stats[StatType.Warmth].value = 0;
         Assert.True(chilled.EnvironmentTemperature > 0);
         Headless.RunUntil(() => false, 60);
-        Assert.True(chilled.stats[StatType.Warmth].value > 0, "warm");
+        Assert.True(chilled.stats[StatType.Warmth].value > 0);
         Assert.All(heroes.Skip(1), h => Assert.True(h.stats[StatType.Warmth].value < 100 && h.stats[StatType.Warmth].value > h.EnvironmentTemperature));
 
         // Health at zero: anabiosis with its countdown of critical health, then the "death" trigger and the Dead state.
         var hero = heroes[0].Instance;
         heroes[0].stats[StatType.Health].value = 0;
-        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Anabiosis, 30), "anabiosis " + hero.CurrentState);
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Anabiosis, 30));
         Assert.NotNull(heroes[0].AnabiosisEntity);
-        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Dead, 300), "dead " + hero.CurrentState);
+        Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Dead, 300));
         Assert.True(hero.IsDead);
         Assert.Equal(0, heroes[0].AnabiosisEntity.Fuel);
 
         // The cold brings Freezing, which costs health while it lasts; a madness comes through the madness config.
         var cold = heroes[1];
         cold.stats[StatType.Warmth].value = 0;
-        Assert.True(Headless.RunUntil(() => cold.Effects.Any(e => e.effect.name == "Freezing"), 60), "freezing " + cold.stats[StatType.Warmth].value);
-        Assert.True(Headless.RunUntil(() => cold.stats[StatType.Health].value < 100, 200), "health " + cold.stats[StatType.Health].value);
+        Assert.True(Headless.RunUntil(() => cold.Effects.Any(e => e.effect.name == "Freezing"), 60));
+        Assert.True(Headless.RunUntil(() => cold.stats[StatType.Health].value < 100, 200));
         cold.HandleAction(new AddMadness());
         Assert.Contains(cold.Effects, e => e.effect is Madness);
 
@@ -103,8 +104,7 @@ public class BodyAndInventoryTests
         // A bandage dropped the same way heals.
         Press(KeyCode.I);
         Assert.True(Headless.RunUntil(() => GamePanel.SceneInstance.CurrentWindow == inventory, 60));
-        var bandage = inventory.GetComponentsInChildren<ItemImage>().FirstOrDefault(i => i.Item.item.name == "Bandage");
-        Assert.True(bandage != null, "bandage " + string.Join(",", inventory.GetComponentsInChildren<ItemImage>().Select(i => i.Item == null ? "null" : i.Item.item.name)));
+        var bandage = inventory.GetComponentsInChildren<ItemImage>().First(i => i.Item.item.name == "Bandage");
         drag = new PointerEventData(EventSystem.current) { pointerDrag = bandage.gameObject };
         bandage.OnBeginDrag(drag);
         inventory.GetComponentsInChildren<CharacterIconInventory>().First(i => i.CurrentCharacter == hero).OnDrop(drag);
@@ -112,8 +112,45 @@ public class BodyAndInventoryTests
         Press(KeyCode.Escape);
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null, 60));
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 300));
-        Assert.True(hero.Entity.stats[StatType.Health].value > 70, "healed " + hero.Entity.stats[StatType.Health].value);
+        Assert.True(hero.Entity.stats[StatType.Health].value > 70);
         Assert.Equal(bandages - 1, Count("Bandage"));
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    static void Drag(ItemImage image, IDropHandler target)
+    {
+        var drag = new PointerEventData(EventSystem.current) { pointerDrag = image.gameObject };
+        image.OnBeginDrag(drag);
+        target.OnDrop(drag);
+        image.OnEndDrag(drag);
+    }
+
+    [Fact]
+    public void TheExchangeButtonOfANearbyHeroOpensTheExchangeWhereParkasAreTakenOffSwappedBetweenTheHeroesAndPutOn()
+    {
+        var heroes = StartWithTheClockRunning();
+        var engineer = (Hero)heroes[0].Instance;
+        var doctor = (Hero)heroes[1].Instance;
+        InputController.CharacterSelected(engineer);
+        Headless.RunUntil(() => false, 5);
+        var panel = GamePanel.SceneInstance;
+        panel.InventoryButton.GetComponentsInChildren<Button>(true).Single(b => b != panel.InventoryButton).onClick.Invoke();
+        Assert.True(Headless.RunUntil(() => panel.CurrentWindow is ExchangeUI, 30));
+        var exchange = (ExchangeUI)panel.CurrentWindow;
+        var windows = exchange.GetComponentsInChildren<EquipmentWindow>(true);
+        var pools = exchange.GetComponentsInChildren<ItemsPoolUI>(true);
+
+        // The engineer's parka taken off into the doctor's side.
+        Drag(windows[0].GetComponentInChildren<ItemImage>(true), pools[1]);
+        Assert.True(Headless.RunUntil(() => engineer.Ammo.CurrentOuterwear == null, 60));
+        Assert.Contains(exchange.LeftPool.ReadableItems, i => i.item.name == "Parka" && i.Amount > 0);
+
+        // The doctor's parka goes to the engineer, then the one in the pool is put on the doctor.
+        Drag(windows[1].GetComponentInChildren<ItemImage>(true), windows[0]);
+        Assert.True(Headless.RunUntil(() => engineer.Ammo.CurrentOuterwear != null && doctor.Ammo.CurrentOuterwear == null, 60));
+        Drag(pools[1].GetComponentsInChildren<ItemImage>(true).First(i => i.Item.item.name == "Parka"), windows[1]);
+        Assert.True(Headless.RunUntil(() => doctor.Ammo.CurrentOuterwear != null, 120));
+        Assert.DoesNotContain(exchange.LeftPool.ReadableItems, i => i.item.name == "Parka" && i.Amount > 0);
         Assert.Empty(Headless.Exceptions);
     }
 
