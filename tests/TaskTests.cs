@@ -43,6 +43,15 @@ public class TaskTests
         Headless.Step();
     }
 
+    /// <summary>The mouse over a lit prop shows its locator's buttons; the task's one is clicked.</summary>
+    static void ClickTheTaskButton(PropsEntity prop, TaskInstance task)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(prop.InstancePos);
+        TaskLocatorButton button = null;
+        Assert.True(Headless.RunUntil(() => (button = prop.Locator.TaskButtons.FirstOrDefault(b => b.CurrentTask == task && b.gameObject.activeInHierarchy)) != null, 60));
+        button.GetComponentInChildren<Button>(true).onClick.Invoke();
+    }
+
     /// <summary>The hero steps back from the locker (away from the others), still near enough for its task lighter to
     /// light it; the mouse over the locker shows the locator's buttons and the search's button is clicked.</summary>
     static void StartTheSearch()
@@ -51,10 +60,7 @@ public class TaskTests
         Click(back);
         Assert.True(Headless.RunUntil(() => (hero.transform.position - back).magnitude < 0.3f, 300));
         Assert.True(locker.Locator.IsLight);
-        Input.mousePosition = Camera.main.WorldToScreenPoint(locker.InstancePos);
-        TaskLocatorButton button = null;
-        Assert.True(Headless.RunUntil(() => (button = locker.Locator.TaskButtons.FirstOrDefault(b => b.CurrentTask == search && b.gameObject.activeInHierarchy)) != null, 60));
-        button.GetComponentInChildren<Button>(true).onClick.Invoke();
+        ClickTheTaskButton(locker, search);
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == search, 600));
         Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Busy, 100));
     }
@@ -73,12 +79,21 @@ public class TaskTests
         Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Idle, 100));
         Assert.Empty(Headless.Exceptions);
 
-        // A careful search needs the crowbar, which the radio operator holds from the start and the engineer lacks.
-        var careful = R.game.world.CurrentZone.AllProps.SelectMany(p => p.Tasks).First(t => t.task.name == "SearchCarefully");
+        // A careful search needs the crowbar, which the radio operator holds from the start: his lighter lights a locker
+        // of his room, and its careful search's button refuses the engineer, who lacks it, with the reason in the game log.
+        var careful = R.game.world.CurrentZone.AllProps.First(p => p.Tasks.Any(t => t.task.name == "SearchCarefully") && p.Locator.IsLight);
+        var carefully = careful.Tasks.First(t => t.task.name == "SearchCarefully");
+        ClickTheTaskButton(careful, carefully);
+        Headless.RunUntil(() => false, 30);
+        Assert.Null(hero.Entity.ActiveTask);
+        Assert.False(carefully.IsInProgress);
+        GamePanel.SceneInstance.OpenCloseLog();
+        Headless.Step();
+        var log = GamePanel.SceneInstance.GetComponentsInChildren<IGameLog>().First(l => l.isActiveAndEnabled);
+        Assert.Contains(log.GetComponentsInChildren<Text>(), text => text.text == carefully.task.GetConditionsMessage(hero.Entity, careful));
         var radioman = R.game.world.squad.Heroes.Single(h => h.Ammo.CurrentToolWeapon != null && h.Ammo.CurrentToolWeapon.name == "Crowbar");
-        Assert.False(careful.task.CanStart(hero.Entity, careful.TaskHolder));
-        Assert.NotEqual("", careful.task.GetConditionsMessage(hero.Entity, careful.TaskHolder));
-        Assert.True(careful.task.CanStart(radioman, careful.TaskHolder));
+        Assert.True(carefully.task.CanStart(radioman, careful));
+        Assert.Empty(Headless.Exceptions);
 
         Assert.False(GameSessionControllersAggregator.SaveExist);
         Application.Quit();
