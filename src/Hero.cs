@@ -231,6 +231,7 @@ public class Hero : Character
         modelSelectionCircle.SetActive(IsThisSelected && CanMove && IsVisible);
 
         ActivateSnoreSound();
+        PrepareButtonsToExchange();
         UpdateCameraFrost();
 
         redCircle.SetActive(damageIcon != null);
@@ -452,7 +453,10 @@ public class Hero : Character
         }
 
         if (Entity.CurrentToolWeapon != null)
+        {
             Entity.Items.AddItems(Entity.CurrentToolWeapon);
+            Ammo.AttachToolWeapon(Entity.Items[Entity.Items.ItemsCount - 1]);
+        }
 
         if (Entity.CurrentAccessory != null)
         {

@@ -141,12 +141,14 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "inactive": true}:
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value or {"child": path}}, "empty": [member names], "onClick": method, "inactive": true}:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
     /// component's member named as a child refers to it (the engine's placeholders take it), an array member lists children by name, members in "empty" stay unset.
     /// </summary>
     sealed class Prefab : fsConverter
     {
+        readonly List<Func<fsResult>> clicks = new List<Func<fsResult>>();
+
         public override bool CanProcess(Type type)
         {
             return type == typeof(GameObject);
@@ -165,7 +167,14 @@ public static class DataAssets
         public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
         {
             var prefab = instance as GameObject;
-            return prefab != null ? this.Build(prefab, data.AsDictionary) : fsResult.Fail("No blank prefab to fill");
+            if (prefab == null)
+                return fsResult.Fail("No blank prefab to fill");
+            var result = this.Build(prefab, data.AsDictionary);
+            // Clicks last, when the components above the buttons are there.
+            foreach (var click in this.clicks)
+                result += click();
+            this.clicks.Clear();
+            return result;
         }
 
         /// <summary>The prefab whose members are being read, for the references to its own objects.</summary>
@@ -201,29 +210,54 @@ public static class DataAssets
                 else if (prefab.GetComponent(type) == null)
                     prefab.AddComponent(type);
             }
+            // A button's click saved with the prefab ({"onClick": method}): the method of the component above it that has it.
+            fsData click;
+            if (data.TryGetValue("onClick", out click))
+            {
+                this.clicks.Add(() =>
+                {
+                    var target = prefab.GetComponentsInParent<Component>(true).FirstOrDefault(c => c.GetType().GetMethod(click.AsString, Type.EmptyTypes) != null);
+                    if (target == null || prefab.GetComponent<UnityEngine.UI.Button>() == null)
+                        return fsResult.Fail("No button or no method " + click.AsString + " for " + prefab.name);
+                    prefab.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(target, click.AsString);
+                    return fsResult.Success;
+                });
+            }
             // Values the prefab gives its components' members ({"members": {name: value}}), each read into the component declaring it.
             fsData values;
             if (data.TryGetValue("members", out values))
             {
                 foreach (var pair in values.AsDictionary)
                 {
-                    var member = prefab.GetComponents<Component>().Select(c => new { c, f = Field(c.GetType(), pair.Key) }).FirstOrDefault(m => m.f != null);
+                    var member = prefab.GetComponents<Component>().Select(c => new { c, f = Field(c.GetType(), pair.Key), p = Property(c.GetType(), pair.Key) }).FirstOrDefault(m => m.f != null || (m.p != null && m.p.CanWrite));
                     if (member == null)
                     {
                         result += fsResult.Fail("No member " + pair.Key + " on " + prefab.name);
                         continue;
                     }
                     // An array of objects lists the prefab's children by name.
-                    if (member.f.FieldType == typeof(GameObject[]) && pair.Value.Type == fsDataType.Array)
+                    if (member.f != null && member.f.FieldType == typeof(GameObject[]) && pair.Value.Type == fsDataType.Array)
                     {
                         member.f.SetValue(member.c, pair.Value.AsList.Select(n => prefab.transform.Find(n.AsString).gameObject).ToArray());
                         continue;
                     }
-                    var args = new[] { pair.Value, member.f.GetValue(member.c) };
-                    Building = prefab;
-                    result += (fsResult)deserialize.MakeGenericMethod(member.f.FieldType).Invoke(Serializer, args);
-                    Building = null;
-                    member.f.SetValue(member.c, args[1]);
+                    // A component's serialized property (a collider's isTrigger...) is set as a field is; {"child": path} names
+                    // an object of the prefab (a button's target graphic...).
+                    var memberType = member.f != null ? member.f.FieldType : member.p.PropertyType;
+                    var args = new[] { pair.Value, member.f != null ? member.f.GetValue(member.c) : member.p.GetValue(member.c, null) };
+                    var child = pair.Value.Type == fsDataType.Object && pair.Value.AsDictionary.ContainsKey("child") ? prefab.transform.Find(pair.Value.AsDictionary["child"].AsString) : null;
+                    if (child != null)
+                        args[1] = memberType == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(memberType);
+                    else
+                    {
+                        Building = prefab;
+                        result += (fsResult)deserialize.MakeGenericMethod(memberType).Invoke(Serializer, args);
+                        Building = null;
+                    }
+                    if (member.f != null)
+                        member.f.SetValue(member.c, args[1]);
+                    else
+                        member.p.SetValue(member.c, args[1], null);
                 }
             }
             // Members the prefab leaves empty: references to scene objects, which a prefab cannot hold; their blanks go.
@@ -252,6 +286,17 @@ public static class DataAssets
         {
             serialized = fsData.Null;
             return fsResult.Fail("Prefabs are only read");
+        }
+
+        static PropertyInfo Property(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                var property = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (property != null)
+                    return property;
+            }
+            return null;
         }
 
         static FieldInfo Field(Type type, string name)
