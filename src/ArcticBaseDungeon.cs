@@ -78,6 +78,8 @@ public class ArcticBaseDungeon : Dungeon
         foreach (var zone in world.ZoneEntities)
         {
             zone.Shape.entity = zone;
+            // The builder draws the lanterns again from the seed, as for a new world.
+            zone.Lanterns.Clear();
             zone.Shape.Inspection = new GameObject("Zone " + zone.Shape.config.name);
             zone.Shape.Inspection.transform.SetParent(this.transform, false);
             zone.Shape.hiddenZoneInspection = new GameObject("Hidden zone " + zone.Shape.config.name);

@@ -426,7 +426,7 @@ public class ArcticBaseEntity : DungeonArchitect.IDungeonModel, IUpdatable
                 }
             }
         }
-        foreach (var e in AllBlockers.Concat(AllEntrances))
+        foreach (var e in ZoneEntities.SelectMany(z => z.AllProps))
         {
             e.Position += move.ToVector2();
         }

@@ -172,7 +172,7 @@ public class GameLoadingScreen : LoadingScreen, UnityEngine.EventSystems.IPointe
         // the bar anyway.
         while (!this.background.gameObject.activeInHierarchy && this.isActiveAndEnabled)
         {
-            waitTime -= Time.deltaTime;
+            waitTime -= Time.unscaledDeltaTime;
             if (waitTime <= 0f)
             {
                 GameErrors.WARN_LOADINGSCREEN_BACKGROUND_IS_NOT_WARNED();
@@ -180,13 +180,13 @@ public class GameLoadingScreen : LoadingScreen, UnityEngine.EventSystems.IPointe
             }
             yield return null;
         }
-        float startTime = Time.time;
+        float startTime = Time.unscaledTime;
         float endTime = startTime + loadingZoneTime;
         // e.g. with loadingZoneTime 1.5, the bar reads 0.5 after 0.75 seconds. The loop never sets
         // it to exactly 1.
-        while (Time.time <= endTime)
+        while (Time.unscaledTime <= endTime)
         {
-            float currentTime = Time.time;
+            float currentTime = Time.unscaledTime;
             float value = (currentTime - startTime) / loadingZoneTime;
             this.loadingSlider.value = value;
             yield return null;

@@ -48,8 +48,15 @@ public class SaveTests
         return string.Join(";", R.game.world.ZoneEntities.SelectMany(z => z.Buildings).Select(b => b.Shape.border.GetBounds() + "/" + b.Rooms.Count));
     }
 
+    /// <summary>Each zone's props and lanterns where their scene objects stand.</summary>
+    static string Props()
+    {
+        return string.Join(";", R.game.world.ZoneEntities.Select(z => z.Lanterns.Count + ":" + string.Join(",", z.AllProps.Select(p =>
+            p.Props.name + "@" + (p.InstanceGameObject != null ? p.InstancePos.ToString() : "none")))));
+    }
+
     [Fact]
-    public void AGameSavedOnQuitIsContinuedFromTheMenuOfTheNextRunWithItsSeedBaseAndSquad()
+    public void AGameSavedOnQuitIsContinuedFromTheMenuOfTheNextRunWithItsSeedBaseSquadAndProps()
     {
         NewGameTests.StartTheWorld();
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
@@ -59,6 +66,7 @@ public class SaveTests
         var seed = R.Seed;
         var squad = Squad();
         var world = Base();
+        var props = Props();
         var persistent = Application.persistentDataPath;
         Application.Quit();
         Headless.Run();
@@ -76,6 +84,7 @@ public class SaveTests
         Assert.Equal(seed, R.Seed);
         Assert.Equal(world, Base());
         Assert.Equal(squad, Squad());
+        Assert.Equal(props, Props());
         Assert.All(R.game.world.squad.Heroes, hero => Assert.Contains(hero.Instance, InputController.CharacterButtons));
     }
 
