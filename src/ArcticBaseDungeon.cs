@@ -61,6 +61,11 @@ public class ArcticBaseDungeon : Dungeon
             var go = ((PropsEntity)socket.metadata).CreateInstance();
             go.transform.SetParent(socket.parent != null ? socket.parent.transform : this.transform, true);
         }
+        // The objects a zone adds by name, made from their prefabs as the theme makes a marker's.
+        foreach (var socket in builder.PropSockets.Where(s => s.SocketType.StartsWith(ArcticBaseDungeonBuilder.PREDEFINED_OBJECT)))
+        {
+            Instantiate(Resources.Load<GameObject>(socket.SocketType.Substring(ArcticBaseDungeonBuilder.PREDEFINED_OBJECT.Length)), this.transform);
+        }
 
         // A loaded world brings back the squad of its save; a new one the squad the regime chose.
         yield return this.StartCoroutine(R.game.regime.CreateCharacters(this.wasLoaded ? world.squad.Characters.ToList() : this.NewSquad(world)));

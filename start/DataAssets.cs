@@ -141,7 +141,8 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "inactive": true}:
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value}, "empty": [member names], "inactive": true},
+    /// or names one, {"bName": path}, a child of the prefab being built or a prefab of data/:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
     /// component's member named as a child refers to it (the engine's placeholders take it), members in "empty" stay unset.
     /// </summary>
@@ -164,9 +165,19 @@ public static class DataAssets
 
         public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
         {
+            // A named one ({"bName": path}): the child at that path of the prefab being built, else the prefab of that name.
+            if (data.Type == fsDataType.Object && data.AsDictionary.ContainsKey("bName"))
+            {
+                var name = data.AsDictionary["bName"].AsString;
+                var child = this.building != null ? this.building.transform.Find(name) : null;
+                instance = child != null ? child.gameObject : Resources.Load<GameObject>(name);
+                return instance != null ? fsResult.Success : fsResult.Fail("No prefab " + name);
+            }
             var prefab = instance as GameObject;
             return prefab != null ? this.Build(prefab, data.AsDictionary) : fsResult.Fail("No blank prefab to fill");
         }
+
+        GameObject building;
 
         fsResult Build(GameObject prefab, Dictionary<string, fsData> data)
         {
@@ -200,6 +211,8 @@ public static class DataAssets
             }
             // Values the prefab gives its components' members ({"members": {name: value}}), each read into the component declaring it.
             fsData values;
+            var outer = this.building;
+            this.building = prefab;
             if (data.TryGetValue("members", out values))
             {
                 foreach (var pair in values.AsDictionary)
@@ -215,6 +228,7 @@ public static class DataAssets
                     member.f.SetValue(member.c, args[1]);
                 }
             }
+            this.building = outer;
             // Members the prefab leaves empty: references to scene objects, which a prefab cannot hold; their blanks go.
             List<string> empty = null;
             if (data.ContainsKey("empty"))

@@ -215,6 +215,13 @@ public class AchievementTests : IDisposable
     }
 
     [Fact]
+    public void ReachingTheNextZoneRaisesZonesPassed()
+    {
+        StoryAndZoneTests.IntoTheNextZone();
+        Assert.Equal(1, SDK.Instance.GetStat(Zones));
+    }
+
+    [Fact]
     public void AchievementsNeedEveryConditionAndCountNothingInMultiplayer()
     {
         StartPlayer("flawless", "{\"$type\": \"Achievement\", \"Actions\": [], \"Conditions\": [" + ZonesAtLeast3 + ", " + NoHeroLost + "]}",

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The end of a game: the whole squad fallen, the game over screen, back to the main menu.</summary>
+/// <summary>The end of a game: the whole squad fallen, the game over screen, back to the main menu; or the final zone's end logo and credits.</summary>
 public class GameOverTests
 {
     [Fact]
@@ -24,6 +24,25 @@ public class GameOverTests
 
         Headless.Step();
         NewGameTests.Named<ButtonWithBrackets>(Object.FindObjectOfType<GameOverUI>(), "quitButton").OnPointerClick(null);
+        Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.First && Object.FindObjectOfType<MainMenuScene>() != null, 600));
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void TheLastRitualAndSacrificeTakeTheSquadToTheFinalZoneWhoseEndLogoAndCreditsLeadBackToTheMenu()
+    {
+        StoryAndZoneTests.IntoTheNextZone();
+        StoryAndZoneTests.Sacrifice(R.game.world.CurrentZone.Entrances.Single(), "FinalRitual", "FinalSacrifice");
+
+        Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<EndGameLogo>() != null, 3000));
+        Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<CreditsUI>() != null, 1000));
+        Assert.True(SingletonComponent<GameSessionControllersAggregator>.Instance.IsFinalZone);
+        Assert.False(GameSessionControllersAggregator.SaveExist);
+
+        // Escape skips the credits.
+        Input.Press(KeyCode.Escape);
+        Headless.Step();
+        Input.Release(KeyCode.Escape);
         Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.First && Object.FindObjectOfType<MainMenuScene>() != null, 600));
         Assert.Empty(Headless.Exceptions);
     }

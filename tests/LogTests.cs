@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -61,6 +62,32 @@ public class LogTests : IDisposable
         Assert.Contains("MESSAGE: [StateRandom] StateRandom ArcticBaseEntity.Random debug (Int32): numberOfInvokes: 1, value: ", log);
         Assert.DoesNotContain("StateRandom BuildLanes", log);
         Assert.Equal("engine log", File.ReadAllText(Path.Combine(data, "output_log_" + stamp + ".txt")));
+    }
+
+    [Fact]
+    public void TheShippedLogSettingsKeepTheGamesRandomStreamsUnloggedUntilOneIsSwitchedOn()
+    {
+        Headless.Reset();
+        var instance = typeof(LogSettings).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+        instance.SetValue(null, null);
+        Headless.SetFolders(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(Path.GetTempPath(), "arctic-tests-" + Path.GetRandomFileName()));
+        DataAssets.Install();
+        try
+        {
+            var settings = LogSettings.Instance;
+            Assert.False(settings.EnableUnityRandomLog);
+            foreach (var stream in settings.StateRandomSettings)
+                new StateRandom(5, stream.Name).Next(10);
+            Assert.DoesNotContain(this.written, line => line.Contains("StateRandom"));
+
+            settings.StateRandomSettings.Single(stream => stream.Name == "BuildLanes").LogEnabled = true;
+            new StateRandom(5, "BuildLanes").Next(10);
+            Assert.Contains(this.written, line => line.Contains("StateRandom BuildLanes debug"));
+        }
+        finally
+        {
+            instance.SetValue(null, null);
+        }
     }
 
     [Fact]
