@@ -29,6 +29,8 @@ public static class DataAssets
         // each other. A prefab is written as {"$type": "UnityEngine.GameObject", "components": [type names], "children": [...]};
         // other engine assets (an animator controller...) are made blank and filled like balance assets.
         var assets = new Dictionary<string, Object>();
+        // The blanks of the new assets' balance-asset members are not taken from the assets of an earlier Install.
+        Headless.AssetOfType = null;
         foreach (var file in files)
         {
             var typeName = data[file].AsDictionary["$type"].AsString;
