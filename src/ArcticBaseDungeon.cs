@@ -63,6 +63,11 @@ public class ArcticBaseDungeon : Dungeon
             go.transform.SetParent(socket.parent != null ? socket.parent.transform : this.transform, true);
         }
         this.PlaceWalls(builder);
+        // The objects a zone adds by name, made from their prefabs as the theme makes a marker's.
+        foreach (var socket in builder.PropSockets.Where(s => s.SocketType.StartsWith(ArcticBaseDungeonBuilder.PREDEFINED_OBJECT)))
+        {
+            Instantiate(Resources.Load<GameObject>(socket.SocketType.Substring(ArcticBaseDungeonBuilder.PREDEFINED_OBJECT.Length)), this.transform);
+        }
 
         // A loaded world brings back the squad of its save; a new one the squad the regime chose.
         yield return this.StartCoroutine(R.game.regime.CreateCharacters(this.wasLoaded ? world.squad.Characters.ToList() : this.NewSquad(world)));
@@ -109,6 +114,8 @@ public class ArcticBaseDungeon : Dungeon
         foreach (var zone in world.ZoneEntities)
         {
             zone.Shape.entity = zone;
+            // The builder draws the lanterns again from the seed, as for a new world.
+            zone.Lanterns.Clear();
             zone.Shape.Inspection = new GameObject("Zone " + zone.Shape.config.name);
             zone.Shape.Inspection.transform.SetParent(this.transform, false);
             zone.Shape.hiddenZoneInspection = new GameObject("Hidden zone " + zone.Shape.config.name);

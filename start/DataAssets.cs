@@ -29,6 +29,8 @@ public static class DataAssets
         // each other. A prefab is written as {"$type": "UnityEngine.GameObject", "components": [type names], "children": [...]};
         // other engine assets (an animator controller...) are made blank and filled like balance assets.
         var assets = new Dictionary<string, Object>();
+        // The blanks of the new assets' balance-asset members are not taken from the assets of an earlier Install.
+        Headless.AssetOfType = null;
         foreach (var file in files)
         {
             var typeName = data[file].AsDictionary["$type"].AsString;
@@ -141,7 +143,8 @@ public static class DataAssets
     }
 
     /// <summary>
-    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value or {"child": path}}, "empty": [member names], "onClick": method, "inactive": true}:
+    /// A prefab reads {"children": [{"name": ..., "components": ..., ...}], "components": [type names], "members": {name: value or {"child": path}}, "empty": [member names], "onClick": method, "inactive": true},
+    /// or names one, {"bName": path}, a child of the prefab being built or a prefab of data/:
     /// the children and components are put on the blank prefab of the file, or the one the engine made for the member; a
     /// component's member named as a child refers to it (the engine's placeholders take it), an array member lists children by name, members in "empty" stay unset.
     /// </summary>
@@ -166,6 +169,14 @@ public static class DataAssets
 
         public override fsResult TryDeserialize(fsData data, ref object instance, Type storageType)
         {
+            // A named one ({"bName": path}): the child at that path of the prefab being built, else the prefab of that name.
+            if (data.Type == fsDataType.Object && data.AsDictionary.ContainsKey("bName"))
+            {
+                var name = data.AsDictionary["bName"].AsString;
+                var child = Building != null ? Building.transform.Find(name) : null;
+                instance = child != null ? child.gameObject : Resources.Load<GameObject>(name);
+                return instance != null ? fsResult.Success : fsResult.Fail("No prefab " + name);
+            }
             var prefab = instance as GameObject;
             if (prefab == null)
                 return fsResult.Fail("No blank prefab to fill");
@@ -225,6 +236,8 @@ public static class DataAssets
             }
             // Values the prefab gives its components' members ({"members": {name: value}}), each read into the component declaring it.
             fsData values;
+            var outer = Building;
+            Building = prefab;
             if (data.TryGetValue("members", out values))
             {
                 foreach (var pair in values.AsDictionary)
@@ -250,9 +263,7 @@ public static class DataAssets
                         args[1] = memberType == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(memberType);
                     else
                     {
-                        Building = prefab;
                         result += (fsResult)deserialize.MakeGenericMethod(memberType).Invoke(Serializer, args);
-                        Building = null;
                     }
                     if (member.f != null)
                         member.f.SetValue(member.c, args[1]);
@@ -260,6 +271,7 @@ public static class DataAssets
                         member.p.SetValue(member.c, args[1], null);
                 }
             }
+            Building = outer;
             // Members the prefab leaves empty: references to scene objects, which a prefab cannot hold; their blanks go.
             List<string> empty = null;
             if (data.ContainsKey("empty"))
