@@ -135,14 +135,15 @@ public class WorldControlTests
             .Select(c => new Vector3(c.x + Mathf.Sign(bounds.center.x - c.x), 0f, c.y + Mathf.Sign(bounds.center.y - c.y)) * B.ABC.GridCellSize)
             .OrderBy(c => (c - doorway).sqrMagnitude).Last();
         Click(corner);
+        // The way is walked leg by leg, door first, and the hero stands a frame or two in the doorway between the legs.
         float byTheDoor = float.MaxValue;
         Assert.True(Headless.RunUntil(() =>
         {
             byTheDoor = Mathf.Min(byTheDoor, (doctor.transform.position - doorway).magnitude);
-            return doctor.Entity.CurrentRoom == next && !doctor.Goes;
+            return (doctor.transform.position - corner).magnitude < 0.6f && !doctor.Goes;
         }, 1200));
         Assert.True(byTheDoor < 0.3f);
-        Assert.True((doctor.transform.position - corner).magnitude < 0.6f);
+        Assert.Same(next, doctor.Entity.CurrentRoom);
         Assert.Empty(Headless.Exceptions);
     }
 
