@@ -31,7 +31,8 @@ public class GameOverTests
     [Fact]
     public void TheLastRitualAndSacrificeTakeTheSquadToTheFinalZoneWhoseEndLogoAndCreditsLeadBackToTheMenu()
     {
-        StoryAndZoneTests.IntoTheNextZone();
+        // The last sacrifice takes two heroes more: a returning player's squad of three.
+        StoryAndZoneTests.IntoTheNextZone(zonePassedBefore: true);
         StoryAndZoneTests.Sacrifice(R.game.world.CurrentZone.Entrances.Single(), "FinalRitual", "FinalSacrifice");
 
         Assert.True(Headless.RunUntil(() => Object.FindObjectOfType<EndGameLogo>() != null, 3000));

@@ -78,12 +78,16 @@ public class NewGameTests
         start.onClick.Invoke();
     }
 
-    internal static void StartTheWorld()
+    /// <summary>A new game's world; a returning player who has already passed into a next zone starts it with the third hero.</summary>
+    internal static void StartTheWorld(bool zonePassedBefore = false)
     {
-        PickTheTeamAndStart(NewGame(StartToTheMenu()));
+        var menu = StartToTheMenu();
+        if (zonePassedBefore)
+            SDK.Instance.SetStat(new PlayerStatTag { name = "zones_passed" }, 1);
+        PickTheTeamAndStart(NewGame(menu));
         Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.World, 300));
         Assert.True(Headless.RunUntil(() => R.game != null && R.game.world != null && R.game.world.CurrentZone != null
-            && R.game.world.squad.Heroes.Count == Heroes.Length && GamePanel.SceneInstance.toolsWindow != null, 2000));
+            && R.game.world.squad.Heroes.Count == Heroes.Length + (zonePassedBefore ? 1 : 0) && GamePanel.SceneInstance.toolsWindow != null, 2000));
     }
 
     [Fact]

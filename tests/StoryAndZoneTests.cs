@@ -40,9 +40,9 @@ public class StoryAndZoneTests
     }
 
     /// <summary>A new world whose squad has gone through the occult murder at the first zone's drift into the next zone and plays on.</summary>
-    internal static Hero IntoTheNextZone()
+    internal static Hero IntoTheNextZone(bool zonePassedBefore = false)
     {
-        NewGameTests.StartTheWorld();
+        NewGameTests.StartTheWorld(zonePassedBefore);
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
         Headless.RunUntil(() => false, 10);
         var world = R.game.world;

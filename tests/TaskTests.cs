@@ -79,9 +79,12 @@ public class TaskTests
         Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Idle, 100));
         Assert.Empty(Headless.Exceptions);
 
-        // A careful search needs the crowbar, which the radio operator holds from the start: his lighter lights a locker
-        // of his room, and its careful search's button refuses the engineer, who lacks it, with the reason in the game log.
-        var careful = R.game.world.CurrentZone.AllProps.First(p => p.Tasks.Any(t => t.task.name == "SearchCarefully") && p.Locator.IsLight);
+        // A careful search needs the crowbar, which the doctor holds from the start: the engineer, who lacks it, walks up to
+        // the nearest locker that has one, and its careful search's button refuses him, with the reason in the game log.
+        var careful = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "SearchCarefully"))
+            .OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
+        Click(careful.InstancePos + (hero.transform.position - careful.InstancePos).normalized);
+        Assert.True(Headless.RunUntil(() => careful.Locator.IsLight && !hero.Goes, 600));
         var carefully = careful.Tasks.First(t => t.task.name == "SearchCarefully");
         ClickTheTaskButton(careful, carefully);
         Headless.RunUntil(() => false, 30);
@@ -91,8 +94,8 @@ public class TaskTests
         Headless.Step();
         var log = GamePanel.SceneInstance.GetComponentsInChildren<IGameLog>().First(l => l.isActiveAndEnabled);
         Assert.Contains(log.GetComponentsInChildren<Text>(), text => text.text == carefully.task.GetConditionsMessage(hero.Entity, careful));
-        var radioman = R.game.world.squad.Heroes.Single(h => h.Ammo.CurrentToolWeapon != null && h.Ammo.CurrentToolWeapon.name == "Crowbar");
-        Assert.True(carefully.task.CanStart(radioman, careful));
+        var doctor = R.game.world.squad.Heroes.Single(h => h.Ammo.CurrentToolWeapon != null && h.Ammo.CurrentToolWeapon.name == "Crowbar");
+        Assert.True(carefully.task.CanStart(doctor, careful));
         Assert.Empty(Headless.Exceptions);
 
         Assert.False(GameSessionControllersAggregator.SaveExist);
