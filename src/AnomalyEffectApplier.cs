@@ -79,10 +79,9 @@ public class AnomalyEffectApplier : MonoBehaviour
 	{
 		// Heroes still in range get their exit effects and lose fear before the list is emptied.
 		heroesUnderEffects.ForEach(OnHeroFar);
-		heroesUnderEffects.Clear();
-
 		// hero normal color
 		heroesUnderEffects.ForEach(hero => hero.Instance.visualAnomalyWarningEnable = false);
+		heroesUnderEffects.Clear();
 
 		heroesUnderAttackEffects.ForEach(effect => RemoveAttackEffects(effect.Key));
 		heroesUnderAttackEffects.Clear();

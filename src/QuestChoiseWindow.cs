@@ -19,7 +19,7 @@ public class QuestChoiseWindow : ControlModal
   /// </summary>
   public void Init(StoryQuestInstance quest, System.Action selectAction)
   {
-    foreach (Balance.StoryEventChoise choise in (IEnumerable<Balance.StoryEventChoise>) quest.quest.choises)
+    foreach (Balance.StoryEventChoise choise in (IEnumerable<Balance.StoryEventChoise>) (quest.state != StoryQuestInstance.State.Active ? quest.quest.choises : quest.quest.activationChoises))
     {
       QuestChoisePlate questChoisePlate = Scene.Instantiate<QuestChoisePlate>(this.choisePlate);
       questChoisePlate.SetParent(this.choisePlate.transform.parent);

@@ -33,6 +33,11 @@ public class StoryEventAddTaskAction : IStoryEventAction
 				t.Tasks.Clear();
 			}
 			t.Tasks.Add(new TaskInstance(task, t));
+			// A holder already in the scene shows the added task on its locator.
+			if (t.Locator != null)
+			{
+				t.Locator.RebuildTasks(t.Tasks);
+			}
 		}
 	}
 }

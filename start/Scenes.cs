@@ -94,6 +94,8 @@ public static class Scenes
             panel.connectingPlayerParent.SetActive(false);
             // The clock on the HUD: day, hours and minutes.
             Set(Child<GameTimeUI>(panel.gameObject, "GameTime"), "withMinutes", true);
+            // The zone's anomaly scale on the HUD.
+            Child<Text>(panel.gameObject, "AnomalyScale").gameObject.AddComponent<AnomalyScaleUI>();
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);
