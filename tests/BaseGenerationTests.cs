@@ -71,7 +71,7 @@ public class BaseGenerationTests
         }
         var lockers = world.AllProps.Where(p => p.Props.name == "Locker").ToList();
         Assert.NotEmpty(lockers);
-        Assert.All(lockers, locker => Assert.Contains(locker.Tasks.Single().task.name, new[] { "Search", "SearchCarefully" }));
+        Assert.All(lockers, locker => Assert.Contains(locker.Tasks.Single().task.name, new[] { "Search", "SearchCarefully", "SearchByTheNoise", "SearchInTheDark" }));
         Assert.All(world.AllProps.Where(p => p.Props.name == "Stove"), stove => Assert.Equal("AddFuel", stove.Tasks.Single().task.name));
         Assert.All(world.AllProps, props => Assert.NotNull(props.Instance));
 

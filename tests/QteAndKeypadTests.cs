@@ -33,8 +33,8 @@ public class QteAndKeypadTests
     public void AQteShowsHalfwayThroughTheTaskAndTheChoiceClickedRunsItsAction()
     {
         StartWithTheFirstHeroSelected();
-        var task = new TaskInstance(Asset<Task>("SearchByTheNoise"), locker);
-        locker.Tasks.Add(task);
+        locker = WithTask("SearchByTheNoise");
+        var task = locker.Tasks.Single();
         int canned = Amount("Canned"), bandages = Amount("Bandage");
 
         locker.Locator.StartTask(task, hero);
@@ -63,6 +63,43 @@ public class QteAndKeypadTests
         Assert.DoesNotContain(task, locker.Tasks);
         Assert.Equal(canned + 1, Amount("Canned"));
         Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void ACoinQteTossesTheCoinWhenClickedRunsTheOutcomesActionAndTheContinueButtonLetsTheTaskFinish()
+    {
+        StartWithTheFirstHeroSelected();
+        locker = WithTask("SearchInTheDark");
+        var task = locker.Tasks.Single();
+        int canned = Amount("Canned");
+        var health = hero.Entity.stats[StatType.Health].value;
+
+        locker.Locator.StartTask(task, hero);
+        Assert.True(Headless.RunUntil(() => hero.MakingDecision != null, 1000));
+        var coin = Assert.IsType<QTECoinWindow>(hero.MakingDecision);
+        Assert.Same(Asset<QTE>("CoinToss"), coin.CurrentQTE);
+        var yes = NewGameTests.Named<Button>(coin, "yesButton");
+
+        // The toss plays out, its outcome's action runs, and the yes button turns into the continue button.
+        yes.onClick.Invoke();
+        Assert.False(yes.interactable);
+        Assert.True(Headless.RunUntil(() => yes.interactable, 1000));
+        Assert.Equal("QteCoinWindow_Continue", yes.GetComponentInChildren<TranslateText>().LocalizationKey);
+        Assert.True(Amount("Canned") == canned + 1 ^ hero.Entity.stats[StatType.Health].value < health);
+        Assert.Same(hero.Entity.ActiveTask, task);
+
+        yes.onClick.Invoke();
+        Assert.True(Headless.RunUntil(() => hero.MakingDecision == null, 100));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 2000));
+        Assert.DoesNotContain(task, locker.Tasks);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    /// <summary>The prop of the current zone nearest the hero whose task the zone's task table drew is this one.</summary>
+    static PropsEntity WithTask(string task)
+    {
+        var position = hero.transform.position;
+        return R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == task)).OrderBy(p => (p.InstancePos - position).sqrMagnitude).First();
     }
 
     [Fact]
