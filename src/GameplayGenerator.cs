@@ -80,6 +80,21 @@ public class GameplayGenerator
                 props.Tasks.AddRange(table.GetTasks(props).Select(task => new TaskInstance(task, props)));
             }
         }
+
+        // The chosen budget's items go into the loot of random tasks of the kinds the budget names.
+        foreach (var budget in ((ItemBudgetTable)zone.ChoosenTargetBudget).GenerateItems(rand, this.world.squad.Heroes.Count))
+        {
+            var tasks = zone.AllProps.SelectMany(props => props.Tasks).Where(task => budget.tasks != null && budget.tasks.Any(t => t.task == task.task)).ToList();
+            for (int count = budget.count; count > 0 && tasks.Count > 0;)
+            {
+                var task = tasks[rand.Next(tasks.Count)];
+                var range = budget.tasks.First(t => t.task == task.task).amount;
+                var amount = Mathf.Min(count, rand.Next(range.min, range.max + 1));
+                task.CustomPostAction = task.CustomPostAction ?? new ComplexAction();
+                task.CustomPostAction.AddAction(new AddSpecificItemsAction(new[] { new ItemInstance(budget.item, amount) }));
+                count -= Mathf.Max(amount, 1);
+            }
+        }
     }
 
     /// <summary>

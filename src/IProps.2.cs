@@ -104,6 +104,8 @@ public abstract class IProps<T> : IProps where T : PropsEntity
 	{
 		// An entity already set is kept; the argument is cast only on first init.
 		Entity = Entity ?? (T)entity;
+		// A keypad or recipe board on the prop knows its prop before it wakes and makes its password.
+		GetComponentsInChildren<PropsInterfaceUI>(true).ForEach(ui => { ui.Ctor(this); ui.SetActive(true); });
 
 		Combine();
 

@@ -135,6 +135,35 @@ public class QteAndKeypadTests
     }
 
     [Fact]
+    public void TheZonesBudgetHidesTheKeypadsCodeOnPapersInTheLockersAndTheHeroPressesItsKeys()
+    {
+        StartWithTheFirstHeroSelected();
+        var zone = R.game.world.CurrentZone;
+        var intercom = zone.AllProps.First(p => p.Props.name == "Intercom");
+        var keypad = intercom.Instance.GetComponentInChildren<IntercomUI>(true);
+
+        // The zone's budget put the code's papers into the lockers' searches; the hero searches them.
+        var searches = zone.AllProps.SelectMany(p => p.Tasks).Where(t => t.Loot.Any(i => i.item is PaperPartItem)).ToList();
+        Assert.Equal(2, searches.Sum(t => t.Loot.Count(i => i.item is PaperPartItem)));
+        foreach (var search in searches)
+        {
+            search.TaskHolder.Locator.StartTask(search, hero);
+            Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == search, 1000));
+            Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 2000));
+        }
+        var papers = hero.Entity.Items.InventoryItems.Select(i => i.item).OfType<PaperPartItem>().OrderBy(p => p.partIndex).ToList();
+        var code = string.Concat(papers.Select(p => p.partWord));
+        Assert.Equal(2, code.Length);
+        Assert.Equal(code, keypad.Password);
+
+        // The hero presses the code's first key on the keypad.
+        var key = keypad.Buttons[code[0] - '1'];
+        key.OnClick.Invoke();
+        Assert.True(Headless.RunUntil(() => key.transform.FindChild("Pressed").gameObject.activeSelf, 1000));
+        Assert.Single(keypad.Buttons, b => b.transform.FindChild("Pressed").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheCodePapersDrawnForAKeypadAreOnePerPartEachWithAnotherWordOfItsPart()
     {
         NewGameTests.StartToTheMenu();

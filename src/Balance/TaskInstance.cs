@@ -86,7 +86,7 @@ namespace Balance
         /// </summary>
         public IEnumerable<ItemInstance> Loot
         {
-            get { return Flatten(task.postAction).OfType<AddSpecificItemsAction>().SelectMany(action => action.GetItems()); }
+            get { return Flatten(task.postAction).Concat(Flatten(CustomPostAction)).OfType<AddSpecificItemsAction>().SelectMany(action => action.GetItems()); }
         }
 
         private static IEnumerable<ICharacterModifyAction> Flatten(ICharacterModifyAction action)

@@ -110,7 +110,10 @@ namespace UnityEngine
                 if (b.destroyed || b.destroyQueued || b.gameObject.destroyQueued || !b.isActiveAndEnabled || b.started)
                     continue;
                 b.started = true;
-                Lifecycle.Call(b, "Start", null);
+                // A Start that yields runs on as a coroutine.
+                var routine = Lifecycle.Call(b, "Start", null) as System.Collections.IEnumerator;
+                if (routine != null)
+                    b.StartCoroutine(routine);
             }
             foreach (var b in Behaviours().Where(b => b.started))
                 if (!b.destroyed && !b.gameObject.destroyQueued && b.isActiveAndEnabled)
