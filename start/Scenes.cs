@@ -121,6 +121,8 @@ public static class Scenes
             var log = Child<ScrolledGameLog>(panel.gameObject, "GameLog");
             Child<ScrollRect>(log.gameObject, "Scroll");
             Set(panel, "gameLogOpened", log);
+            // The zone's anomaly scale on the HUD.
+            Child<Text>(panel.gameObject, "AnomalyScale").gameObject.AddComponent<AnomalyScaleUI>();
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);
