@@ -13,8 +13,6 @@ public class QuestChoisePlate : MonoBehaviour
     this.choise = choise;
     this.selectAction = selectAction;
     this.description.text = choise.description;
-    // The plate's button selects its choice.
-    this.GetComponent<Button>().onClick.AddListener(this.OnSelect);
   }
 
   /// <summary>
