@@ -84,7 +84,8 @@ public class StoryAndZoneTests
     public void ACarefulSearchRaisesTheQuestWhoseChoiceShakesALockerAndPutsItsTaskOnTheDriftsLocator()
     {
         TaskTests.StartWithTheFirstHeroSelected();
-        var hero = TaskTests.hero;
+        // The doctor holds the crowbar a careful search needs.
+        var hero = (Hero)R.game.world.squad.Heroes[1].Instance;
         var position = hero.transform.position;
         var locker = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "SearchCarefully")).OrderBy(p => (p.InstancePos - position).sqrMagnitude).First();
         var quest = R.game.story.Quests.Single(q => q.quest.name == "Discovery");
@@ -110,7 +111,7 @@ public class StoryAndZoneTests
         Headless.RunUntil(() => false, 30);
         Assert.True(R.game.env.TimeSinceStartInSec > time);
         var noise = drift.Tasks.Single(t => t.task.name == "SearchByTheNoise");
-        var other = (Hero)R.game.world.squad.Heroes[1].Instance;
+        var other = TaskTests.hero;
         InputController.CharacterSelected(other);
         Headless.Step();
         drift.Locator.StartTask(noise, other);
