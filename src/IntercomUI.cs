@@ -220,7 +220,8 @@ public class IntercomUI : PropsInterfaceUI
             }
             else
             {
-                props.Locator.ClickButton(task, hero);
+                // The locator builds its buttons only while shown; a pending task is clicked as soon as it shows.
+                props.Locator.StartTask(task, hero);
             }
         }
 

@@ -156,11 +156,28 @@ public class QteAndKeypadTests
         Assert.Equal(2, code.Length);
         Assert.Equal(code, keypad.Password);
 
-        // The hero presses the code's first key on the keypad.
-        var key = keypad.Buttons[code[0] - '1'];
-        key.OnClick.Invoke();
-        Assert.True(Headless.RunUntil(() => key.transform.FindChild("Pressed").gameObject.activeSelf, 1000));
+        // A wrong code (the papers' words swapped) runs the keypad's failure task, and the keypad clears.
+        Press(keypad, code[1]);
+        Assert.True(Headless.RunUntil(() => keypad.Buttons[code[1] - '1'].transform.FindChild("Pressed").gameObject.activeSelf, 1000));
         Assert.Single(keypad.Buttons, b => b.transform.FindChild("Pressed").gameObject.activeSelf);
+        Press(keypad, code[0]);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null && hero.Entity.ActiveTask.task.name == "WrongCode", 1000));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null && keypad.Buttons.All(b => b.Enable), 2000));
+
+        // The right code runs the success task, which opens the lock.
+        int parkas = Amount("Parka");
+        Press(keypad, code[0]);
+        Assert.True(Headless.RunUntil(() => keypad.Buttons[code[0] - '1'].transform.FindChild("Pressed").gameObject.activeSelf, 1000));
+        Press(keypad, code[1]);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null && hero.Entity.ActiveTask.task.name == "OpenTheLock", 1000));
+        Assert.True(Headless.RunUntil(() => Amount("Parka") == parkas + 1, 2000));
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    /// <summary>The hero clicks the keypad's key of the digit.</summary>
+    static void Press(IntercomUI keypad, char digit)
+    {
+        keypad.Buttons[digit - '1'].OnClick.Invoke();
     }
 
     [Fact]
