@@ -12,18 +12,6 @@ namespace UnityEngine
 
         public NavMeshPathStatus status { get; private set; } = NavMeshPathStatus.PathInvalid;
 
-        public int GetCornersNonAlloc(Vector3[] results)
-        {
-            int count = Mathf.Min(points.Length, results.Length);
-            System.Array.Copy(points, results, count);
-            return count;
-        }
-
-        public void ClearCorners()
-        {
-            points = new Vector3[0];
-        }
-
         internal void Set(Vector3[] corners, NavMeshPathStatus pathStatus)
         {
             points = corners;
