@@ -43,24 +43,30 @@ public class TaskTests
         Headless.Step();
     }
 
-    /// <summary>The mouse over a lit prop shows its locator's buttons; the task's one is clicked.</summary>
-    static void ClickTheTaskButton(PropsEntity prop, TaskInstance task)
+    /// <summary>The hero walks up to the prop, near enough for its task lighter to light it; the mouse goes over the prop
+    /// where neither the hero nor another prop takes it, the locator shows its buttons and the task's one is clicked.</summary>
+    static void WalkUpAndClickTheTaskButton(PropsEntity prop, TaskInstance task)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(prop.InstancePos);
+        Click(prop.InstancePos + (hero.transform.position - prop.InstancePos).normalized);
+        Assert.True(Headless.RunUntil(() => prop.Locator.IsLight && !hero.Goes, 600));
+        var bounds = prop.InstanceGameObject.GetComponentInChildren<Collider>().bounds;
+        var corner = bounds.extents * 0.8f;
+        var signs = new[] { 1f, -1f };
+        var spots = new[] { Vector3.zero }.Concat(from x in signs from y in signs from z in signs select new Vector3(x * corner.x, y * corner.y, z * corner.z));
+        Assert.True(spots.Any(spot =>
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(bounds.center + spot);
+            Headless.Step();
+            return InputController.HighlightedObject != null && InputController.HighlightedObject.transform.IsChildOf(prop.InstanceGameObject.transform);
+        }));
         TaskLocatorButton button = null;
         Assert.True(Headless.RunUntil(() => (button = prop.Locator.TaskButtons.FirstOrDefault(b => b.CurrentTask == task && b.gameObject.activeInHierarchy)) != null, 60));
         button.GetComponentInChildren<Button>(true).onClick.Invoke();
     }
 
-    /// <summary>The hero steps back from the locker (away from the others), still near enough for its task lighter to
-    /// light it; the mouse over the locker shows the locator's buttons and the search's button is clicked.</summary>
     static void StartTheSearch()
     {
-        var back = hero.transform.position + new Vector3(0f, 0f, -1.5f);
-        Click(back);
-        Assert.True(Headless.RunUntil(() => (hero.transform.position - back).magnitude < 0.3f, 300));
-        Assert.True(locker.Locator.IsLight);
-        ClickTheTaskButton(locker, search);
+        WalkUpAndClickTheTaskButton(locker, search);
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == search, 600));
         Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Busy, 100));
     }
@@ -77,25 +83,6 @@ public class TaskTests
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 2000));
         Assert.Equal(canned + 1, Canned());
         Assert.True(Headless.RunUntil(() => hero.CurrentState == CharacterState.StateType.Idle, 100));
-        Assert.Empty(Headless.Exceptions);
-
-        // A careful search needs the crowbar, which the doctor holds from the start: the engineer, who lacks it, walks up to
-        // the nearest locker that has one, and its careful search's button refuses him, with the reason in the game log.
-        var careful = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "SearchCarefully"))
-            .OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
-        Click(careful.InstancePos + (hero.transform.position - careful.InstancePos).normalized);
-        Assert.True(Headless.RunUntil(() => careful.Locator.IsLight && !hero.Goes, 600));
-        var carefully = careful.Tasks.First(t => t.task.name == "SearchCarefully");
-        ClickTheTaskButton(careful, carefully);
-        Headless.RunUntil(() => false, 30);
-        Assert.Null(hero.Entity.ActiveTask);
-        Assert.False(carefully.IsInProgress);
-        GamePanel.SceneInstance.OpenCloseLog();
-        Headless.Step();
-        var log = GamePanel.SceneInstance.GetComponentsInChildren<IGameLog>().First(l => l.isActiveAndEnabled);
-        Assert.Contains(log.GetComponentsInChildren<Text>(), text => text.text == carefully.task.GetConditionsMessage(hero.Entity, careful));
-        var doctor = R.game.world.squad.Heroes.Single(h => h.Ammo.CurrentToolWeapon != null && h.Ammo.CurrentToolWeapon.name == "Crowbar");
-        Assert.True(carefully.task.CanStart(doctor, careful));
         Assert.Empty(Headless.Exceptions);
 
         Assert.False(GameSessionControllersAggregator.SaveExist);
@@ -117,6 +104,30 @@ public class TaskTests
         Assert.False(search.IsInProgress);
         Headless.RunUntil(() => false, 700);
         Assert.Equal(canned, Canned());
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    /// <summary>A careful search needs the crowbar, which the doctor holds from the start: the engineer, who lacks it, walks
+    /// up to the nearest locker that has one and stands clear of other props (where the mouse can point at it), and its
+    /// careful search's button refuses him, with the reason in the game log.</summary>
+    [Fact]
+    public void TheCarefulSearchRefusesAHeroWithoutTheCrowbarWithTheReasonInTheLog()
+    {
+        StartWithTheFirstHeroSelected();
+        var careful = R.game.world.CurrentZone.AllProps.Where(p => p.Tasks.Any(t => t.task.name == "SearchCarefully")
+                && !R.game.world.CurrentZone.AllProps.Any(other => other != p && (other.InstancePos - p.InstancePos).magnitude < 1f))
+            .OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
+        var carefully = careful.Tasks.First(t => t.task.name == "SearchCarefully");
+        WalkUpAndClickTheTaskButton(careful, carefully);
+        Headless.RunUntil(() => false, 30);
+        Assert.Null(hero.Entity.ActiveTask);
+        Assert.False(carefully.IsInProgress);
+        GamePanel.SceneInstance.OpenCloseLog();
+        Headless.Step();
+        var log = GamePanel.SceneInstance.GetComponentsInChildren<IGameLog>().First(l => l.isActiveAndEnabled);
+        Assert.Contains(log.GetComponentsInChildren<Text>(), text => text.text == carefully.task.GetConditionsMessage(hero.Entity, careful));
+        var doctor = R.game.world.squad.Heroes.Single(h => h.Ammo.CurrentToolWeapon != null && h.Ammo.CurrentToolWeapon.name == "Crowbar");
+        Assert.True(carefully.task.CanStart(doctor, careful));
         Assert.Empty(Headless.Exceptions);
     }
 }
