@@ -80,6 +80,7 @@ public class StoryAndZoneTests
         Assert.Equal(new[] { false, false, true }, points.Select(p => NewGameTests.Named<Transform>(p, "finalZoneGameObject").gameObject.activeSelf));
         Assert.Empty(Headless.Exceptions);
     }
+
     [Fact]
     public void ACarefulSearchRaisesTheQuestWhoseChoiceShakesALockerAndPutsItsTaskOnTheDriftsLocator()
     {
