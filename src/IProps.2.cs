@@ -106,6 +106,10 @@ public abstract class IProps<T> : IProps where T : PropsEntity
 		Entity = Entity ?? (T)entity;
 		// A keypad or recipe board on the prop knows its prop before it wakes and makes its password.
 		GetComponentsInChildren<PropsInterfaceUI>(true).ForEach(ui => { ui.Ctor(this); ui.SetActive(true); });
+		// A pouch holds its items in a pool of its own, which the prop's entity owns.
+		var pouch = GetComponent<ItemsPoolComponent>();
+		if (pouch != null)
+			pouch.Ctor(new ItemsPool(pouch.Capacity), entity.caption, entity);
 
 		Combine();
 

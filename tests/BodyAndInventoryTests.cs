@@ -155,6 +155,37 @@ public class BodyAndInventoryTests
     }
 
     [Fact]
+    public void AParanoidHeroDropsAnItemInAPouchAtHisFeetWhosePickUpGivesItBackAndTakesThePouchAway()
+    {
+        TaskTests.StartWithTheFirstHeroSelected();
+        var hero = TaskTests.hero;
+        // The developer panel gives the hero paranoia.
+        var cheats = GamePanel.SceneInstance.GetComponentInChildren<CheatPanelUI>(true);
+        CheatPanelTests.Click(GamePanel.SceneInstance, "DevPanelButton");
+        CheatPanelTests.Click(cheats, "AddMadness");
+        CheatPanelTests.Click(cheats, "Paranoia");
+        CheatPanelTests.Click(cheats, "Close");
+
+        // The madness drops one of the squad's items in a pouch where the hero stands.
+        var zone = R.game.world.CurrentZone;
+        Assert.True(Headless.RunUntil(() => zone.AllProps.Any(p => p.Props.name == "Pouch"), 700));
+        var pouch = zone.AllProps.Single(p => p.Props.name == "Pouch");
+        Assert.Equal(hero.Entity.room, pouch.room);
+        var dropped = pouch.Instance.GetComponent<ItemsPoolComponent>().Pool.ReadableItems.Single();
+        int amount = dropped.Amount;
+        Assert.Equal(0, Count(dropped.item.name));
+
+        // The hero picks it up.
+        TaskTests.WalkUpAndClickTheTaskButton(pouch, pouch.Tasks.Single());
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null, 300));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 300));
+        Assert.Equal(amount, Count(dropped.item.name));
+        Assert.Null(pouch.Instance);
+        Assert.DoesNotContain(pouch, zone.AllProps);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
     public void AHeroCoolsSlowerInAParkaThanWithoutIt()
     {
         var hero = StartWithTheClockRunning()[1];

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>The developer panel of a development build, opened from the HUD.</summary>
 public class CheatPanelTests
 {
-    static void Click(Component root, string name)
+    internal static void Click(Component root, string name)
     {
         root.GetComponentsInChildren<Button>().First(b => b.name == name || b.GetComponent<Text>()?.text == name).onClick.Invoke();
         Headless.Step();

@@ -33,7 +33,7 @@ public class TaskTests
         return hero.Entity.Items.InventoryItems.Where(i => i.item.name == "Canned").Sum(i => i.Amount);
     }
 
-    static void Click(Vector3 ground)
+    internal static void Click(Vector3 ground)
     {
         Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
         Headless.Step();
@@ -45,7 +45,7 @@ public class TaskTests
 
     /// <summary>The hero walks up to the prop, near enough for its task lighter to light it; the mouse goes over the prop
     /// where neither the hero nor another prop takes it, the locator shows its buttons and the task's one is clicked.</summary>
-    static void WalkUpAndClickTheTaskButton(PropsEntity prop, TaskInstance task)
+    internal static void WalkUpAndClickTheTaskButton(PropsEntity prop, TaskInstance task)
     {
         Click(prop.InstancePos + (hero.transform.position - prop.InstancePos).normalized);
         Assert.True(Headless.RunUntil(() => prop.Locator.IsLight && !hero.Goes, 600));
