@@ -323,7 +323,7 @@ public static class DataAssets
         }
     }
 
-    /// <summary>A member holding an asset (a scriptable object, an animator controller, a clip...) reads {"bName", "bType"}: a balance asset from the cache, a prefab of data/ by its path (as a component or object), any other by name; in a prefab, {"child": path} names one of its own objects.</summary>
+    /// <summary>A member holding an asset (a scriptable object, an animator controller, a clip, a prefab's component...) reads {"bName", "bType"}: a balance asset from the cache, a prefab of data/ by its path (as a component or object), any other by name; in a prefab, {"child": path} names one of its own objects.</summary>
     sealed class AssetReference : fsConverter
     {
         readonly BalanceObjectsRuntimeCache cache;
@@ -337,7 +337,7 @@ public static class DataAssets
 
         public override bool CanProcess(Type type)
         {
-            return typeof(Object).IsAssignableFrom(type) && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type);
+            return typeof(Object).IsAssignableFrom(type) && !typeof(GameObject).IsAssignableFrom(type);
         }
 
         public override bool RequestCycleSupport(Type storageType)

@@ -181,6 +181,40 @@ public class QteAndKeypadTests
     }
 
     [Fact]
+    public void InTheNextZoneTheRecipeBoardsPowdersPouredInTheWrongOrderFailAndInTheRightOrderMixTheRecipe()
+    {
+        var victim = StoryAndZoneTests.IntoTheNextZone();
+        hero = TaskTests.hero = R.game.world.squad.Heroes.Select(h => (Hero)h.Instance).First(h => h != victim && !h.IsDead);
+        InputController.CharacterSelected(hero);
+        Headless.Step();
+        var board = R.game.world.CurrentZone.AllProps.Where(p => p.Props.name == "RecipeBoard").OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
+        var recipe = board.Instance.GetComponentInChildren<RecipeUI>();
+        Assert.Equal(3, recipe.Password.Length);
+
+        // A wrong first powder runs the failure task.
+        Pour(board, recipe.Password[0] == '1' ? '2' : '1');
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null && hero.Entity.ActiveTask.task.name == "WrongCode", 600));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 600));
+
+        // The powders in the recipe's order run the success task, which gives the mixture.
+        int fuel = Amount("Fuel");
+        foreach (var powder in recipe.Password)
+            Pour(board, powder);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null && hero.Entity.ActiveTask.task.name == "MixTheRecipe", 600));
+        Assert.True(Headless.RunUntil(() => Amount("Fuel") == fuel + 1, 600));
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    /// <summary>The hero pours the powder of the digit from the board's task button.</summary>
+    static void Pour(PropsEntity board, char powder)
+    {
+        var task = board.Tasks.Single(t => t.task.name == "Powder" + powder);
+        TaskTests.WalkUpAndClickTheTaskButton(board, task);
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == task, 600));
+        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 600));
+    }
+
+    [Fact]
     public void TheCodePapersDrawnForAKeypadAreOnePerPartEachWithAnotherWordOfItsPart()
     {
         NewGameTests.StartToTheMenu();
