@@ -4,11 +4,11 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The world's HUD: the camera the player pans and zooms, the game log, the speech bubbles.</summary>
+/// <summary>The world's HUD: the camera the player pans and zooms, the game log, the speech bubbles, the in-game menu.</summary>
 public class HudTests
 {
     [Fact]
-    public void TheScrollKeysPanTheCameraTheWheelZoomsItTheOpenedLogListsEachMessageOnceAndAHeroSaysWhatItDoesInABubble()
+    public void TheScrollKeysPanTheCameraTheWheelZoomsItTheOpenedLogListsEachMessageOnceAHeroSaysWhatItDoesInABubbleAndEscapeTogglesTheInGameMenu()
     {
         NewGameTests.StartTheWorld();
         ((GameLoadingScreen)LoadingScreen.Instance).OnPointerDown(null);
@@ -52,6 +52,16 @@ public class HudTests
         Assert.Contains(bubble.GetComponentsInChildren<Text>(), text => text.text == hero.Entity.Description.Caption);
         Assert.Contains(Object.FindObjectsOfType<DialogTooltip>(), d => d.Speaker == hero && d.isActiveAndEnabled);
         Assert.Single(log.GetComponentsInChildren<Text>(), text => text.text.Contains(words));
+
+        Input.Press(KeyCode.Escape);
+        Headless.Step();
+        Input.Release(KeyCode.Escape);
+        Assert.True(GamePanel.SceneInstance.IsInGameMenuShown());
+        Headless.Step();
+        Input.Press(KeyCode.Escape);
+        Headless.Step();
+        Input.Release(KeyCode.Escape);
+        Assert.False(GamePanel.SceneInstance.IsInGameMenuShown());
         Assert.Empty(Headless.Exceptions);
     }
 }
