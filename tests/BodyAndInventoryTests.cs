@@ -155,30 +155,42 @@ public class BodyAndInventoryTests
     }
 
     [Fact]
-    public void AParanoidHeroDropsAnItemInAPouchAtHisFeetWhosePickUpGivesItBackAndTakesThePouchAway()
+    public void AParanoidHeroDropsAnItemInAPouchAtHisFeetWhosePickUpByAnotherHeroGivesItBackAndTakesThePouchAway()
     {
         TaskTests.StartWithTheFirstHeroSelected();
         var hero = TaskTests.hero;
-        // The developer panel gives the hero paranoia.
+        // The developer panel gives the hero paranoia, and takes it off again.
         var cheats = GamePanel.SceneInstance.GetComponentInChildren<CheatPanelUI>(true);
-        CheatPanelTests.Click(GamePanel.SceneInstance, "DevPanelButton");
-        CheatPanelTests.Click(cheats, "AddMadness");
-        CheatPanelTests.Click(cheats, "Paranoia");
-        CheatPanelTests.Click(cheats, "Close");
+        System.Action paranoia = () =>
+        {
+            CheatPanelTests.Click(GamePanel.SceneInstance, "DevPanelButton");
+            CheatPanelTests.Click(cheats, "AddMadness");
+            CheatPanelTests.Click(cheats, "Paranoia");
+            CheatPanelTests.Click(cheats, "Close");
+        };
+        paranoia();
 
         // The madness drops one of the squad's items in a pouch where the hero stands.
         var zone = R.game.world.CurrentZone;
         Assert.True(Headless.RunUntil(() => zone.AllProps.Any(p => p.Props.name == "Pouch"), 700));
+        paranoia();
+        Assert.DoesNotContain(hero.Entity.Effects, e => e.effect.name == "Paranoia");
         var pouch = zone.AllProps.Single(p => p.Props.name == "Pouch");
         Assert.Equal(hero.Entity.room, pouch.room);
         var dropped = pouch.Instance.GetComponent<ItemsPoolComponent>().Pool.ReadableItems.Single();
         int amount = dropped.Amount;
         Assert.Equal(0, Count(dropped.item.name));
 
-        // The hero picks it up.
+        // Another hero, picked by her portrait, walks up to the pouch and picks it up.
+        var other = R.game.world.squad.Heroes.Select(h => (Hero)h.Instance).First(h => h != hero);
+        Object.FindObjectsOfType<CharacterIconControlUI>().First(icon => icon.CurrentCharacter == other)
+            .GetComponentsInChildren<Button>(true).First(b => b.name == "characterButton").onClick.Invoke();
+        Headless.Step();
+        Assert.Same(other, InputController.CurrentCharacter);
+        TaskTests.hero = other;
         TaskTests.WalkUpAndClickTheTaskButton(pouch, pouch.Tasks.Single());
-        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null, 300));
-        Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 300));
+        Assert.True(Headless.RunUntil(() => other.Entity.ActiveTask != null, 300));
+        Assert.True(Headless.RunUntil(() => other.Entity.ActiveTask == null, 300));
         Assert.Equal(amount, Count(dropped.item.name));
         Assert.Null(pouch.Instance);
         Assert.DoesNotContain(pouch, zone.AllProps);

@@ -152,7 +152,7 @@ namespace UnityEngine
             {
                 var to = route[0] - pos;
                 float d = to.magnitude;
-                if (d <= step)
+                if (d <= step + 1e-4f)
                 {
                     pos = route[0];
                     route.RemoveAt(0);
