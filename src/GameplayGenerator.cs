@@ -52,7 +52,7 @@ public class GameplayGenerator
 
             foreach (var room in building.Rooms)
             {
-                this.Furnish(room, zoneConfig, rand);
+                this.Furnish(zone, room, zoneConfig, rand);
             }
         }
 
@@ -158,11 +158,13 @@ public class GameplayGenerator
 
     /// <summary>
     /// Stands each furniture kind the room's tag calls for at free random points of the room, a
-    /// cell clear of the walls, turned as the kind allows.
+    /// cell clear of the walls, turned as the kind allows; a kind placed once a zone is skipped
+    /// where the zone already holds it.
     /// </summary>
-    void Furnish(RoomEntity room, ArcticZoneConfig zoneConfig, Random rand)
+    void Furnish(ZoneEntity zone, RoomEntity room, ArcticZoneConfig zoneConfig, Random rand)
     {
-        foreach (var furniture in zoneConfig.Furniture.Where(f => f.roomTag == null || f.roomTag == room.Tag))
+        foreach (var furniture in zoneConfig.Furniture.Where(f => (f.roomTag == null || f.roomTag == room.Tag)
+            && !(f.oncePerZone && zone.AllProps.Any(props => props.Props == f.props))))
         {
             int count = rand.Next(furniture.minCount, furniture.maxCount + 1);
             for (int i = 0; i < count; i++)

@@ -74,6 +74,8 @@ public class BaseGenerationTests
         Assert.All(lockers, locker => Assert.Contains(locker.Tasks.Single().task.name, new[] { "Search", "SearchCarefully", "SearchByTheNoise", "SearchInTheDark" }));
         Assert.All(world.AllProps.Where(p => p.Props.name == "Stove"), stove => Assert.Equal("AddFuel", stove.Tasks.Single().task.name));
         Assert.All(world.AllProps, props => Assert.NotNull(props.Instance));
+        // One keypad a zone: its code or recipe is the zone's own.
+        Assert.All(world.ZoneEntities, zone => Assert.Single(zone.AllProps, props => props.Instance.GetComponentInChildren<PropsInterfaceUI>(true) != null));
 
         Assert.Equal(first, Describe(StartWorld(config => ForceSeed(config, 7))));
         Assert.NotEqual(first, Describe(StartWorld(config => ForceSeed(config, 8))));

@@ -3,6 +3,7 @@ using Balance;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>QTE choices during a hero's task, and keypads on props.</summary>
 public class QteAndKeypadTests
@@ -181,24 +182,44 @@ public class QteAndKeypadTests
     }
 
     [Fact]
-    public void InTheNextZoneTheRecipeBoardsPowdersPouredInTheWrongOrderFailAndInTheRightOrderMixTheRecipe()
+    public void InTheNextZoneTheRecipeBoardsPosterNamesThePowdersWhichPouredInTheWrongOrderFailAndInItsOrderMixTheRecipe()
     {
         var victim = StoryAndZoneTests.IntoTheNextZone();
         hero = TaskTests.hero = R.game.world.squad.Heroes.Select(h => (Hero)h.Instance).First(h => h != victim && !h.IsDead);
         InputController.CharacterSelected(hero);
         Headless.Step();
-        var board = R.game.world.CurrentZone.AllProps.Where(p => p.Props.name == "RecipeBoard").OrderBy(p => (p.InstancePos - hero.transform.position).sqrMagnitude).First();
-        var recipe = board.Instance.GetComponentInChildren<RecipeUI>();
-        Assert.Equal(3, recipe.Password.Length);
+        var board = R.game.world.CurrentZone.AllProps.Single(p => p.Props.name == "RecipeBoard");
+
+        // The hero walks along the street up to the board's building.
+        var door = board.room.Building.OutsideDoors.First().Instance.transform.position;
+        var street = R.game.world.CurrentZone.Shape.Lanes[0].Select(cell => B.ABC.ToWorld(cell + new Vector2(0.5f, 0.5f))).OrderBy(p => (p - door).sqrMagnitude).First();
+        TaskTests.Click(street);
+        Assert.True(Headless.RunUntil(() => (hero.transform.position - street).magnitude < 0.1f && !hero.Goes, 1200));
+
+        // The board's poster names the powders in words and stops the time until Escape closes it.
+        TaskTests.WalkUpAndClickTheTaskButton(board, board.Tasks.Single(t => t.task.name == "ReadTheRecipe"));
+        RecipePoster poster = null;
+        Assert.True(Headless.RunUntil(() => (poster = Object.FindObjectOfType<RecipePoster>()) != null, 600));
+        var texts = poster.GetComponentsInChildren<Text>().Select(t => t.text).ToList();
+        Assert.Equal(LC.T("RecipePoster_label"), texts[0]);
+        var order = (from a in "123" from b in "123" from c in "123" select new string(new[] { a, b, c }))
+            .Single(o => string.Format(LC.T("RecipePoster_description"), o.Select(d => (object)LC.T("RecipePoster_powder" + d)).ToArray()) == texts[1]);
+        Assert.DoesNotContain("RecipePoster", texts[1]);
+        Assert.True(R.game.scheduler.IsStopped());
+        Input.Press(KeyCode.Escape);
+        Headless.Step();
+        Input.Release(KeyCode.Escape);
+        Assert.True(Headless.RunUntil(() => poster == null, 10));
+        Assert.False(R.game.scheduler.IsStopped());
 
         // A wrong first powder runs the failure task.
-        Pour(board, recipe.Password[0] == '1' ? '2' : '1');
+        Pour(board, order[0] == '1' ? '2' : '1');
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null && hero.Entity.ActiveTask.task.name == "WrongCode", 600));
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask == null, 600));
 
-        // The powders in the recipe's order run the success task, which gives the mixture.
+        // The powders in the poster's order run the success task, which gives the mixture.
         int fuel = Amount("Fuel");
-        foreach (var powder in recipe.Password)
+        foreach (var powder in order)
             Pour(board, powder);
         Assert.True(Headless.RunUntil(() => hero.Entity.ActiveTask != null && hero.Entity.ActiveTask.task.name == "MixTheRecipe", 600));
         Assert.True(Headless.RunUntil(() => Amount("Fuel") == fuel + 1, 600));

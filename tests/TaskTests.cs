@@ -33,7 +33,7 @@ public class TaskTests
         return hero.Entity.Items.InventoryItems.Where(i => i.item.name == "Canned").Sum(i => i.Amount);
     }
 
-    static void Click(Vector3 ground)
+    internal static void Click(Vector3 ground)
     {
         Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
         Headless.Step();

@@ -113,7 +113,7 @@ namespace Balance
 
         /// <summary>
         /// minCount to maxCount props of this kind stand in each room with roomTag; a null tag
-        /// means every room.
+        /// means every room. A kind placed once a zone stands only in the first such room.
         /// </summary>
         [Serializable]
         public class FurnitureItem
@@ -125,6 +125,8 @@ namespace Balance
             public int minCount;
 
             public int maxCount = 1;
+
+            public bool oncePerZone;
         }
 
         /// <summary>
