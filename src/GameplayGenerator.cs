@@ -158,13 +158,12 @@ public class GameplayGenerator
 
     /// <summary>
     /// Stands each furniture kind the room's tag calls for at free random points of the room, a
-    /// cell clear of the walls, turned as the kind allows; a kind placed once a zone is skipped
-    /// where the zone already holds it.
+    /// cell clear of the walls, turned as the kind allows; a kind placed once a zone is left out
+    /// where the zone already holds it, its place drawn all the same.
     /// </summary>
     void Furnish(ZoneEntity zone, RoomEntity room, ArcticZoneConfig zoneConfig, Random rand)
     {
-        foreach (var furniture in zoneConfig.Furniture.Where(f => (f.roomTag == null || f.roomTag == room.Tag)
-            && !(f.oncePerZone && zone.AllProps.Any(props => props.Props == f.props))))
+        foreach (var furniture in zoneConfig.Furniture.Where(f => f.roomTag == null || f.roomTag == room.Tag))
         {
             int count = rand.Next(furniture.minCount, furniture.maxCount + 1);
             for (int i = 0; i < count; i++)
@@ -176,6 +175,10 @@ public class GameplayGenerator
                     var step = furniture.props.RotationStep > 0 ? furniture.props.RotationStep : 90;
                     var steps = (int)(furniture.props.MaxAngle / step);
                     entity.Angle = rand.Next(-steps, steps + 1) * step;
+                }
+                if (furniture.oncePerZone && zone.AllProps.Any(props => props.Props == furniture.props))
+                {
+                    continue;
                 }
                 entity.room = room;
                 room.Props.Add(entity);
