@@ -29,6 +29,8 @@ public class AchievementTests : IDisposable
         Headless.AssetOfType = assetOfType;
         Headless.AssetLoader = assetLoader;
         MainMenuScene.MultiplayerSelected = false;
+        // The localization table read on this run's own data is dropped, so the next run reads the game's.
+        typeof(LC).GetField("table", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     /// <summary>A new run of the player on balance data holding the given assets (file name, JSON), the achievements

@@ -26,6 +26,8 @@ public class LogTests : IDisposable
         Headless.AssetOfType = assetOfType;
         Headless.AssetLoader = assetLoader;
         NetworkLog.Enabled = false;
+        // The localization table read on this run's own data is dropped, so the next run reads the game's.
+        typeof(LC).GetField("table", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     void Written(ref LogEvent logEvent)
