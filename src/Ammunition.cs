@@ -8,6 +8,7 @@ public class Ammunition
 	private EquipmentObject toolObj;
 	private ItemInstance toolItem;
 	private EquipmentObject accessoryObj;
+	private ItemInstance accessoryItem;
 
 	public event System.Action OnAmmoChanged;
 
@@ -240,8 +241,7 @@ public class Ammunition
 	}
 
 	/// <summary>
-	/// Tool and accessory share one toolItem field, so detaching either clears it and returns
-	/// whatever toolItem holds.
+	/// Detaching returns the item of the slot that obj stands in, toolItem or accessoryItem.
 	/// </summary>
 	private void DetachTool(ref EquipmentObject obj)
 	{
@@ -250,15 +250,22 @@ public class Ammunition
 			return;
 		}
 
-		if (!Items.ReturnItems(toolItem, character.Entity))
+		if (!Items.ReturnItems(obj == toolObj ? toolItem : accessoryItem, character.Entity))
 		{
 			AmmoChanged();
 			return;
 		}
 		// Destroy and clearing happen only after the pool accepted the item back.
+		if (obj == toolObj)
+		{
+			toolItem = null;
+		}
+		else
+		{
+			accessoryItem = null;
+		}
 		Object.Destroy(obj.gameObject);
 		obj = null;
-		toolItem = null;
 		AmmoChanged();
 	}
 
@@ -273,16 +280,30 @@ public class Ammunition
 		if (obj != null)
 		{
 			Items.ReturnItems(obj.CurrentEquipment, character.Entity);
+			if (obj == toolObj)
+			{
+				toolItem = null;
+			}
+			else
+			{
+				accessoryItem = null;
+			}
 			Object.Destroy(obj.gameObject);
 			obj = null;
-			toolItem = null;
 		}
 
 		if (equipment != null)
 		{
 			// Assumes equipment.item is an EquipmentTool; any other item type fails this cast.
 			obj = ((EquipmentTool)(object)equipment.item).CreateEquipmentObj(character);
-			toolItem = equipment;
+			if (obj == toolObj)
+			{
+				toolItem = equipment;
+			}
+			else
+			{
+				accessoryItem = equipment;
+			}
 		}
 
 		AmmoChanged();
