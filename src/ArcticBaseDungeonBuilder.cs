@@ -119,10 +119,10 @@ public class ArcticBaseDungeonBuilder : DungeonBuilder
 				{
 					// Rounds the seed down to a multiple of count and then adds an offset below
 					// count. Example: count 4, seed 103 gives 100, and offset 2 gives 102, so the
-					// zone index is 2. Next(0, count-1) excludes count-1 when its upper bound is
-					// exclusive, as System.Random's is.
+					// zone index is 2. Next(0, count) covers every index up to count-1, since its
+					// upper bound is exclusive, as System.Random's is.
 					seed -= seed % count;
-					seed += (uint)new StateRandom((int)seed, "BuildDungeonMultiplyerSeedSelect").Next (0, (int)count - 1);
+					seed += (uint)new StateRandom((int)seed, "BuildDungeonMultiplyerSeedSelect").Next (0, (int)count);
 				}
 				
 				// Applied after the zone choice, so a restart also shifts the zone index. With
