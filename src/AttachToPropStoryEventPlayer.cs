@@ -75,9 +75,8 @@ public abstract class AttachToPropStoryEventPlayer : StoryEventPlayerBase
 
         if (!canAttachToSamePropMultipleTimes)
         {
-            // The lambda ignores r, so when another live player shares this prefab every candidate
-            // is removed, not just the prop it used.
-            allProps.RemoveAll(r => ObjectWithPrefabRef.ObjectWithPrefabs.Any(x => x != this && x.PrefabRef == this.PrefabRef));
+            // Drops only the props already used by another live player that shares this prefab.
+            allProps.RemoveAll(r => ObjectWithPrefabRef.ObjectWithPrefabs.Any(x => x != this && x.PrefabRef == this.PrefabRef && x is AttachToPropStoryEventPlayer && (x as AttachToPropStoryEventPlayer).AttachedToProp == r));
         }
 
         if (allProps.Count > 0)
