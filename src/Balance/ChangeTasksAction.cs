@@ -47,8 +47,7 @@ namespace Balance {
 				}
 				tasks = taskHolder.Tasks;
 			}
-			// Replace empties the list first, then behaves like Add only for tasks missing from
-			// it; with Replace no task is added back.
+			// Replace empties the list first, then adds every configured task back like Add.
 			if (changeType == ChangeType.Replace) {
 				tasks.Clear();
 			}
@@ -73,16 +72,16 @@ namespace Balance {
 					}
 				} else {
 					// Enable on a missing task adds it, so Enable works as "add or re-enable".
-					if (changeType == ChangeType.Add || changeType == ChangeType.Enable) {
+					if (changeType == ChangeType.Add || changeType == ChangeType.Enable || changeType == ChangeType.Replace) {
 						tasks.Add(new TaskInstance(task, taskHolder));
 					}
 				}
 			}
 			
 			// A rebuild is skipped while any task is in progress, and happens only for Remove,
-			// Enable, or an Add that inserted something.
+			// Enable, Replace, or an Add that inserted something.
 			var isListNotInProgress = tasks.All(t => t.IsInProgress == false);
-			isListNotInProgress = isListNotInProgress && (changeType == ChangeType.Remove || isListWasChanged && changeType == ChangeType.Add || changeType == ChangeType.Enable); 
+			isListNotInProgress = isListNotInProgress && (changeType == ChangeType.Remove || isListWasChanged && changeType == ChangeType.Add || changeType == ChangeType.Enable || changeType == ChangeType.Replace); 
 			if (isListNotInProgress) {
 				// Editing a non-current state's list must not redraw the locator, which shows the
 				// current state.
