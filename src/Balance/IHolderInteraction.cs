@@ -87,6 +87,10 @@ namespace Balance
                 character.Animator.SetTrigger("anomalyDied");
                 character.Agent.enabled = true;
                 character.ForceAngle = false;
+                if(character is Hero)
+                {
+                    (character as Hero).Target.SetActive(true);
+                }
             }
             public void Complete()
             {
@@ -140,13 +144,13 @@ namespace Balance
             }
             public void Cancel()
             {
-                character.Agent.Resume();
                 character.Agent.enabled = true;
+                character.Agent.Resume();
             }
             public void Complete()
             {
-                character.Agent.Resume();
                 character.Agent.enabled = true;
+                character.Agent.Resume();
             }
         }
     }
