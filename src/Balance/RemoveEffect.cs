@@ -35,7 +35,7 @@ namespace Balance
 			// well.
 			if (R.game.IsMultiPlayer) {
 				context.DisabledEffects(false)
-						.Where(x => x.effect == this.toRemove).Take(this.allStacks ? context.Effects.Count : 1).ToList()
+						.Where(x => x.effect == this.toRemove).Take(this.allStacks ? int.MaxValue : 1).ToList()
 						.ForEach(e => {
 							context.RemoveDisabledEffect(e);
 							context.HandleAction(new RemoveEffectInstance(e));
