@@ -35,7 +35,7 @@ public class BlinkSliderProcess : StatSliderProcess
         }
         if (slider.value > 0f && slider.value <= criticalValue && slider.isActiveAndEnabled)
         {
-            slider.StartCoroutine(WaitForBlinking());
+            SceneObj<GamePanel>.SceneInstance.StartCoroutine(WaitForBlinking());
         }
         else if (slider.value > criticalValue)
         {
