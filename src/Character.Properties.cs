@@ -164,10 +164,9 @@ public abstract partial class Character : MonoBehaviour, ITaskLocatorHolder
     {
         get
         {
-            // The state reads as Idle with no animator, or before any state has been entered while
-            // the animator is active.
+            // The state reads as Idle with no animator, or before any state has been entered.
             return Animator == null ||
-                (currentState == null && Animator.isActiveAndEnabled)
+                currentState == null
                     ? CharacterState.StateType.Idle
                     : currentState.State;
         }
