@@ -7,12 +7,12 @@ public class CollisionTaskLighter : MonoBehaviour
     UnityEvent Event;
 
     /// <summary>
-    /// Fires once; disabling the component stops later calls to this trigger handler.
+    /// Fires once; while the component is disabled, later calls to this trigger handler do nothing.
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {
         var body = other.GetComponent<TaskLighter>();
-        if (body != null)
+        if (enabled && body != null)
         {
             Event.Invoke();
             enabled = false;
