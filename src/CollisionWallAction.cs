@@ -7,12 +7,12 @@ public class CollisionWallAction : MonoBehaviour
     UnityEvent Event;
 
     /// <summary>
-    /// Fires once; disabling the component stops later calls to this trigger handler.
+    /// Fires once; once the component is disabled, later calls to this trigger handler do nothing.
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {
         var body = other.GetComponent<WallTile>();
-        if (body != null)
+        if (body != null && enabled)
         {
             Event.Invoke();
             enabled = false;
