@@ -42,7 +42,7 @@ public class CombineChildren : MonoBehaviour
 		{
 			Combine();
 		}
-		else
+		else if (combineOnStart)
 		{
 			StartCoroutine(CombineLate());
 		}
@@ -81,9 +81,9 @@ public class CombineChildren : MonoBehaviour
 				continue;
 
 			// Destroy is deferred and needs play mode. In edit mode only DestroyImmediate works.
-			if (Application.isPlaying && destroy)
+			if (Application.isPlaying && destroy && r.gameObject != go)
 				GameObject.Destroy(r.gameObject);
-			else if (destroy)
+			else if (destroy && r.gameObject != go)
 				GameObject.DestroyImmediate(r.gameObject);
 			else
 				r.enabled = false;
