@@ -40,8 +40,8 @@ public class ContinueNetworkSessions : MonoBehaviour {
 	}
 
 	public void UpdateSessionsList() {
-		// Rebuilt from scratch on every call. Destroy takes effect at end of frame, so childCount
-		// below still counts these children.
+		// Rebuilt from scratch on every call. Destroy takes effect at end of frame, so slots
+		// below are counted from the lists rather than childCount.
 		sessionsHostUi.ForEach(s => Destroy(s.gameObject));
 		sessionsHostUi.Clear();
 		sessionsClientUi.ForEach(s => Destroy(s.gameObject));
@@ -57,11 +57,11 @@ public class ContinueNetworkSessions : MonoBehaviour {
 			var sessionObj = Instantiate(sessionPrefab);
 			if (session.isMasterClient) {
 				sessionObj.SetParent(isHostSessions);
-				slot = isHostSessions.transform.childCount + 1;
+				slot = sessionsHostUi.Count + 1;
 				sessionsHostUi.Add(sessionObj.GetComponent<NetworkSession>());
 			} else {
 				sessionObj.SetParent(isClientSessions);
-				slot = isClientSessions.transform.childCount + 1;
+				slot = sessionsClientUi.Count + 1;
 				sessionsClientUi.Add(sessionObj.GetComponent<NetworkSession>());
 			}
 			sessionObj.GetComponent<NetworkSession>().Init(session, slot, additionalStartAction);
@@ -73,7 +73,7 @@ public class ContinueNetworkSessions : MonoBehaviour {
 		for (int i = hSessions?.Count ?? 0; i < 4; i++) {
 			var sessionObj = Instantiate(sessionPrefab);
 			sessionObj.SetParent(isHostSessions);
-			slot = isHostSessions.transform.childCount + 1;
+			slot = sessionsHostUi.Count + 1;
 			sessionObj.GetComponent<NetworkSession>().Init(null, slot, additionalStartAction);
 			sessionsHostUi.Add(sessionObj.GetComponent<NetworkSession>());
 		}
@@ -83,7 +83,7 @@ public class ContinueNetworkSessions : MonoBehaviour {
 		for (int i = cSessions?.Count ?? 0; i < 4; i++) {
 			var sessionObj = Instantiate(sessionPrefab);
 			sessionObj.SetParent(isClientSessions);
-			slot = isClientSessions.transform.childCount + 1;
+			slot = sessionsClientUi.Count + 1;
 			sessionObj.GetComponent<NetworkSession>().Init(null, slot, additionalStartAction);
 			sessionsClientUi.Add(sessionObj.GetComponent<NetworkSession>());
 		}
