@@ -60,6 +60,8 @@ public class CutSceneControl : ControlWithDarkBack
             }
             else
             {
+                if (!speech.leftSide)
+                    hero.transform.InvertScaleX();
                 hero.Hide();
             }
             heroes.Add(speech.hero.name, hero);
