@@ -310,9 +310,12 @@ public class DescriptionToolTip : BaseBehavior, IPointerEnterHandler, IPointerEx
         if (hideType == HideType.Time)
             Invoke("Disappear", B.gameSettings.visual.tooltip.HideAfterTime);
 
-        // Each Appear adds another handler, and each Disappear call runs once per added handler.
+        // Removing first keeps a single handler subscribed however often Appear runs.
         if (hideType == HideType.Click)
+        {
+            InputController.OnMouseClicked -= Disappear;
             InputController.OnMouseClicked += Disappear;
+        }
     }
 
     void FailAction()
