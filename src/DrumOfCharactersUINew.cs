@@ -118,8 +118,9 @@ public class DrumOfCharactersUINew : MonoBehaviour
             if (i != icon)
                 i.SelectDeselect(false);
 
-        // Icon is null if the character has no icon, and this call then throws.
-        icon.SelectDeselect(true);
+        // Icon is null if the character has no icon.
+        if (icon != null)
+            icon.SelectDeselect(true);
     }
 
     IEnumerator Start()
