@@ -168,7 +168,8 @@ public class EndGameLogo : BaseBehavior
 	{
 		if (AwakeLogo)
 		{
-			CancelInvoke();
+			CancelInvoke("FadeOutScreen");
+			CancelInvoke("ShowNextScreen");
 			UIMovie.SetActive(true);
 			UIImage.GetComponent<Canvas>().sortingOrder = 0;
 			UIText.GetComponent<Canvas>().sortingOrder = 0;
