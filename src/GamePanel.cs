@@ -991,7 +991,7 @@ public class GamePanel : SceneObj<GamePanel>
 
         // Waits for the zone transition to finish before showing the heroes again and removing the
         // altar.
-        yield return nextZoneCoro;
+        yield return new WaitWhile(() => nextZoneCoro != null);
 
         R.game.world.squad.Heroes.ForEach(h => h.Instance.SetVisibleByFade(true));
         Destroy(altar.gameObject);
@@ -1378,6 +1378,10 @@ public class GamePanel : SceneObj<GamePanel>
         saveDuringNextZone = () =>
         {
             StopCoroutine(nextZoneCoro);
+            nextZoneCoro = null;
+            B.gameSettings.cheats.softGodMode = false;
+            if (nextZoneBlizzard != null)
+                nextZoneBlizzard.Destroy();
             FinalizeNextZone(holder, fairTransition);
             R.game.OnBeforeSaveGame -= saveDuringNextZone;
             saveDuringNextZone = null;
@@ -1390,6 +1394,7 @@ public class GamePanel : SceneObj<GamePanel>
     }
 
     private Action saveDuringNextZone;
+    private Blizzard nextZoneBlizzard;
     private IEnumerator SetNextZoneRoutine(ITaskHolder holder, float loadingZoneTime, bool fairTransition)
     {
         B.gameSettings.cheats.softGodMode = true;
@@ -1399,7 +1404,7 @@ public class GamePanel : SceneObj<GamePanel>
             PhotonUtils.SetProperty(PhotonNetwork.player, "RTSG", false);
         }
 
-        var blizzard = new Blizzard();
+        var blizzard = nextZoneBlizzard = new Blizzard();
         yield return StartNextZone(blizzard, holder, fairTransition);
         yield return StartCoroutine(LoadingScreen.ShowWithFadeOut(loadingScreenFadeTime));
         yield return new WaitForSeconds(loadingScreenFadeTime);
