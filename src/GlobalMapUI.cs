@@ -36,8 +36,10 @@ public class GlobalMapUI : MonoBehaviour {
             if (zones.Count > 0) {
                 zones[0].SetState(ZoneMapState.Current);
                 stopUnlocking = true;
-                // Assumes at least two points when the tutorial is selected.
-                zones[1].SetFinal(true);
+                // The final mark needs a second point; with only one it is left unset.
+                if (zones.Count > 1) {
+                    zones[1].SetFinal(true);
+                }
                 for (int i = 2; i < zones.Count; i++) {
                     zones[i].gameObject.SetActive(false);
                 }
