@@ -303,14 +303,14 @@ public class Hero : Character
         foreach (var mesh in skinMeshRenderers)
         {
             bool meshHaveFrostEffect = mesh.material.HasProperty("_FrostFactor");
-            outOfRoom = outOfRoom && meshHaveFrostEffect;
+            bool meshOutOfRoom = outOfRoom && meshHaveFrostEffect;
 
             if (!meshHaveFrostEffect)
                 continue;
 
             float currentState = mesh.material.GetFloat("_FrostFactor");
 
-            if (outOfRoom)
+            if (meshOutOfRoom)
             {
                 if (currentState >= frostConst)
                 {
@@ -1859,7 +1859,7 @@ public class Hero : Character
             if (hero.targetRoom == targetRoom)
             {
                 Vector3 shifted = hero.ShiftTargetFromProps(point);
-                SetNewDestinationPoint(shifted);
+                hero.SetNewDestinationPoint(shifted);
             }
         }
     }
