@@ -121,6 +121,8 @@ public class HeroNetworkController : Photon.PunBehaviour, IPunObservable
         else
         {
             entity = R.game.world.squad.AllCharacters.FirstOrDefault(c => c.NpcID == entityID);
+            if (entity == null)
+                return;
             character.Init(entity, false);
             character.Entity.ConnectedEntity();
         }
