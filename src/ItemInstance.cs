@@ -160,8 +160,8 @@ public class ItemInstance
 			{
 				return false;
 			}
-			// Checks durability on the shared item definition, not this instance's durability.
-			return toolWeapon.durability <= 0.0 && toolWeapon.RepairTask == null;
+			// Checks this instance's durability.
+			return durability <= 0.0 && toolWeapon.RepairTask == null;
 		}
 	}
 
