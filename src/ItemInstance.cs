@@ -205,9 +205,9 @@ public class ItemInstance
 	/// </summary>
 	public bool Lock(IItemLock locker)
 	{
-		// Locking moves locker.amount out of the free amount. Since the key reads the current
-		// Amount, locking with a key for this very instance takes the whole amount, for example 5
-		// down to 0.
+		// Locking moves locker.amount out of the free amount. Since the key holds the amount its
+		// item had when the key was made, locking with a key for this very instance takes the whole
+		// amount, for example 5 down to 0.
 		if (amount >= locker.amount)
 		{
 			amount -= locker.amount;

@@ -5,12 +5,15 @@ using Balance;
 /// </summary>
 public class ItemLock : IItemLock
 {
+	private readonly int lockedAmount;
+
 	/// <summary>
 	///     Конструктор. Содание блокировки для конкретного предмета.
 	/// </summary>
 	public ItemLock(ItemInstance item)
 	{
 		Instance = item;
+		lockedAmount = item.Amount;
 	}
 
 	/// <summary>
@@ -40,7 +43,7 @@ public class ItemLock : IItemLock
 	{
 		get
 		{
-			return Instance.Amount;
+			return lockedAmount;
 		}
 	}
 
