@@ -163,7 +163,7 @@ public class ItemsPool
     ItemInstance AddStackableItems(ItemInstance itemInstance, bool isNewItem = false)
     {
         ItemInstance instance = null;
-        var itemToCombine = items.Find((i) => i.item == itemInstance.item && i.Amount < StackCount);
+        var itemToCombine = items.Find((i) => !i.IsLocked && i.item == itemInstance.item && i.Amount < StackCount);
 
         if (itemToCombine != null)
         {
