@@ -110,6 +110,10 @@ public class LogoScene : BaseBehavior
 			}
 		}
 		Splashes.RemoveAll((SplashSettings s) => s.Disabled || !s.Splash);
+	}
+
+	private void Start()
+	{
 		ShowNextScreen();
 	}
 
