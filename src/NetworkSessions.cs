@@ -238,8 +238,9 @@ public class NetworkSessions : SingletonComponent<NetworkSessions>
 			fsData serializedData;
 			using (StreamReader reader = File.OpenText (fileName))
 			{
-				serializedData = fsJsonParser.Parse (reader.ReadToEnd());
+				result = fsJsonParser.Parse (reader.ReadToEnd(), out serializedData);
 			}
+			if (result.Succeeded)
 			{
 				var serializer = new fsSerializer();
 				result = serializer.TryDeserialize (serializedData, ref sessions);
