@@ -69,7 +69,7 @@ public class NetworkCharacterSelector : PunBehaviour {
     public void Init(CharacterSelectionSlot slot, bool privateGame) {
         this.slot = slot;
         // initState picks the empty state for public games and the invitable state for private
-        // ones, but the controller below always starts from "EMT".
+        // ones, and the controller below starts from it.
         initState = !privateGame ? SceneCharactersSelection.mapSelectionState["EMT"] : SceneCharactersSelection.mapSelectionState["CBI"];
         gameObject.SetActive(true);
         statusPanel.SetActive(true);
@@ -78,7 +78,7 @@ public class NetworkCharacterSelector : PunBehaviour {
         playerID.gameObject.SetActive(true);
         networkStatus.gameObject.SetActive(true);
         networkName.gameObject.SetActive(true);
-        stateContr = new Network.Statemachine.NetworkSelectPlayerController(this, SceneCharactersSelection.mapSelectionState["EMT"]);
+        stateContr = new Network.Statemachine.NetworkSelectPlayerController(this, initState);
         // Listeners are added without removal, so calling Init twice on the same selector makes
         // Kick and OpenInviteList fire twice per click.
         kickButton.onClick.AddListener(Kick);
