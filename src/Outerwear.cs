@@ -13,7 +13,9 @@ public class Outerwear : Equipment
         GameObject obj = character.transform.FindChildRecursively(this.OuterwearName).gameObject;
         // An EquipmentObject already on the child is reused; OuterwearObject is only added when
         // there is none.
-        EquipmentObject outerwear = obj.GetComponent<EquipmentObject>() ?? obj.AddComponent<OuterwearObject>();
+        EquipmentObject outerwear = obj.GetComponent<EquipmentObject>();
+        if (outerwear == null)
+            outerwear = obj.AddComponent<OuterwearObject>();
         outerwear.Init(character, this);
 
         if (character is Hero)

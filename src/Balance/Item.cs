@@ -59,7 +59,9 @@ namespace Balance
 			// Each call instantiates a fresh copy of the prefab; an existing EquipmentObject on it
 			// is reused, otherwise one is added.
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(obj.asset);
-			EquipmentObject equipmentObject = gameObject.GetComponent<EquipmentObject>() ?? gameObject.AddComponent<EquipmentObject>();
+			EquipmentObject equipmentObject = gameObject.GetComponent<EquipmentObject>();
+			if (equipmentObject == null)
+				equipmentObject = gameObject.AddComponent<EquipmentObject>();
 			equipmentObject.Init(character, this);
 			return equipmentObject;
 		}
