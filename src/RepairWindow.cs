@@ -383,8 +383,8 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
     this.currentToolItemImage.RepairFrame(false);
     this.underButtonText.text = LC.T(this.chooseTool);
     this.repairedAnimator.SetBool("isDone", false);
-    // Waits until the repair sound is playing before destroying its source.
-    yield return (object) new WaitWhile((Func<bool>) (() => !this.source.isPlaying));
+    // Waits until the repair sound has finished before destroying its source.
+    yield return (object) new WaitWhile((Func<bool>) (() => this.source.isPlaying));
     UnityEngine.Object.Destroy((UnityEngine.Object) this.source.gameObject);
     this.source = (AudioSource) null;
     this.toolImage.BlockRaycast(true);
