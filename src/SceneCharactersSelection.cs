@@ -695,6 +695,8 @@ public class SceneCharactersSelection : Photon.PunBehaviour
             // The slot is found from the room properties, so this expects the departing player's
             // ID to still be stored under some "RPSPI" key.
             CharacterSelectionSlot slot = SlotByPhotonID(otherPlayer.ID);
+            if (slot == null)
+                return;
             RemoveCharacterFromRoom(slot.index);
             Hashtable changePropertiesToSet = new Hashtable();
             // In a private game a freed slot stays open for invites ("CBI"). Otherwise it becomes
@@ -717,6 +719,8 @@ public class SceneCharactersSelection : Photon.PunBehaviour
         if (PhotonNetwork.player.IsMasterClient)
         {
             CharacterSelectionSlot slot = SlotByPhotonID(otherPlayer.ID);
+            if (slot == null)
+                return;
             Hashtable changePropertiesToSet = new Hashtable();
             changePropertiesToSet.Add("RPSPI " + slot.index, -1);
             changePropertiesToSet.Add("RPSS " + slot.index, "WI");
@@ -1069,6 +1073,8 @@ public class SceneCharactersSelection : Photon.PunBehaviour
             scene.startButtonTipLabel.SetActive(false);
             scene.rulesButton.gameObject.SetActive(true);
             scene.rulesButton.transform.localPosition = Vector3.zero;
+            scene.rulesButton.onClick.RemoveAllListeners();
+            scene.rulesButton.onClick.AddListener(ShowRules);
 
             scene.startButtonSingle.gameObject.SetActive(false);
 

@@ -47,7 +47,7 @@ public class NewGameTests
     }
 
     /// <summary>New Game, no to the tutorial offered to a new player (Escape), then the Adventure difficulty.</summary>
-    static SceneCharactersSelection NewGame(MainMenuScene menu)
+    internal static SceneCharactersSelection NewGame(MainMenuScene menu)
     {
         Named<ButtonWithBrackets>(menu, "newGameButton").OnPointerClick(null);
         Headless.Step();
