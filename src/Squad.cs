@@ -186,12 +186,12 @@ public class Squad
 		foreach (var hero in R.game.world.squad.AllHeroes)
 		{
 			++i;
-			// A hero with no instance only has its stored position set, and the return ends the
-			// loop for every hero after it.
+			// A hero with no instance only has its stored position set, and the loop moves on to
+			// the next hero.
 			if (hero.Instance == null)
 			{
 				hero.SetEntityPos(pos);
-				return;
+				continue;
 			}
 
 			var agent = hero.Instance.Agent;
