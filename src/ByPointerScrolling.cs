@@ -24,7 +24,7 @@ public class ByPointerScrolling : MonoBehaviour, IPointerEnterHandler, IPointerE
             return;
         // Unscaled time keeps scrolling going while the game is paused. The timer starts at zero,
         // so the first scroll happens on the first frame of hovering.
-        if ((double) (this.timer -= Time.unscaledDeltaTime) <= 0.0)
+        if ((this.timer -= Time.unscaledDeltaTime) <= 0.0)
         {
             this.timer = this.refreshPeriod;
             if (this.isOnLeft)
@@ -37,10 +37,10 @@ public class ByPointerScrolling : MonoBehaviour, IPointerEnterHandler, IPointerE
     public void OnPointerEnter(PointerEventData eventData)
     {
         // Only a drag carrying an ItemImage starts scrolling; a plain mouse hover does nothing.
-        if (eventData == null || !(eventData.pointerDrag != (UnityEngine.Object) null))
+        if (eventData == null || eventData.pointerDrag == null)
             return;
         ItemImage componentInChildren = eventData.pointerDrag.GetComponentInChildren<ItemImage>();
-        if (!(componentInChildren != (UnityEngine.Object) null))
+        if (componentInChildren == null)
             return;
         this.isMouseOver = true;
     }

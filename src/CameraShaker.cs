@@ -31,7 +31,7 @@ public class CameraShaker : MonoBehaviour
     float deltaTime = Time.deltaTime;
     this.enable += deltaTime;
     this.phase += deltaTime;
-    if ((double) this.enable <= 1.0)
+    if (this.enable <= 1.0)
       return;
     this.enable = 1f;
   }

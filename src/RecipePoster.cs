@@ -32,10 +32,10 @@ public class RecipePoster : LoreWindowUI
   {
     // Single throws unless exactly one loaded PropsInterfaceUI belongs to the current zone,
     // including inactive and asset instances found by FindObjectsOfTypeAll.
-    string password = ((IEnumerable<PropsInterfaceUI>) Resources.FindObjectsOfTypeAll<PropsInterfaceUI>()).Single<PropsInterfaceUI>((System.Func<PropsInterfaceUI, bool>) (recipe => recipe.CurrentZone == R.game.world.CurrentZone)).Password;
+    string password = Resources.FindObjectsOfTypeAll<PropsInterfaceUI>().Single<PropsInterfaceUI>(recipe => recipe.CurrentZone == R.game.world.CurrentZone).Password;
     // Each character of the code becomes one format argument, localized under the key prefixValue
     // plus that character; the description needs a {n} placeholder per character, or string.Format
     // throws when one refers past the last argument.
-    text = string.Format(text, (object[]) password.Select<char, string>((System.Func<char, string>) (symbol => LC.T(this.prefixValue + (object) symbol))).ToArray<string>());
+    text = string.Format(text, password.Select<char, string>(symbol => LC.T(this.prefixValue + symbol)).ToArray<string>());
   }
 }

@@ -194,7 +194,7 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
       {
         GameObject current = enumerator.Current;
         Image component = current.gameObject.GetComponent<Image>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+        if (component != null)
           component.material = !enable ? this.greyScale : (Material) null;
       }
     }
@@ -243,7 +243,7 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
   public void LoadTool(ItemInstance tool)
   {
     // Ignored while repairing, and for a tool currently equipped by any squad member.
-    if (RepairWindow.isRepairing || ((IEnumerable<ItemInstance>) R.game.world.squad.Characters.Select<CharacterEntity, ItemInstance>((System.Func<CharacterEntity, ItemInstance>) (x => x.Ammo.ToolItem)).ToList<ItemInstance>()).Contains<ItemInstance>(tool))
+    if (RepairWindow.isRepairing || R.game.world.squad.Characters.Select<CharacterEntity, ItemInstance>(x => x.Ammo.ToolItem).ToList<ItemInstance>().Contains<ItemInstance>(tool))
       return;
     // Reset runs before the null check, so loading null just clears the window.
     this.Reset();
@@ -279,7 +279,7 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
       this.requiredItems.Add(itemImage);
       // Stock is summed across all stacks of the same item, e.g. stacks of 2 and 3 against a need
       // of 4 give 5, which is enough.
-      int amount = R.game.world.squad.Items.ReadableItems.FindAll(item => item.item == curItem.item).Sum<ItemInstance>((System.Func<ItemInstance, int>) (item => item.Amount));
+      int amount = R.game.world.squad.Items.ReadableItems.FindAll(item => item.item == curItem.item).Sum<ItemInstance>(item => item.Amount);
       if (this.canBeRepaired)
         this.canBeRepaired = curItem.Amount <= amount;
       ItemInstance itemInstance = new ItemInstance(curItem.item, amount);
@@ -301,7 +301,7 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
   {
     ToolItemImage component = eventData.pointerDrag.GetComponent<ToolItemImage>();
     // Drops of anything other than an unused tool tile are ignored.
-    if (!((UnityEngine.Object) component != (UnityEngine.Object) null) || component.IsInUse)
+    if (!(component != null) || component.IsInUse)
       return;
     this.LoadTool(component.Item);
   }
@@ -319,10 +319,10 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
     this.ShowCraftButton(false);
     // Spawned images are destroyed and the lists cleared so the next LoadTool starts empty.
     foreach (ItemImage inStockItem in this.inStockItems)
-      UnityEngine.Object.Destroy((UnityEngine.Object) inStockItem.gameObject);
+      UnityEngine.Object.Destroy(inStockItem.gameObject);
     this.inStockItems.Clear();
     foreach (ItemImage requiredItem in this.requiredItems)
-      UnityEngine.Object.Destroy((UnityEngine.Object) requiredItem.gameObject);
+      UnityEngine.Object.Destroy(requiredItem.gameObject);
     this.requiredItems.Clear();
     this.toolImage.Reset();
     foreach (GameObject inStockPlace in this.inStockPlaces)
@@ -357,10 +357,10 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
     ItemData repairData = new ItemData();
     repairData.itemName = this.currentItem.item.name;
     List<ItemInstance> items = new List<ItemInstance>();
-    items = ToolsWindow.AllTools(SceneObj<CharacterMoveController>.SceneInstance.CurrentCharacter.Entity).FindAll((Predicate<ItemInstance>) (i => i.item.name == repairData.itemName));
+    items = ToolsWindow.AllTools(SceneObj<CharacterMoveController>.SceneInstance.CurrentCharacter.Entity).FindAll(i => i.item.name == repairData.itemName);
     // The key is the name plus this tool's index among the hero's tools of that name, e.g. the
     // second of two axes gives name#1; a tool not found gives #-1.
-    repairData.itemName = repairData.itemName + "#" + (object) items.FindIndex((Predicate<ItemInstance>) (i => i == this.currentItem));
+    repairData.itemName = repairData.itemName + "#" + items.FindIndex(i => i == this.currentItem);
     R.game.regime.RepairItem(hero, repairData);
     TaskInstance task = new TaskInstance(repairTask, this.taskHolder);
     SceneObj<GamePanel>.SceneInstance.MuteGameSounds(true, 0.0f);
@@ -368,14 +368,14 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
     this.toolImage.BlockRaycast(false);
     this.craftButton.Play();
     // normalizedTime reaching 1.0 means the current state has played through once.
-    yield return (object) new WaitUntil((Func<bool>) (() => (double) this.craftButton.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0));
-    yield return (object) new WaitUntil((Func<bool>) (() => hero.Entity.ActiveTask == null || hero.Entity.ActiveTask.IsCompleted));
+    yield return new WaitUntil(() => this.craftButton.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0);
+    yield return new WaitUntil(() => hero.Entity.ActiveTask == null || hero.Entity.ActiveTask.IsCompleted);
     this.source = AudioSourceCreator.Create3DAudioSource();
     this.source.spatialBlend = 0.0f;
     SingletonComponent<SoundManager>.Instance.PlaySound(this.source, B.gameSettings.soundSettings.repairSound, false);
-    yield return (object) this.UpdateSlider();
+    yield return this.UpdateSlider();
     this.repairedAnimator.SetBool("isDone", true);
-    yield return (object) new WaitForSeconds(this.repairedAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length);
+    yield return new WaitForSeconds(this.repairedAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length);
     this.craftButton.gameObject.SetActive(false);
     this.craftButton.Enable(false);
     this.craftButton.gameObject.SetActive(true);
@@ -384,8 +384,8 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
     this.underButtonText.text = LC.T(this.chooseTool);
     this.repairedAnimator.SetBool("isDone", false);
     // Waits until the repair sound has finished before destroying its source.
-    yield return (object) new WaitWhile((Func<bool>) (() => this.source.isPlaying));
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.source.gameObject);
+    yield return new WaitWhile(() => this.source.isPlaying);
+    UnityEngine.Object.Destroy(this.source.gameObject);
     this.source = (AudioSource) null;
     this.toolImage.BlockRaycast(true);
     // The game is paused again after the repair except in the tutorial.
@@ -401,13 +401,13 @@ public class RepairWindow : MonoBehaviour, IDropHandler, IEventSystemHandler
     float time = 0.0f;
     // Stops after updateTime seconds or when full; each frame adds delta/updateTime, so an empty
     // bar fills in updateTime seconds on unscaled time, unaffected by pause.
-    while ((double) time <= (double) this.updateTime && (double) this.toolImage.SliderValue < 1.0)
+    while (time <= this.updateTime && this.toolImage.SliderValue < 1.0)
     {
-      if ((double) this.toolImage.SliderValue > (double) this.repairedSliderValue && !repaired)
+      if (this.toolImage.SliderValue > this.repairedSliderValue && !repaired)
         repaired = true;
       this.toolImage.IncreaseSlider(Time.unscaledDeltaTime / this.updateTime);
       this.currentToolItemImage.IncreaseSlider(Time.unscaledDeltaTime / this.updateTime);
-      yield return (object) null;
+      yield return null;
     }
   }
 

@@ -88,9 +88,9 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
   public void Init(ItemInstance curItem)
   {
     this.item = curItem;
-    if ((UnityEngine.Object) this.tooltipPlace != (UnityEngine.Object) null)
+    if (this.tooltipPlace != null)
       this.tooltipPlace.placeName = "tool_" + curItem.item.name;
-    if ((UnityEngine.Object) this.frameSelection != (UnityEngine.Object) null)
+    if (this.frameSelection != null)
       this.frameSelection.gameObject.SetActive(false);
     // A null item still resets the selection frame; tooltipPlace above reads curItem.item, so null
     // needs tooltipPlace unset.
@@ -109,15 +109,15 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
       flag = true;
     foreach (ItemInstance recipe in recipes)
     {
-      int amount = R.game.world.squad.Items.ReadableItems.FindAll(itemC => itemC.item == recipe.item).Sum<ItemInstance>((System.Func<ItemInstance, int>) (itemC => itemC.Amount));
+      int amount = R.game.world.squad.Items.ReadableItems.FindAll(itemC => itemC.item == recipe.item).Sum<ItemInstance>(itemC => itemC.Amount);
       if (!flag)
         flag = amount < recipe.Amount;
     }
     // flag means no recipe or some material short; the repair frame shows only when neither holds
     // and durability is below max.
-    this.RepairFrame(!flag && (double) this.item.Durability < (double) this.item.item.maxDurability);
+    this.RepairFrame(!flag && this.item.Durability < this.item.item.maxDurability);
     // Slider shows durability as a fraction, e.g. 30 of 120 gives 0.25.
-    this.slider.value = (float) ((double) this.item.Durability / (double) this.item.item.maxDurability);
+    this.slider.value = (float) (this.item.Durability / this.item.item.maxDurability);
   }
 
   public void UpdateSlider(float value) => this.slider.value = value;
@@ -141,7 +141,7 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
   public void OnBeginDrag(PointerEventData eventData)
   {
     // Only one drag copy exists at a time; a locked, empty or in-use tile cannot be dragged.
-    if (this.IsBlocked || this.item == null || this.isInUse || (UnityEngine.Object) this.fakeObj != (UnityEngine.Object) null)
+    if (this.IsBlocked || this.item == null || this.isInUse || this.fakeObj != null)
       return;
     // The original stops blocking raycasts so the drop reaches the target beneath the pointer.
     this.group.blocksRaycasts = false;
@@ -170,7 +170,7 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
 
   public void OnDrag(PointerEventData eventData)
   {
-    if (this.IsBlocked || (UnityEngine.Object) this.fakeObj == (UnityEngine.Object) null || this.isInUse)
+    if (this.IsBlocked || this.fakeObj == null || this.isInUse)
       return;
     this.fakeObj.transform.position = eventData.position;
   }
@@ -181,8 +181,8 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
       return;
     // Restored even if no copy was created, unless blocked or in use.
     this.group.blocksRaycasts = true;
-    if ((UnityEngine.Object) this.fakeObj != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.fakeObj.gameObject);
+    if (this.fakeObj != null)
+      UnityEngine.Object.Destroy(this.fakeObj.gameObject);
     SingletonComponent<SoundManager>.Instance.PlaySound(B.gameSettings.soundSettings.buttonClickSound);
     this.isDragging = false;
   }
@@ -192,7 +192,7 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
   public void Reset()
   {
     this.item = (ItemInstance) null;
-    if ((UnityEngine.Object) this.frameSelection != (UnityEngine.Object) null)
+    if (this.frameSelection != null)
       this.frameSelection.gameObject.SetActive(false);
     this.frameRepair.gameObject.SetActive(false);
     this.frame.gameObject.SetActive(true);
@@ -226,14 +226,14 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
   {
     if (this.SelectionAction != null)
       this.SelectionAction();
-    if ((UnityEngine.Object) this.frameSelection == (UnityEngine.Object) null)
+    if (this.frameSelection == null)
       return;
     this.frameSelection.gameObject.SetActive(true);
   }
 
   public void Unselect()
   {
-    if (!((UnityEngine.Object) this.frameSelection != (UnityEngine.Object) null))
+    if (this.frameSelection == null)
       return;
     this.frameSelection.gameObject.SetActive(false);
   }
@@ -251,9 +251,9 @@ public class ToolItemImage : MonoBehaviour, IPointerEnterHandler, IEventSystemHa
   /// </summary>
   private void OnDisable()
   {
-    if (!((UnityEngine.Object) this.fakeObj != (UnityEngine.Object) null))
+    if (this.fakeObj == null)
       return;
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.fakeObj.gameObject);
+    UnityEngine.Object.Destroy(this.fakeObj.gameObject);
   }
 
   public void OnPointerEnter(PointerEventData eventData) => this.isMouseOver = true;

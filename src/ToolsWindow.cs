@@ -133,14 +133,14 @@ public class ToolsWindow : ControlModal
     }
     else
     {
-      if ((double) horizontalNormalizedPosition < 0.00100000004749745)
+      if (horizontalNormalizedPosition < 0.00100000004749745)
       {
         this.leftArrowButton.Activate(false);
         this.rightArrowButton.Activate(true);
       }
       else
       {
-        if ((double) horizontalNormalizedPosition > 0.999000012874603)
+        if (horizontalNormalizedPosition > 0.999000012874603)
         {
           this.rightArrowButton.Activate(false);
           this.leftArrowButton.Activate(true);
@@ -228,7 +228,7 @@ public class ToolsWindow : ControlModal
     else
     {
       this.scrollRect.horizontalNormalizedPosition -= this.scrollStep;
-      if ((double) this.scrollRect.horizontalNormalizedPosition < 0.00100000004749745)
+      if (this.scrollRect.horizontalNormalizedPosition < 0.00100000004749745)
         this.rightArrowButton.Activate(false);
     }
     if (this.rightArrowButton.Active)
@@ -250,7 +250,7 @@ public class ToolsWindow : ControlModal
     else
     {
       this.scrollRect.horizontalNormalizedPosition += this.scrollStep;
-      if ((double) this.scrollRect.horizontalNormalizedPosition > 0.999000012874603)
+      if (this.scrollRect.horizontalNormalizedPosition > 0.999000012874603)
         this.rightArrowButton.Activate(false);
     }
     if (this.leftArrowButton.Active)
