@@ -60,12 +60,12 @@ public class ToolsWindow : ControlModal
   /// </summary>
   private float CalcScrollStep(int itemsCount)
   {
-    int num = itemsCount / rowCount;
-    int num2 = rowCount * columnCountOnScreen;
-    int num3 = itemsCount % num2;
-    if (num3 > 0)
+    int columnCount = itemsCount / rowCount;
+    int cellsPerScreen = rowCount * columnCountOnScreen;
+    int cellsOnLastScreen = itemsCount % cellsPerScreen;
+    if (cellsOnLastScreen > 0)
     {
-      for (int index = 0; index < num2 - num3; ++index)
+      for (int index = 0; index < cellsPerScreen - cellsOnLastScreen; ++index)
       {
         GameObject gameObject = new GameObject();
         gameObject.AddComponent<RectTransform>();
@@ -73,14 +73,14 @@ public class ToolsWindow : ControlModal
         gameObject.transform.localPosition = Vector3.zero;
         gameObject.transform.localScale = Vector3.one;
       }
-      int num4 = (num2 - num3) % rowCount;
-      int num5 = (num2 - num3) / rowCount;
+      int spacersInLastColumn = (cellsPerScreen - cellsOnLastScreen) % rowCount;
+      int spacerColumns = (cellsPerScreen - cellsOnLastScreen) / rowCount;
       // Rounds the padded cell count up to whole columns of rowCount.
-      num += num4 <= 0 ? num5 : num5 + 1;
+      columnCount += spacersInLastColumn <= 0 ? spacerColumns : spacerColumns + 1;
     }
     // With exactly columnCountOnScreen columns the divisor is zero and the step becomes infinite;
     // the arrows are then inactive anyway, because InitArrows disables both.
-    return (float) columnCountOnScreen / (float)(num - columnCountOnScreen);
+    return (float) columnCountOnScreen / (float)(columnCount - columnCountOnScreen);
   }
 
   /// <summary>
@@ -95,7 +95,7 @@ public class ToolsWindow : ControlModal
     ItemImageContent.transform.DestroyAllChildren(false);
     // Lazy query that is evaluated again for each Contains below; an item counts as in use when
     // some squad member has it as Ammo.ToolItem.
-    IEnumerable<ItemInstance> enumerable1 = R.game.world.squad.Characters.Select<CharacterEntity, ItemInstance>(x => x.Ammo.ToolItem);
+    IEnumerable<ItemInstance> toolsInUse = R.game.world.squad.Characters.Select<CharacterEntity, ItemInstance>(x => x.Ammo.ToolItem);
     CharacterEntity entity = null;
     if (SceneObj<CharacterMoveController>.SceneInstance.CurrentCharacter != null)
       entity = SceneObj<CharacterMoveController>.SceneInstance.CurrentCharacter.Entity;
@@ -107,7 +107,7 @@ public class ToolsWindow : ControlModal
     {
       ToolItemImage toolItemImage = this.AddImage(current);
       this.itemImages.Add(toolItemImage);
-      if (enumerable1.Contains<ItemInstance>(current))
+      if (toolsInUse.Contains<ItemInstance>(current))
         toolItemImage.IsInUse = true;
       else
         toolItemImage.IsInUse = false;

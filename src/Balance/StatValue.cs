@@ -45,44 +45,44 @@ namespace Balance
 			}
 			// Works on copies of value, min and max, so bounds are set before the value is clamped
 			// against them.
-			double num = stat.value;
-			double num2 = stat.maxValue;
-			double num3 = stat.minValue;
+			double value = stat.value;
+			double max = stat.maxValue;
+			double min = stat.minValue;
 			switch (this.modify)
 			{
 			case StatValue.ModificationType.Value:
-				num += this.value * dt;
+				value += this.value * dt;
 				break;
 			case StatValue.ModificationType.Min:
-				num3 += this.minValue * dt;
+				min += this.minValue * dt;
 				break;
 			case StatValue.ModificationType.Max:
-				num2 += this.maxValue * dt;
+				max += this.maxValue * dt;
 				break;
 			case StatValue.ModificationType.ValueAndMax:
 				// The value part is not scaled by dt, while the max part is.
-				num += this.value;
-				num2 += this.maxValue * dt;
+				value += this.value;
+				max += this.maxValue * dt;
 				break;
 			case StatValue.ModificationType.All:
-				num += this.value * dt;
-				num3 += this.minValue * dt;
-				num2 += this.maxValue * dt;
+				value += this.value * dt;
+				min += this.minValue * dt;
+				max += this.maxValue * dt;
 				break;
 			case StatValue.ModificationType.Percent:
 				// Percent is a share of the current range: a range of 0 to 200 with percent 0.1
 				// and dt 1 adds 20.
-				num += (num2 - num3) * this.percent * dt;
+				value += (max - min) * this.percent * dt;
 				break;
 			case StatValue.ModificationType.MultiplyIgnoreTime:
 				// dt is ignored, so calling this every tick compounds the multiplier.
-				num *= this.multiplicator;
+				value *= this.multiplicator;
 				break;
 			}
 			// Bounds must change first, because the value setter clamps to the new range and may
 			// fire the restore action.
-			stat.SetMinMax(num3, num2);
-			stat.value = num;
+			stat.SetMinMax(min, max);
+			stat.value = value;
 		}
 
 		public override string ToString()
