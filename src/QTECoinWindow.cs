@@ -106,13 +106,14 @@ public class QTECoinWindow : QTEDialogWindow
         yield return new WaitUntil(() => animator.Cycles >= beginCycles);
         animator.SetTexture(middle, frameSpeed, true);
         yield return new WaitUntil(() => animator.Cycles >= middleCycles);
-        // startTex shows the opposite of the outcome and endTex the outcome itself; textures
-        // alternate each cycle so the last one matches the result.
+        // startTex shows the outcome itself and endTex the opposite; textures alternate each
+        // cycle, and the last cycle, endCycles - 1, always shows startTex.
         var startTex = !action.Success ? failure : success;
         var endTex = action.Success ? failure : success;
         // Adds 0 or 1 extra cycle, e.g. 3 becomes 3 or 4, so the number of flips varies.
         var endCycles = this.endCycles + R.game.regime.GetLogicRandom().Next() % 2;
-        // Odd counts start on startTex so that after alternating the final cycle lands on endTex.
+        // Odd counts start on startTex and even ones on endTex, so that after alternating the
+        // final cycle lands on startTex.
         var odd = endCycles % 2 == 1;
         animator.SetTexture(odd ? startTex : endTex, 16, true);
         var cycle = animator.Cycles;
