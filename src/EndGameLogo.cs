@@ -54,14 +54,14 @@ public class EndGameLogo : BaseBehavior
 		[InspectorButton]
 		public void Activate()
 		{
-			if ((bool)Splash)
+			if (Splash)
 			{
 				EndGameLogo componentInParent = Splash.GetComponentInParent<EndGameLogo>();
-				if ((bool)componentInParent)
+				if (componentInParent)
 				{
 					foreach (SplashSettings splash in componentInParent.Splashes)
 					{
-						if ((bool)splash.Splash)
+						if (splash.Splash)
 						{
 							splash.Splash.SetActive(splash.Splash == Splash);
 						}
@@ -78,7 +78,7 @@ public class EndGameLogo : BaseBehavior
 			if (action != null)
 			{
 				MovieTexturePlayOnEnable component = Splash.GetComponent<MovieTexturePlayOnEnable>();
-				if ((bool)component)
+				if (component)
 				{
 					component.OnMovieEnd.RemoveAllListeners();
 					component.OnMovieEnd.AddListener(delegate
@@ -135,14 +135,14 @@ public class EndGameLogo : BaseBehavior
 		SceneObj<GamePanel>.SceneInstance.MuteGameSounds(isMute: true, 0f);
 		SingletonComponent<MusicManager>.Instance.Mute = true;
 		InputController inputController = UnityEngine.Object.FindObjectOfType<InputController>();
-		if ((bool)inputController)
+		if (inputController)
 		{
 			inputController.enabled = false;
 			LogModule<Global>.i("Disable InputController");
 		}
 		foreach (SplashSettings splash in Splashes)
 		{
-			if ((bool)splash.Splash)
+			if (splash.Splash)
 			{
 				splash.Splash.DOFade(0f, 0f);
 				splash.Splash.SetActive(false);

@@ -59,7 +59,7 @@ public class GameOverUI : MonoBehaviour
 		get
 		{
 			GameOverUI gameOverUI = FindObjectOfType<GameOverUI>();
-			if ((bool)gameOverUI)
+			if (gameOverUI)
 			{
 				return gameOverUI.gameObject.activeInHierarchy;
 			}
@@ -103,7 +103,7 @@ public class GameOverUI : MonoBehaviour
 			GameSessionControllersAggregator.ClearWorld();
 		}
 		InputController inputController = FindObjectOfType<InputController>();
-		if ((bool)(Object)inputController)
+		if (inputController)
 		{
 			inputController.enabled = false;
 			LogModule<LogModuleConfigs.Global>.i("Disable InputController");

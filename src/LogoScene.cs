@@ -36,14 +36,14 @@ public class LogoScene : BaseBehavior
 		[InspectorButton]
 		public void Activate()
 		{
-			if ((bool)Splash)
+			if (Splash)
 			{
 				LogoScene componentInParent = Splash.GetComponentInParent<LogoScene>();
-				if ((bool)componentInParent)
+				if (componentInParent)
 				{
 					foreach (SplashSettings splash in componentInParent.Splashes)
 					{
-						if ((bool)splash.Splash)
+						if (splash.Splash)
 						{
 							splash.Splash.SetActive(splash.Splash == Splash);
 						}
@@ -60,7 +60,7 @@ public class LogoScene : BaseBehavior
 			if (action != null)
 			{
 				MovieTexturePlayOnEnable component = Splash.GetComponent<MovieTexturePlayOnEnable>();
-				if ((bool)component)
+				if (component)
 				{
 					component.OnMovieEnd.RemoveAllListeners();
 					component.OnMovieEnd.AddListener(delegate
@@ -103,7 +103,7 @@ public class LogoScene : BaseBehavior
 		}
 		foreach (SplashSettings splash in Splashes)
 		{
-			if ((bool)splash.Splash)
+			if (splash.Splash)
 			{
 				splash.Splash.DOFade(0f, 0f);
 				splash.Splash.SetActive(false);
