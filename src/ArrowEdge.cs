@@ -6,11 +6,13 @@ public class ArrowEdge : MonoBehaviour
 {
     private void Awake()
     {
+	    InputController.OnMouseNearEdge += MouseNearEdge;
 	    this.gameObject.SetActive(false);
 	}
 
     private void OnDestroy()
 	{
+		InputController.OnMouseNearEdge -= MouseNearEdge;
 	}
 
     /// <summary>

@@ -307,6 +307,7 @@ public class InputController : SingletonComponent<InputController> {
     public static event Action OnDoubleClick;
     public static event Action OnMouseClicked;
     public static event Action OnInputEnabled;
+    public static event Action<Vector3> OnMouseNearEdge;
 
     public static List<Hero> CharacterButtons { get { return characterButtons; } }
 
@@ -944,6 +945,8 @@ public class InputController : SingletonComponent<InputController> {
 			// No edge scroll when the cursor is off the game window or over a registered graphic
 			// that hides the arrow.
 			mouseCursorArrow = (!screenRect.Contains(Input.mousePosition) || IsMouseOnGraphicToHideArrow ? Vector3.zero : mouseCursorArrow);
+			if (OnMouseNearEdge != null)
+				OnMouseNearEdge(mouseCursorArrow);
 
 	        mouseCursorArrow = ToScroll(mouseCursorArrow) * Time.unscaledDeltaTime;
 	        delta += mouseCursorArrow;

@@ -123,6 +123,8 @@ public static class Scenes
             Set(panel, "gameLogOpened", log);
             // The zone's anomaly scale on the HUD.
             Child<Text>(panel.gameObject, "AnomalyScale").gameObject.AddComponent<AnomalyScaleUI>();
+            // The arrow that stands in for the cursor while it scrolls the camera at a screen edge.
+            Child<ArrowEdge>(panel.gameObject, "ArrowEdge");
             // The panel's windows are made from their prefabs when the game has loaded.
             foreach (var window in new[] { "inventoryWindow", "toolsWindow", "mapWindow", "bioWindow", "loreWindow" })
                 Set(panel, window, null);
@@ -145,6 +147,9 @@ public static class Scenes
             // A click moves the hero when the mouse moved less than 5 px (25 squared) since the press.
             var input = Root<InputController>(roots);
             Set(input, "isClickedOnSamePosDistance", 25f);
+            // The camera scrolls while the cursor is within 1% of the screen's edge; the corners turn it from 3% in.
+            Set(input, "distFromEdgeOfScreen", 0.01f);
+            Set(input, "distFromPointToTurnArrow", 0.03f);
             // The window around the current hero within which the camera pans freely, in viewport units from the centre.
             input.cameraWindowMin = new Vector2(-0.2f, -0.2f);
             input.cameraWindowMax = new Vector2(0.2f, 0.2f);

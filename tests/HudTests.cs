@@ -34,6 +34,17 @@ public class HudTests
         Input.SetAxis("Mouse ScrollWheel", 0f);
         Assert.True(camera.orthographicSize < size);
 
+        // At the screen's right edge the cursor gives way to the arrow of the edge scroll, and comes back inside.
+        var arrow = GamePanel.SceneInstance.GetComponentInChildren<ArrowEdge>(true);
+        Input.mousePosition = new Vector3(Screen.width - 1, Screen.height / 2f);
+        Headless.Step();
+        Assert.True(arrow.gameObject.activeSelf);
+        Assert.False(Cursor.visible);
+        Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        Headless.Step();
+        Assert.False(arrow.gameObject.activeSelf);
+        Assert.True(Cursor.visible);
+
         Input.Press(KeyCode.L);
         Headless.Step();
         Input.Release(KeyCode.L);
