@@ -754,6 +754,14 @@ public class NPC : Character
 			}
 		}
 
+		public float PursuitTime
+		{
+			get
+			{
+				return target.Value.PursuitTime;
+			}
+		}
+
 		public IEnumerable<ITaskHolder> Holders
 		{
 			get
@@ -1121,7 +1129,12 @@ public class NPC : Character
 				SetTarget(currentTarget.Holders, currentTarget.Task);
 
 				if (currentTarget.Pursuit)
+				{
+					// A fresh target restarts the pursuit's countdown; the pursued one keeps counting down.
+					if (currentTarget == npc.availableTarget)
+						pursuitTime = currentTarget.PursuitTime;
 					pursuitTask = currentTarget;
+				}
 				else
 					pursuitTask = null;
 			}
