@@ -5,6 +5,7 @@ using Steamworks;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -1132,7 +1133,7 @@ public class PhotonConnection : PunBehaviour
         if (!PhotonNetwork.isMasterClient)
             return;
 
-        var timeCreated = DateTime.Now.ToString();
+        var timeCreated = DateTime.Now.ToString(CultureInfo.InvariantCulture);
         Logger.i("Room was closed at: {0}", timeCreated);
 
         PhotonNetwork.room.IsOpen = false;
@@ -1155,7 +1156,7 @@ public class PhotonConnection : PunBehaviour
             Logger.e("NewSession failed to set charcter name for player");
         }
         currentSession = NetworkSessions.Instance.NewSession(PhotonNetwork.room.Name, characterName,
-            1, PhotonNetwork.isMasterClient, DateTime.Parse((string)PhotonNetwork.room.CustomProperties["TimeCreated"]), PhotonNetwork.room.CustomProperties);
+            1, PhotonNetwork.isMasterClient, DateTime.Parse((string)PhotonNetwork.room.CustomProperties["TimeCreated"], CultureInfo.InvariantCulture), PhotonNetwork.room.CustomProperties);
     }
 
     IEnumerator JoinCountdown()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,15 +9,19 @@ using Object = UnityEngine.Object;
 /// <summary>A co-op game started from the lobby, this machine the host, with Bob as the guest.</summary>
 public class CoopGameTests : IDisposable
 {
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
     public void Dispose()
     {
+        CultureInfo.CurrentCulture = culture;
         Headless.Reset();
         MainMenuScene.MultiplayerSelected = false;
     }
 
     /// <summary>The host claims the Doctor, Bob the Engineer, both ready, the host starts; Bob's client reports each
-    /// step of the start as it would, creating his hero after the host's unless told not to, and the host clicks the loading screen.</summary>
-    internal static PhotonPlayer StartTheCoopWorld(bool partnersHero = true)
+    /// step of the start as it would, creating his hero after the host's unless told not to, and the host clicks the loading screen.
+    /// Given a culture, what the room holds is read under it once the world has loaded.</summary>
+    internal static PhotonPlayer StartTheCoopWorld(bool partnersHero = true, CultureInfo readersCulture = null)
     {
         CoopMenu.HostPublicLobby();
         var bob = CoopMenu.Join("Bob", "bob");
@@ -33,6 +38,8 @@ public class CoopGameTests : IDisposable
         CoopMenu.Lobby.SkipIntroMovie = true;
         CoopMenu.Field<CustomButton>(CoopMenu.Lobby, "startButtonMulti").onClick.Invoke();
         Assert.True(Headless.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.World, 300));
+        if (readersCulture != null)
+            CultureInfo.CurrentCulture = readersCulture;
         bob.SetCustomProperties(CoopMenu.Props("CSYNC", true));
         Assert.True(Headless.RunUntil(() => PhotonNetwork.player.GetProperty<bool>("CSCRD"), 100));
         if (partnersHero)
@@ -104,6 +111,16 @@ public class CoopGameTests : IDisposable
         Headless.Step();
         Assert.Equal(42, engineer.Entity.stats[Balance.StatType.Health].value, 0);
         Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void TheNewSessionKeepsTheTimeTheRoomClosedAlsoWhenThatIsReadUnderAnotherDateFormat()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+        StartTheCoopWorld(true, new CultureInfo("en-US"));
+        var session = NetworkSessions.Instance.FindSession(PhotonNetwork.room.Name);
+        Assert.NotNull(session);
+        Assert.True(Math.Abs((session.timeCreated - DateTime.Now).TotalMinutes) < 10);
     }
 
     [Fact]
