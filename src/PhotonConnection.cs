@@ -321,10 +321,11 @@ public class PhotonConnection : PunBehaviour
             {
                 WaitForGameSave = false;
                 var customProps = new ExitGames.Client.Photon.Hashtable();
-                int slotIndex = PhotonUtils.GetProperty<int>(PhotonNetwork.room, currentSession.myCharacter);
+                // Without a local session (an invite to a started game), the slot is found by this player's SDK id.
+                int slotIndex = currentSession != null ? PhotonUtils.GetProperty<int>(PhotonNetwork.room, currentSession.myCharacter) : GetMySlot();
                 if (slotIndex <= 0)
                 {
-                    Logger.e("HandleGameReconnect failed to find slotindex for character {0}", currentSession.myCharacter);
+                    Logger.e("HandleGameReconnect failed to find slotindex for character {0}", currentSession != null ? currentSession.myCharacter : GetMyCharacterName());
                 }
                 customProps.Add(string.Format("{0} {1}", "RPSPI", slotIndex), PhotonNetwork.player.ID);
                 customProps.Add(string.Format("{0} {1}", "RPSI", slotIndex), PhotonUtils.GetProperty<string>(PhotonNetwork.player, "SMID"));
